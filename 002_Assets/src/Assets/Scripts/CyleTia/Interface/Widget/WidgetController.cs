@@ -1,0 +1,7 @@
+namespace CyleTia.Widgets
+{
+    public interface iWidgetController
+    {
+        void start(Widget widget);
+    }
+}

@@ -1,0 +1,304 @@
+using System.Collections.Generic;
+public class SquareMatrix : Matrix {
+	private int size;
+	private SquareMatrix identity;
+	private float[] tempID;
+	private SquareMatrix id;
+	private List<List<int>> permutes;
+	private int[] signs;
+	private float determinate;
+	private SquareMatrix inverse;
+	private static SquareMatrix scaled;
+	private SquareMatrix t;
+    private SquareMatrix miniMatrix;
+    private int x;
+    private int y;
+    private static float tempD;
+    private static float pi;
+    private float tempI;
+    private float tempSize;
+    public SquareMatrix (int size) : base(size,size){
+		this.size = size;
+		inverse = null;
+		identity = null;
+	}
+		
+	public SquareMatrix Identity{
+		get{
+			
+			if(identity == null){
+				identity = ComputeID();
+			}
+			return identity;
+		}
+	}
+	
+	SquareMatrix ComputeID(){
+		
+		tempID = new float[size];
+		id = new SquareMatrix(size);
+		for(int r = 0; r < size; r++){
+			for(int c = 0; c < size; c++){
+				if(r == c){
+					tempID[r] = 1;
+				}else{
+					tempID[r] = 0;
+				}
+			}
+			
+			id.SetRow(r,tempID);
+			
+		}
+		
+		return id;
+	}
+	
+	public SquareMatrix Inverse{
+		get{
+			
+			if(inverse == null){
+				inverse = ComputeInverse();
+			}
+			return inverse;
+			
+		}
+	}
+	
+	List<List<int>> Permutes{
+		get{
+			if(permutes == null){
+				permutes = PermutationManager.getPermuationList(size);
+			}
+			return permutes;
+		}
+	}
+	
+	int[] Signs{
+		get{
+			if(signs == null){
+				signs = FindSigns(Permutes,size);
+			}
+			return signs;
+		}
+	}
+	
+	public float Determinate{
+		get{
+			if(determinate == 0){
+				determinate = FindDeterminate(this,Permutes,Signs);
+			}
+			return determinate;
+		}
+	}
+	
+	SquareMatrix ComputeInverse(){
+		determinate = FindDeterminate(this,Permutes,Signs);
+		return Transpose(Cofactor(MatrixOfMinors()))*(1/determinate);
+	}
+	
+	
+	
+	public SquareMatrix Transpose(){
+		
+		if(t == null || t.size != size){
+			t = new SquareMatrix(size);
+		}
+		for(int r = 0; r < rows; r++){
+			t.SetColumn(r,GetRow(r));
+		}
+		return t;
+	}
+	
+	public SquareMatrix Transpose(SquareMatrix m){
+		
+		if(t == null || t.size != m.size){
+			t = new SquareMatrix(m.size);
+		}
+		for(int r = 0; r < m.rows; r++){
+			t.SetColumn(r,m.GetRow(r));
+		}
+		return t;
+	}
+	
+    SquareMatrix Cofactor(SquareMatrix sm){
+		
+		for(int r = 0; r < sm.size; r++){
+			for(int c = 0; c < sm.size; c++){
+				if((r+c)%2 == 1){
+					sm[r,c] = sm[r,c]*-1;
+				}else{
+                    sm[r,c] = sm[r,c];
+				}
+			}
+		}
+        return sm;
+	}
+	
+
+	SquareMatrix MatrixOfMinors(){
+		if(miniMatrix == null || miniMatrix.size != size-1){
+			miniMatrix = new SquareMatrix(size-1);
+		}
+
+		MatrixGarbageManager.tempFloatArray = new float[size];
+		for(int r = 0; r < size; r++){
+			for(int c = 0; c < size; c++){
+	
+				miniMatrix = SubMatrix(r,c);
+				MatrixGarbageManager.tempFloatArray[c] = FindDeterminate(miniMatrix, miniMatrix.Permutes, miniMatrix.Signs);
+	
+			}
+			MatrixGarbageManager.getTempSquareMatrix(size).SetRow(r, MatrixGarbageManager.tempFloatArray);
+		}
+		return MatrixGarbageManager.getTempSquareMatrix(size);
+	}
+	
+	
+	public SquareMatrix SubMatrix(int rowToLeaveOut, int columnToLeaveOut){
+        x = 0;
+        y = 0;
+		for(int r = 0; r < size; r++){
+			if(r == rowToLeaveOut){
+				continue;
+			}else{
+                y = 0;
+				for(int c = 0; c < size; c++){
+					if(c == columnToLeaveOut){
+						continue;
+					}else{
+						MatrixGarbageManager.getTempSquareMatrix(size-1)[x,y] = this[r,c];
+						y++;
+					}
+				}
+                x++;
+			}
+		}
+		return MatrixGarbageManager.getTempSquareMatrix(size-1);
+	}
+	
+	public static float FindDeterminate (SquareMatrix sm, int[][] tpermutes, int[] tsigns){
+        tempD = 0;
+		for(int r = 0; r < tsigns.Length; r++){
+			pi = 1;
+			for(int c = 0; c < sm.size; c++){
+				pi*=sm[c,tpermutes[r][c]];
+			}
+			tempD += tsigns[tsigns.Length-r-1]*pi;
+		}
+		return tempD;
+	}
+	
+	public static float FindDeterminate (SquareMatrix sm, List<List<int>> tpermutes, int[] tsigns){
+		tempD = 0;
+		for(int r = 0; r < tsigns.Length; r++){
+			pi = 1;
+			for(int c = 0; c < sm.size; c++){
+				pi*=sm[c,tpermutes[r][c]];
+			}
+			tempD += tsigns[tsigns.Length-r-1]*pi;
+		}
+		return tempD;
+	}
+	
+	string PrintPermutesAndSigns(int[][] tpermutes, int[] tsigns){
+		string tempToPrint = " ";
+		for(int i = 0; i < tpermutes.Length; i++){
+			for(int j = 0; j < tpermutes[i].Length; j++){
+				
+				tempToPrint += tpermutes[i][j];
+				if(j == tpermutes[i].Length-1){
+					tempToPrint += "\t" + tsigns[i] + "\n " ;
+				}
+				
+			}
+		}
+		return tempToPrint;
+	}
+	
+	string PrintPermutesAndSigns(List<int[]> tpermutes, List<int> tsigns){
+		string tempToPrint = " ";
+		for(int i = 0; i < tpermutes.Count; i++){
+			for(int j = 0; j < tpermutes[i].Length; j++){
+				
+				tempToPrint += tpermutes[i][j];
+				if(j == tpermutes[i].Length-1){
+					tempToPrint += "\t" + tsigns[i] + "\n " ;
+				}
+				
+			}
+		}
+		return tempToPrint;
+	}
+	
+	int[] FindSigns (List<List<int>> list, int matrixSize) {
+		signs = new int[list.Count];
+        tempSize = matrixSize;
+
+		for(int i = 0; i < list.Count; i++){
+            tempI = i;
+			if(matrixSize%2 == 0){
+				if(tempI/tempSize%2==0){
+					if(i%2==0){
+						signs[i] = -1;
+					}else{
+						signs[i] = 1;
+					}
+				}else{
+					if(i%2==0){
+						signs[i] = -1;
+					}else{
+						signs[i] = 1;
+					}
+				}
+			}else{
+				if(i%2==0){
+					signs[i] = 1;
+				}else{
+					signs[i] = -1;
+				}
+			}
+		}
+		return signs;
+	}
+	
+	int[] FindSigns (int[][] list, int matrixSize) {
+		signs = new int[list.Length];
+		for(int i = 0; i < list.Length; i++){
+			
+			if(matrixSize%2 == 0){
+				if((int)(float)i/(float)matrixSize%2==0){
+					if(i%2==0){
+						signs[i] = 1;
+					}else{
+						signs[i] = -1;
+					}
+				}else{
+					if(i%2==0){
+						signs[i] = 1;
+					}else{
+						signs[i] = -1;
+					}
+				}
+			}else{
+				if(i%2==0){
+					signs[i] = 1;
+				}else{
+					signs[i] = -1;
+				}
+			}
+		}
+		return signs;
+	}
+	
+	public static SquareMatrix operator* (SquareMatrix sm, float s){
+		if(scaled == null || scaled.size !=  sm.size){
+			scaled = new SquareMatrix(sm.size);
+		}
+		for(int r = 0; r < sm.size; r++){
+			for(int c = 0; c < sm.size;c++){
+				scaled[r,c] = sm[r,c]*s;
+			}
+		}
+		return scaled;
+	}
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class ITexture : MonoBehaviour {
+
+	// Use this for initialization
+	void Start () {
+		
+	}
+}

@@ -1,0 +1,9 @@
+using Castle.Layouts;
+using System.Xml.Serialization;
+
+namespace CyleTia.Book {
+	public class Entry : Page {
+		public Entry() {
+		}
+	}
+}

@@ -1,0 +1,9 @@
+using Castle;
+
+namespace CyleTia.Widgets
+{
+    public interface ISubmitableWidget
+    {
+        void HandleonReleaseDelegate(cuiButton sender);
+    }
+}

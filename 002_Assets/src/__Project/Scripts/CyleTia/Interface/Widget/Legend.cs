@@ -1,0 +1,8 @@
+namespace CyleTia.Widgets
+{
+	public enum LegendFilterChange
+	{
+		TurnOn,
+		TurnOff
+	};
+}

@@ -1,0 +1,8 @@
+namespace CyleTia.Widgets
+{
+	public interface iPopupWidget : IWidget
+	{
+		void Show ();
+		void Hide();
+	}
+}

@@ -1,0 +1,19 @@
+using System.Collections.Generic;
+using Castle;
+
+namespace CyleTia.Widgets
+{
+	public interface iPlayerWidgetWithKeyframes : LayoutModel, iPlayerWidget_v1
+	{
+        List<PlayerKeyFrame> KeyFrames
+        {
+            get;
+            set;
+        }
+
+		string Name{get;}
+
+        
+	}
+
+}

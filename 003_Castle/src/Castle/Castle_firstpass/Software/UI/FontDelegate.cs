@@ -1,0 +1,3 @@
+namespace Castle {
+    public delegate void FontDelegate(dtFontInterface font);
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+using Castle.Units;
+
+namespace Castle {
+	public interface cuiCameraWindowInteface {
+		event BasicWindowDelegate onCameraChange;
+
+		object Camera { get; }
+	}
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+using Castle;
+using Castle.Defines;
+using Castle.Units;
+
+namespace Castle {
+    public enum caResourcePoolSetting { DESTROY_WITH_WINDOW, SHARE_IN_POOL }
+}

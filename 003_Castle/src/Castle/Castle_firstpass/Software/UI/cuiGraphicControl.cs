@@ -1,0 +1,14 @@
+using UnityEngine;
+using Castle.Units;
+using Castle;
+using Castle.Defines;
+
+namespace Castle {
+    public enum cuiCameraClearFlags { Skybox, SolidColor, Depth, Nothing}
+
+    public interface cuiGraphicControlInterface {
+        Vector2i getNativeSize();
+
+        bool ObstructInputEvents { get; set; }
+    }
+}

@@ -1,0 +1,5 @@
+namespace Castle {
+    public interface BarGraphCommunicator {
+        void EndBarGraph();
+    }
+}

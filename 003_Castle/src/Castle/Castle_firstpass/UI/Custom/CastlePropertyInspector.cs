@@ -1,0 +1,6 @@
+using System;
+using UnityEngine;
+
+public interface CastlePropertyInspector : PropertyInspector {
+    Type InspectsType { get; }
+}

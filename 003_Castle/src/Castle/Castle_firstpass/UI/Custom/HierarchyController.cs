@@ -1,0 +1,11 @@
+using Castle;
+using Castle.Defines;
+
+public interface HierarchyController {
+    event BasicWindowDelegate WindowSelected;
+    void refresh();
+    void setSelectedWindow(cuiWindow win);
+    cuiWindow getSelectedWindow();
+}
+
+public delegate void OnWindowSelected();

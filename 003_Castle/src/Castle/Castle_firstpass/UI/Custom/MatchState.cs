@@ -1,0 +1,5 @@
+internal enum MatchState {
+    HasSymbol = 1,
+    HasMatch = 2,
+    HasSymbolAndMatch = 3,
+}

@@ -1,0 +1,11 @@
+using Castle;
+
+namespace Castle {
+    public interface WindowShowAnimationController {
+        void AnimateShow();
+        void AnimateHide();
+
+        cuiWindow Target { get; set; }
+        void end();
+    }
+}

@@ -1,0 +1,11 @@
+namespace Castle {
+public interface iGloballyUniqueID {
+    string UID { get; set; }
+    void generateGUID();
+}
+
+public interface iNamed {
+    string Name { get; set; }
+}
+
+}
