@@ -1,0 +1,75 @@
+// A plain stand-in for Unity's Application: paths set by the host, Quit/CancelQuit with OnApplicationQuit, OpenURL and LoadLevel only log.
+namespace UnityEngine
+{
+	public static class Application
+	{
+		static bool s_QuitCancelled;
+		static int s_LoadedLevel;
+
+		public static string dataPath
+		{
+			get { return Host.DataPath; }
+		}
+
+		public static string persistentDataPath
+		{
+			get { return Host.PersistentDataPath; }
+		}
+
+		public static bool isEditor
+		{
+			get { return false; }
+		}
+
+		public static bool isPlaying
+		{
+			get { return true; }
+		}
+
+		public static RuntimePlatform platform
+		{
+			get { return RuntimePlatform.LinuxPlayer; }
+		}
+
+		public static int loadedLevel
+		{
+			get { return s_LoadedLevel; }
+		}
+
+		public static void LoadLevel(int index)
+		{
+			Debug.Log("LoadLevel: " + index);
+			s_LoadedLevel = index;
+		}
+
+		public static void OpenURL(string url)
+		{
+			Debug.Log("OpenURL: " + url);
+		}
+
+		public static void CaptureScreenshot(string filename, int superSize)
+		{
+			Debug.Log("CaptureScreenshot: " + filename);
+		}
+
+		// Unity sends OnApplicationQuit to every script; one of them may call CancelQuit to stay.
+		public static void Quit()
+		{
+			s_QuitCancelled = false;
+			Host.SendToAll("OnApplicationQuit");
+			if (!s_QuitCancelled)
+				Host.s_QuitRequested = true;
+		}
+
+		public static void CancelQuit()
+		{
+			s_QuitCancelled = true;
+		}
+
+		internal static void Reset()
+		{
+			s_QuitCancelled = false;
+			s_LoadedLevel = 0;
+		}
+	}
+}
