@@ -92,7 +92,7 @@ public class UnitTestPlayer : MonoBehaviour
             }
             GUI.EndScrollView();
         }
-        if (collector.State == Castle.cuiAnimatedTexturedWindow.AnimationState.Play)
+        if (collector.State == Castle.cuiAnimatedTexturedWindow.AnimationState.PLAYING)
         {
             GUI.DrawTexture(new Rect(curMouse.Pos.x, curMouse.Pos.y, 50, 50), (curMouse.buttonDown(0) ? mouseIcon_down : mouseIcon));
         }

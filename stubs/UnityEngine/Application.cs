@@ -1,4 +1,4 @@
-// A plain stand-in for Unity's Application: paths set by the host, Quit/CancelQuit with OnApplicationQuit, OpenURL and LoadLevel only log.
+// A plain stand-in for Unity's Application: paths set by the host, Quit/CancelQuit with OnApplicationQuit, OpenURL, LoadLevel and LoadLevelAdditive only log.
 namespace UnityEngine
 {
 	public static class Application
@@ -40,6 +40,12 @@ namespace UnityEngine
 		{
 			Debug.Log("LoadLevel: " + index);
 			s_LoadedLevel = index;
+		}
+
+		// Scenes are built by the host; this only logs the request.
+		public static void LoadLevelAdditive(string name)
+		{
+			Debug.Log("LoadLevelAdditive: " + name);
 		}
 
 		public static void OpenURL(string url)

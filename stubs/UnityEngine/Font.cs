@@ -26,7 +26,11 @@ namespace UnityEngine
 			get
 			{
 				if (m_Material == null)
-					m_Material = new Material((Shader)null);
+				{
+					// as Unity: a dynamic font's material holds the font texture
+					m_Material = new Material(new Shader());
+					m_Material.mainTexture = new Texture2D(1, 1);
+				}
 				return m_Material;
 			}
 			set { m_Material = value; }

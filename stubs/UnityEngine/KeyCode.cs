@@ -56,6 +56,7 @@ namespace UnityEngine
 		Keypad7 = 263,
 		Keypad8 = 264,
 		Keypad9 = 265,
+		KeypadPlus = 270,
 		KeypadEnter = 271,
 		UpArrow = 273,
 		DownArrow = 274,

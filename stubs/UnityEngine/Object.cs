@@ -124,7 +124,10 @@ namespace UnityEngine
 						result.Add(c);
 				}
 			}
-			return result.ToArray();
+			// as Unity: the array is of the asked type, so "(T[])FindObjectsOfType(typeof(T))" works
+			Object[] typed = (Object[])Array.CreateInstance(typeof(Object).IsAssignableFrom(type) ? type : typeof(Object), result.Count);
+			result.CopyTo(typed);
+			return typed;
 		}
 
 		public static T Instantiate<T>(T original) where T : Object

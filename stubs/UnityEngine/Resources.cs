@@ -178,7 +178,7 @@ namespace UnityEngine
 			else if (type == typeof(GameObject))
 				asset = GameObject.CreateAsset(name);
 			else if (type == typeof(Material))
-				asset = new Material((Shader)null);
+				asset = new Material(new Shader()); // a material asset always has a shader in Unity
 			else if (type == typeof(Texture2D))
 				asset = new Texture2D(1, 1);
 			else

@@ -2,7 +2,7 @@ using UnityEngine;
 using Castle;
 using Castle.Units;
 using Castle.Generics;
-using Castle.Defines;
+using static Castle.Defines;
 using Castle.Cml;
 using Castle.Serialization;
 using Castle.ErrorSystem;
@@ -10,7 +10,7 @@ using CyleTia;
 using CyleTia.Case;
 
 [System.Xml.Serialization.XmlType("EventSeqCounterPAGE")]
-public class EventSeqCounterPAGE : Page
+public class EventSeqCounterPAGE : CyleTia.Case.Page
 {
     private dtTextInterface _text;
 

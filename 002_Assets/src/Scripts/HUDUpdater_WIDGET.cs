@@ -132,12 +132,12 @@ public class HUDUpdater_WIDGET : UtilityWidget
         {
             script.begin();
 
-            MatrixNa_GhostSlider.getWindow<cuiSlider>().SliderValue = this.script.matrixNa;
-            MatrixPressure_GhostSlider.getWindow<cuiSlider>().SliderValue = script.matrixPres;
-            BloodNa_GhostSlider.getWindow<cuiSlider>().SliderValue = script.bloodNa;
-            BloodPressure_GhostSlider.getWindow<cuiSlider>().SliderValue = script.bloodPres;
-            UnityEngine.Debug.Log(script.bloodPres);
-            NeuronFiringRate_GhostSlider.getWindow<cuiSlider>().SliderValue = script.neuronRate;
+            MatrixNa_GhostSlider.getWindow<cuiSlider>().SliderValue = this.script.get_matrixNa();
+            MatrixPressure_GhostSlider.getWindow<cuiSlider>().SliderValue = script.get_matrixPres();
+            BloodNa_GhostSlider.getWindow<cuiSlider>().SliderValue = script.get_bloodNa();
+            BloodPressure_GhostSlider.getWindow<cuiSlider>().SliderValue = script.get_bloodPres();
+            UnityEngine.Debug.Log(script.get_bloodPres());
+            NeuronFiringRate_GhostSlider.getWindow<cuiSlider>().SliderValue = script.get_neuronRate();
 
             Unit.TopWindow.WindowManager.OnUpdate -= delay_ApplyState_OnStart;
         }
@@ -159,18 +159,18 @@ public class HUDUpdater_WIDGET : UtilityWidget
     {
         if (script != null)
         {
-            MatrixNa_Dt.RawValue = ((int)script.matrixNa).ToString();
-            MatrixPressure_Dt.RawValue = ((int)script.matrixPres).ToString();
-            BloodNa_Dt.RawValue = ((int)script.bloodNa).ToString();
-            BloodPressure_Dt.RawValue = ((int)script.bloodPres).ToString();
-            NeuronFiringRate_Dt.RawValue = script.neuronRate.ToString("##.0");
+            MatrixNa_Dt.RawValue = ((int)script.get_matrixNa()).ToString();
+            MatrixPressure_Dt.RawValue = ((int)script.get_matrixPres()).ToString();
+            BloodNa_Dt.RawValue = ((int)script.get_bloodNa()).ToString();
+            BloodPressure_Dt.RawValue = ((int)script.get_bloodPres()).ToString();
+            NeuronFiringRate_Dt.RawValue = script.get_neuronRate().ToString("##.0");
 
-            MatrixNa_Slider.getWindow<cuiSlider>().SliderValue = script.matrixNa;
-            MatrixPressure_Slider.getWindow<cuiSlider>().SliderValue = script.matrixPres;
-            BloodNa_Slider.getWindow<cuiSlider>().SliderValue = script.bloodNa;
-            BloodPressure_Slider.getWindow<cuiSlider>().SliderValue = script.bloodPres;
-            NeuronFiringRate_Slider.getWindow<cuiSlider>().SliderValue = script.neuronRate;
-            FreeWaterBowtie_Slider.getWindow<cuiSlider>().SliderValue = script.netwater;
+            MatrixNa_Slider.getWindow<cuiSlider>().SliderValue = script.get_matrixNa();
+            MatrixPressure_Slider.getWindow<cuiSlider>().SliderValue = script.get_matrixPres();
+            BloodNa_Slider.getWindow<cuiSlider>().SliderValue = script.get_bloodNa();
+            BloodPressure_Slider.getWindow<cuiSlider>().SliderValue = script.get_bloodPres();
+            NeuronFiringRate_Slider.getWindow<cuiSlider>().SliderValue = script.get_neuronRate();
+            FreeWaterBowtie_Slider.getWindow<cuiSlider>().SliderValue = script.get_netwater();
         }
     }
 

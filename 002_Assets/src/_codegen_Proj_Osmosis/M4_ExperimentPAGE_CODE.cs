@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using DG.Tweening;
 using Castle;
 using Castle.cui;
-using Castle.Defines;
+using static Castle.Defines;
 using Castle.Generics;
 using Castle.Internet;
 using Castle.Serialization;

@@ -2,7 +2,7 @@ using System.Xml.Serialization;
 
 using DG.Tweening;
 using Castle;
-using Castle.Defines;
+using static Castle.Defines;
 using Castle.Generics;
 using Castle.Internet;
 using Castle.Serialization;

@@ -1,7 +1,7 @@
 using System.Xml.Serialization;
 using Castle;
 using UnityEngine;
-using Castle.Defines;
+using static Castle.Defines;
 using Castle.Serialization;
 using Castle.Utilities;
 using CyleTia.ProjectEditor;

@@ -19,6 +19,9 @@ namespace Castle
             STRETCH_1to1,
             CONSTRAIN_BY_WIDTH,
             CONSTRAIN_BY_HEIGHT,
+            // names other versions of the code use
+            NEVER = STRETCH_1to1,
+            PRESERVE = STRETCH_1to1,
         }
         public event Defines.OnWindowUpdate OnChangeTexture;
         public event Defines.BasicWindowDelegate OnAlphaBlend;

@@ -21,7 +21,10 @@ namespace Castle
             STATIONARY,
             ENDED,
             CANCELED,
-            ERROR
+            ERROR,
+            // names other versions of the code use
+            START = BEGAN,
+            STARTED = BEGAN
         }
         //------------
         public cuiTouchEvent()

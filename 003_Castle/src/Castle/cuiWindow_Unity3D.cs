@@ -26,7 +26,7 @@ namespace Castle {
 		protected override void drawThis() {
 		}
 
-		public cuiAnchoredWindow Parent {
+		cuiAnchoredWindow cuiAnchoredWindow.Parent {
 			get {
 				if (this.parent is cuiAnchoredWindow) {
 					return this.parent as cuiAnchoredWindow;

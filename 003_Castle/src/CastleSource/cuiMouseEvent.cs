@@ -15,7 +15,11 @@ namespace Castle
 			DOWN,
 			PRESS,
 			RELEASE,
-			ERROR
+			ERROR,
+			// names other versions of the code use
+			NONE = UP,
+			IDLE = UP,
+			LEFT_BUTTON = PRESS
 		}
 		
 		public List<MouseState> buttonState;

@@ -18,12 +18,14 @@ namespace Castle
 		private CookieContainer cookieJar;
         private cmPacketQueue_ThreadSafe queue = new cmPacketQueue_ThreadSafe(); //the individual packet list
 		private int sleepTimeMS = 3000; //idle wait between queue checks
+		private volatile bool running = true; // close() ends the loop (.NET 10 has no Thread.Abort)
 
 	public cmHTTPPostJSONRequest_ThreadSafe(int sleepTimeMS=3000,  string proxyServer = "")
 	{
 		this.sleepTimeMS = sleepTimeMS;
 		thread = new Thread(this.loop);
 		thread.Name = "cmHTTPPostJSONRequest_ThreadSafe";
+		thread.IsBackground = true; // on .NET 10 a foreground thread that never ends keeps the program from ending
 		thread.Start();
         ProxyServer = proxyServer;
 
@@ -44,7 +46,8 @@ namespace Castle
 
 	private void loop(object param)
 	{
-		while(true)
+		try { // as in Unity, an exception ends this thread and is logged; on .NET 10 it would end the program
+		while(running)
 		{
 			if (queue.Count > 0)
 			{
@@ -56,6 +59,7 @@ namespace Castle
 				Thread.Sleep(sleepTimeMS);
 			}
 		}
+		} catch (Exception e) { Debug.LogException(e); }
 	}
 
 
@@ -130,7 +134,7 @@ namespace Castle
         request.Credentials = CredentialCache.DefaultCredentials;
         request.CookieContainer = cookieJar;
         request.Method = "POST";
-        request.Proxy = voidTestProxy((WebProxy)request.Proxy);
+        request.Proxy = voidTestProxy(request.Proxy as WebProxy) ?? request.Proxy; // .NET 10's default proxy is no WebProxy: keep it
 
         byte[] postBytes = GetBytes(param);
         request.ContentType = "application/json";
@@ -186,7 +190,7 @@ namespace Castle
 
     public void close()
     {
-        thread.Abort();
+        running = false;
 	}
 }
 }

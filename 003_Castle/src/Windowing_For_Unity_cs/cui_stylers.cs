@@ -45,7 +45,7 @@ public class cuiStylerAnchorVector3: cuiStyler_Base, cuiWindowRegionStyler, cuiW
 		get {return vertical;} 
 	}
 	private bool useRelativeOffset = false;
-	private Vector2i offset;
+	private Vector2i offset = new Vector2i(0, 0);
 	public Vector2i Offset{
 		set{ 
 			offset = value; 
@@ -54,7 +54,7 @@ public class cuiStylerAnchorVector3: cuiStyler_Base, cuiWindowRegionStyler, cuiW
 		}
 		get {return offset;} 
 	} 
-	private Vector2f relativeOffset;
+	private Vector2f relativeOffset = new Vector2f(0, 0);
 	public Vector2f RelativeOffset{
 		set{ 
 			relativeOffset = value; 

@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 using System.Collections.Generic;
 using Castle.Units;
-using Castle.Defines;
+using static Castle.Defines;
 
 namespace Castle
 {

@@ -4,27 +4,10 @@ using UnityEngine;
 using Castle;
 using Castle.Generics;
 using Castle.Units;
-using Castle.Defines;
+using static Castle.Defines;
 
 namespace Castle
 {
-	public interface AnimationController
-	{
-		ObservableEvent<AnimationController, string, cuiAnimatedTexturedWindow.AnimationState> OnAnimationStateChange {get; set;}
-		ObservableEvent<AnimationController, string> OnStop {get; set;}
-		ObservableEvent onAnimationLoopDelegate{get; set;}
-		float Progress {get;}
-		float Playspeed{get;set;}
-		cuiAnimatedTexturedWindow.AnimationState State{get;}
-		bool Loop {get; set;}
-		bool AutoPlay {get;set;}
-		bool PlayAll {get;set;}
-		
-		void play(string animation = "");
-		void pause(string animation = "");
-		void stop(string animation = "");
-		void reset();
-    }
     
     public abstract class cuiAnimatedTexturedWindow : cuiTexturedWindow, AnimationController
     {

@@ -138,7 +138,7 @@ namespace Castle
 		{
 			if (Target != null)
 			{
-				if (Target.isDescendantOf(ancestorOfTarget) && Target != ancestorOfTarget)
+				if (!Target.isDescendantOf(ancestorOfTarget) && Target != ancestorOfTarget)
 				{
 					throw new Exception("cuiStyler_Base.calcAppliedWindowData: ancestorOfTarget is NOT ancestor of Target Window");
 				}

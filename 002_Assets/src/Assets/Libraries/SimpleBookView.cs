@@ -1,7 +1,7 @@
 using System;
 using Castle;
 using Castle.Animations;
-using Castle.Defines;
+using static Castle.Defines;
 using Castle.Units;
 using UnityEngine;
 

@@ -8,6 +8,7 @@ using System.Xml;
 
 using Castle;
 using Castle.Generics;
+using Castle.Layouts;
 
 
 
@@ -34,6 +35,7 @@ namespace CyleTia
 			set{ _data = value;}
 		}
 
+		[System.Xml.Serialization.XmlType("CyleTia.WrittenResponseWidget.Mode")]
 		public enum Mode
 		{
 			NoSubmit    = 0,

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using CyleTia;
 using Castle;
-using Castle.Defines;
+using static Castle.Defines;
 using Castle.Events;
 using Castle.Generics;
 using Castle.Units;

@@ -14,7 +14,7 @@ using CyleTia;
 [System.Xml.Serialization.XmlTypeAttribute("Osmosis_PostTreatment_Page")]
 public class Osmosis_PostTreatment_Page : global::CyleTia.Case.Page
 {
-    public global::CyleTia.ObjectPath PrioritizedTreatmentDataPath = new global::CyleTia.ObjectPath();
+    public global::Castle.Generics.ObjectPath PrioritizedTreatmentDataPath = new global::Castle.Generics.ObjectPath();
     
     public global::Castle.Generics.WindowPath BloodSodiumLabel = new global::Castle.Generics.WindowPath();
     
@@ -38,7 +38,7 @@ public class Osmosis_PostTreatment_Page : global::CyleTia.Case.Page
     public global::Castle.Generics.WindowPath Neuron_DuringButton = new global::Castle.Generics.WindowPath();
     public global::Castle.Generics.WindowPath Neuron_AfterButton = new global::Castle.Generics.WindowPath();
     
-    public global::CyleTia.ObjectPath SliderController = new global::CyleTia.ObjectPath();
+    public global::Castle.Generics.ObjectPath SliderController = new global::Castle.Generics.ObjectPath();
     
     public global::Castle.Generics.ObservableEventPathObject Trigger_StartNeuronAnim = new global::Castle.Generics.ObservableEventPathObject();
     
@@ -52,7 +52,7 @@ public class Osmosis_PostTreatment_Page : global::CyleTia.Case.Page
     public float DuringNeuronRate_Hyper = 1f;
     public float AfterNeuronRate = 0.5f;
     
-    public System.Collections.Generic.List<global::CyleTia.ObjectPath> PostData = new System.Collections.Generic.List<global::CyleTia.ObjectPath>();
+    public System.Collections.Generic.List<global::Castle.Generics.ObjectPath> PostData = new System.Collections.Generic.List<global::Castle.Generics.ObjectPath>();
     
     private System.Collections.Generic.List<CyleTia.ClickMoreWidget> clickMores = new System.Collections.Generic.List<CyleTia.ClickMoreWidget>();
     

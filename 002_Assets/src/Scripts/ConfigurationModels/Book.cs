@@ -42,7 +42,7 @@ namespace CyleTia
 	}
 
 	[XmlType ("CyleTia.BlockCondition")]
-	public class BlockCondition : iNamed, iGloballyUniqueID
+	public class BlockCondition : iNamed, iGloballyUniqueID, Castle.Serialization.iSerializable
 	{
 		protected iPage page;
 		protected string name = "BlockCondition";
@@ -235,7 +235,7 @@ namespace CyleTia
 		public float Timer_BlockForSec = 0.0f;
 		private SimpleMainThreadTimer timer;
 		public EventFireType fireType = EventFireType.AND;
-		public enum EventFireType {AND, OR}
+		[XmlType("CyleTia.BlockUntilEvents.EventFireType")] public enum EventFireType {AND, OR}
 		private List<string> observedEventPaths = null;
 		protected List<ObservableEventBase> observedEvents = new List<ObservableEventBase>();
 		public List<bool> fired = new List<bool>();

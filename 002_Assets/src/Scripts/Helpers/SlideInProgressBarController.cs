@@ -43,7 +43,7 @@ namespace ProgressBar
             }
         }
 
-        public void setAutoScrollSize(bool set, bool recursive)
+        public void setAutoScrollSize(bool set, bool recursive = false)
         {
             //Don't want to use this, and if it is used, this is a nice break point
         }
@@ -199,7 +199,7 @@ namespace ProgressBar
             {
                 if (sections[i].Entries.Exists(page => page.UID == UID))
                 {
-                    ej.RadioButtonWindows[i].click(true);
+                    sectionGroup.RadioButtonWindows[i].click(true);
                     break;
                 }
             }
@@ -240,7 +240,7 @@ namespace ProgressBar
 
         public override void ShowButton(string UID, bool show)
         {
-            cuiWindow pageButton = ej.getAllSubWindowsByType<cuiButton>().Find(sectionButton => sectionButton is cuiButton && sectionButton.MessageText.RawValue == UID);
+            cuiWindow pageButton = sectionGroup.getAllSubWindowsByType<cuiButton>().Find(sectionButton => sectionButton is cuiButton && sectionButton.MessageText.RawValue == UID);
             if (pageButton != null)
             {
                 pageButton.Show = show;

@@ -4,7 +4,7 @@ using System.Linq;
 using System.Xml.Serialization;
 using UnityEngine;
 using Castle;
-using Castle.Defines;
+using static Castle.Defines;
 using Castle.Utilities;
 using Castle.Generics;
 using Castle.Serialization;

@@ -46,7 +46,7 @@ namespace Castle.Utilities
                 string last_fullpath = fullPath;
                 while(fullPath != string.Empty)
                 {
-                    fullPath = Path.GetDirectoryName(fullPath);
+                    fullPath = Path.GetDirectoryName(fullPath) ?? string.Empty; // null above the root of an absolute path
                     string root = last_fullpath.Substring(fullPath.Length);
 
                     if (root[0] == '/' || root[0]=='\\')

@@ -206,7 +206,7 @@ namespace Castle.Utilities
 
 
         //from file / resources helpers----------------------------------------
-        public enum DeserializeMode { FromFile, FromResources }
+        public enum DeserializeMode { FromFile, FromResources, File = FromFile, Project = FromFile, INCLUDE_EDITOR = FromFile, Resource = FromResources, EXCLUDE_EDITOR = FromResources } // File/Project/INCLUDE_EDITOR: the saved file at the path; Resource/EXCLUDE_EDITOR: the shipped resource
 
         public static void serializeToFile<T>(T obj, string path, List<Type> knownTypes = null, bool createPathToFile = false, bool refreshAssetDatabase = true)
         {

@@ -40,7 +40,7 @@ namespace CogentTestSuite {
     }
 }
 
-namespace Unity.IO.Compression {
+namespace UnityIO.Compression {
     internal enum BlockType {
         Uncompressed,
         Static,

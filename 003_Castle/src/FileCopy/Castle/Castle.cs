@@ -349,7 +349,7 @@ public class cuiTextMeshWindowAnchor_Unity3DOrtho : cuiWindowAnchor_Unity3DOrtho
 
     public Vector2i getCursorScreenUpperLeftPoint() {
         if (this.textMesh != null && this.textMesh.CursorMesh != null) {
-            return this.Local3DToPoint(this.textMesh.CursorMesh.Vert(TextMultiMesh.CursorMesh.SquareVerts.Zero));
+            return this.Local3DToPoint(this.textMesh.CursorMesh.Vert(LetterMesh.UpperLeft));
         } else {
             return new Vector2i(0, 0);
         }
@@ -357,7 +357,7 @@ public class cuiTextMeshWindowAnchor_Unity3DOrtho : cuiWindowAnchor_Unity3DOrtho
 
     public Vector2i getCursorScreenBottonRightPoint() {
         if (this.textMesh != null && this.textMesh.CursorMesh != null) {
-            return this.Local3DToPoint(this.textMesh.CursorMesh.Vert(TextMultiMesh.CursorMesh.SquareVerts.Three));
+            return this.Local3DToPoint(this.textMesh.CursorMesh.Vert(LetterMesh.BottomRight));
         } else {
             return new Vector2i(0, 0);
         }

@@ -237,7 +237,7 @@ namespace Castle
 							newParentParent = cuiWindowDataType.getNearestWDT ( addWindowPaths[c], newParentParent );
 						
 						cuiWindowReferenceType curWDRef_x = new cuiWindowReferenceType(newParentParent, t_path_x.Value,t_name_child_x,t_prefix);
-						if ( t_path.Value != string.Empty ) {
+						if ( t_path_x.Value != string.Empty ) {
 							cuiLayoutReader_XML lr_x  = new cuiLayoutReader_XML();
 							TextAsset temp_texta = caResourcePool.withdraw<TextAsset>(t_path_x.Value,true,true);
 							if ( temp_texta != null ) {

@@ -329,7 +329,7 @@ public class MetricManager : cmWriter {
 	private void AddToAllMetrics(string ID, cmEvent newEvent, bool status){
 		for (int i = 0; i < allMetrics.Count; i++) {
 			if (allMetrics [i].assignmentAttemptID == ID) {
-				allMetrics [i].events.Add (new KeyValuePair<cmEvent, bool>(newEvent, status));
+				allMetrics [i].events.Add (new SerializableKeyValuePair<cmEvent, bool>(newEvent, status));
 			}
 		}
 	}
@@ -338,7 +338,7 @@ public class MetricManager : cmWriter {
 			if (allMetrics [i].assignmentAttemptID == ID) {
 				for (int j = 0; j < allMetrics [i].events.Count; j++) {
 					if (allMetrics [i].events [j].Key.eID == changedEvent.eID) {
-						allMetrics [i].events[j] = new KeyValuePair<cmEvent, bool> (changedEvent, changedStatus);
+						allMetrics [i].events[j] = new SerializableKeyValuePair<cmEvent, bool> (changedEvent, changedStatus);
 					}
 				}
 			}

@@ -34,7 +34,7 @@ namespace Castle.Utilities
         void OnApplicationQuit()
         {
             cleanup();
-            Castle.cauGameObjectPool.DestroyThis(this.gameObject);
+            cauGameObjectPool.DestroyThis(this.gameObject);
         }
     }
 }

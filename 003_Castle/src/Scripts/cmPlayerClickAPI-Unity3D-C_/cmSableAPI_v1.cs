@@ -395,7 +395,7 @@ public class cmSableAPI_v1
 
 		runParseListStoreDataPacketReply( json, ref rc );
 
-		if ( status == "200" )
+		if ( status == "OK" || status == "200" )
 		{
 			rc.success = true;
 		}
@@ -464,7 +464,7 @@ public class cmSableAPI_v1
 		
 		runParseStoreDatePacketReply( json, ref rc );
 		
-		if ( status == "200" )
+		if ( status == "OK" || status == "200" )
 		{
 			rc.success = true;
 		}
@@ -501,7 +501,7 @@ public class cmSableAPI_v1
 		
 		runParseRetrieveDatePacketReply( json, ref rc );
 		
-		if ( status == "200" )
+		if ( status == "OK" || status == "200" )
 		{
 			rc.success = true;
 		}

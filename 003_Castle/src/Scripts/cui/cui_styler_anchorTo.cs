@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 
-using Castle.Defines;
+using static Castle.Defines;
 using Castle.Units;
 
 namespace Castle {

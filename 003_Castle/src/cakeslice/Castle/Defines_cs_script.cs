@@ -103,6 +103,17 @@ namespace Castle
 				case Keycode.F13: 				return KeyCode.F13;
 				case Keycode.F14: 				return KeyCode.F14;
 				case Keycode.F15: 				return KeyCode.F15;
+
+				case Keycode.Tab: 				return KeyCode.Tab;
+				case Keycode.Return: 			return KeyCode.Return;
+				case Keycode.Space: 			return KeyCode.Space;
+				case Keycode.Backspace: 		return KeyCode.Backspace;
+				case Keycode.LeftArrow: 		return KeyCode.LeftArrow;
+				case Keycode.RightArrow: 		return KeyCode.RightArrow;
+				case Keycode.LeftShift: 		return KeyCode.LeftShift;
+				case Keycode.RightShift: 		return KeyCode.RightShift;
+				case Keycode.KeypadPlus: 		return KeyCode.KeypadPlus;
+				case Keycode.I: 				return KeyCode.I;
 			}
 
 			return KeyCode.None;
@@ -115,6 +126,11 @@ namespace Castle
 		public static CastleImplementation UseCastleImpl = CastleImplementation.UNITY3D;
 		
 		public static bool ShowDebugWindowBorders;
+
+		/// <summary>
+		/// Mouse button index of the left button (as in Input.GetMouseButton).
+		/// </summary>
+		public const int MOUSE_LEFT = 0;
 		
 		/// <summary>
 		/// The UI implementation in use.
@@ -128,7 +144,13 @@ namespace Castle
 			/**
 			 * Use a Unity Camera.
 			 */
-			UNITY3D
+			UNITY3D,
+			// names other versions of the code use
+			CASTLE,
+			CASTLE3D,
+			UNITY = UNITY_GUI,
+			UNITY2D = UNITY_GUI,
+			Unity3D = UNITY3D
 		};
 
 		/**
@@ -139,7 +161,12 @@ namespace Castle
 			NONE,
 			LEFT,
 			CENTER,
-			RIGHT
+			RIGHT,
+			CUSTOM,
+			// names other versions of the code use
+			Left = LEFT,
+			Center = CENTER,
+			Right = RIGHT
 		};
 
 		/**
@@ -150,7 +177,14 @@ namespace Castle
 			NONE,
 			TOP,
 			MIDDLE,
-			BOTTOM
+			BOTTOM,
+			CUSTOM,
+			// names other versions of the code use
+			Top = TOP,
+			Center = MIDDLE,
+			CENTER = MIDDLE,
+			Bottom = BOTTOM,
+			Below = BOTTOM
 		};
 
 		/**
@@ -471,7 +505,19 @@ namespace Castle
 			F12,
 			F13,
 			F14,
-			F15
+			F15,
+			// Unity's names that other versions of the code use: own values (not aliases), so that the
+			// input collectors, which walk Enum.GetValues(Keycode), keep one state per value
+			Tab,
+			Return,
+			Space,
+			Backspace,
+			LeftArrow,
+			RightArrow,
+			LeftShift,
+			RightShift,
+			KeypadPlus,
+			I // missing between H and J; added last so that the other values stay
 		};
 	}
 }

@@ -271,7 +271,7 @@ public class SaveRequestManager
                 {
                     sourceStream.Write(decodedString, 0, decodedString.Length);
                 }
-                cuiWindowManager_Unity.get().OnNextFrameUpdate += delegate(cuiWindow caller, Defines.WindowUpdateOptions msg) {
+                cuiWindowManager_Unity.get().OnNextFrameUpdate += delegate() {
                     DecompressSavedData(savedPath);
                     if (OnFinished != null)OnFinished();
 
@@ -349,7 +349,7 @@ public class SaveRequestManager
     {
         if(retrying == false)
         {
-            cuiWindowManager_Unity.get().OnUpdateOnce += delegate(cuiWindow caller, Defines.WindowUpdateOptions msg){
+            cuiWindowManager_Unity.get().OnUpdateOnce += delegate(){
                 StreamFileToConnection(savePath);
                 return;
             };

@@ -31,9 +31,9 @@ namespace CyleTia.Book
 			// Build the basic list of chapters/sections and pages (aka sections/entries)
 			sections = new SectionList();
 			Section chapter1 = new Section("1", "NewProgressBar.ProgressBarSection.Red", "1", true, false, false);
-			chapter1.Entries.Add(new Entry("entry1", "none", "page1", true, false, false,  "NewProgressBar.ProgressBarPage.Red", string.Empty));
-			chapter1.Entries.Add(new Entry("entry2", "none", "page2", true, false, false, "NewProgressBar.ProgressBarPage.Red", string.Empty));
-			chapter1.Entries.Add(new Entry("entry3", "none", "page3", true, false, false, "NewProgressBar.ProgressBarPage.Red", string.Empty));
+			chapter1.Entries.Add(new global::ProgressBar.Entry("entry1", "none", "page1", true, false, false,  "NewProgressBar.ProgressBarPage.Red", string.Empty));
+			chapter1.Entries.Add(new global::ProgressBar.Entry("entry2", "none", "page2", true, false, false, "NewProgressBar.ProgressBarPage.Red", string.Empty));
+			chapter1.Entries.Add(new global::ProgressBar.Entry("entry3", "none", "page3", true, false, false, "NewProgressBar.ProgressBarPage.Red", string.Empty));
 			sections.Sections.Add(chapter1);
 
 			initProgressBar(sections);
@@ -205,7 +205,7 @@ namespace CyleTia.Book
 				// Add all the entries to this chapter
 				foreach(Page page in chapter.Pages)
 				{
-					section.Entries.Add(new Entry(page.UID, page.GetType().ToString(), page.Name, true, false, false,
+					section.Entries.Add(new global::ProgressBar.Entry(page.UID, page.GetType().ToString(), page.Name, true, false, false,
 					                              "ProgressBar/Resources/Layouts/ProgressBar/NewProgressBar/NewProgressBarPage_Outline.xml",
 					                              "Project/Resources/Images/PagePreviews/"+page.UID+".png")
 					                    );

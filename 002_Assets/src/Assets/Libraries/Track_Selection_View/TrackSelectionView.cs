@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Castle;
-using Castle.Defines;
+using static Castle.Defines;
 using Castle.Generics;
 using Castle.Units;
 using Castle.Utilities;

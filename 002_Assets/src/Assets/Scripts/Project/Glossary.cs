@@ -4,7 +4,7 @@ using System.Xml.Serialization;
 
 using Castle;
 using Castle.Units;
-using Castle.Defines;
+using static Castle.Defines;
 using Castle.Generics;
 
 public class Glossary

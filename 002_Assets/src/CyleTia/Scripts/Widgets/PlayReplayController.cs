@@ -82,7 +82,7 @@ namespace CyleTia.Widgets
 
 		void stateChange (AnimationController sender, string animationName, cuiAnimatedTexturedWindow.AnimationState state)
 		{
-			if(state == cuiAnimatedTexturedWindow.AnimationState.stopped)
+			if(state == cuiAnimatedTexturedWindow.AnimationState.STOPPED)
 			{
 				if(widget.PlayButton != null)
 				{
@@ -157,7 +157,7 @@ namespace CyleTia.Widgets
 
 		void stateChange (AnimationController_v2 sender, string animationName, cuiAnimatedTexturedWindow.AnimationState state)
 		{
-			if(state == cuiAnimatedTexturedWindow.AnimationState.stopped)
+			if(state == cuiAnimatedTexturedWindow.AnimationState.STOPPED)
 			{
 				if(widget.PlayButton != null)
 				{

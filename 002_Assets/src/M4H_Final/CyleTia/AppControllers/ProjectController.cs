@@ -101,7 +101,6 @@ namespace CyleTia
             return project;
 		}
 		
-        #if UNITY_EDITOR
 		public static void saveProject(Project project, string directory)
 		{
             if (project != null) {
@@ -119,6 +118,5 @@ namespace CyleTia
                 cauSerializer.serializeToFile<Project>(project, UnityPaths.Join(directory, "project.xml"), (List<Type>)null, true, false);
             }
 		}
-        #endif
 	}
 }

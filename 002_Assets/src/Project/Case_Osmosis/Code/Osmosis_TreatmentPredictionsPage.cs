@@ -20,7 +20,7 @@ using _GESTURE = Castle.GESTURE;
 using _IS_OF_TYPE = Castle.IS_OF_TYPE;
 
 [XmlTypeAttribute("Osmosis_TreatmentPredictionsPage")]
-public class Osmosis_TreatmentPredictionsPage : Page
+public class Osmosis_TreatmentPredictionsPage : CyleTia.Case.Page
 {
 	//*** VARIABLES ***//
 	[Attribute ("EditorHide")]

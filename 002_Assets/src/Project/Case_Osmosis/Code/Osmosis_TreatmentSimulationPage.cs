@@ -20,7 +20,7 @@ using _GESTURE = Castle.GESTURE;
 using _IS_OF_TYPE = Castle.IS_OF_TYPE;
 
 [XmlTypeAttribute("Osmosis_TreatmentSimulationPage")]
-public class Osmosis_TreatmentSimulationPage : Page
+public class Osmosis_TreatmentSimulationPage : CyleTia.Case.Page
 {
 	//*** CONSTRUCTORS ***//
 	public Osmosis_TreatmentSimulationPage( ) : base("Osmosis_TreatmentSimulationPage",

@@ -19,7 +19,7 @@ namespace CyleTia.Deprecated.References
 	using Castle;
     /// \WARNING
     /// This model is deprecated.
-	[XmlType ("CyleTia.References.Glossary")]
+	[XmlType ("CyleTia.Deprecated.References.Glossary")] // was "CyleTia.References.Glossary", the name of the glossary in use: two types of one XML name break every serializer
 	public class Glossary : CyleTia.References.Reference, CyleTia.References.iReference
 	{
 		public Glossary ()

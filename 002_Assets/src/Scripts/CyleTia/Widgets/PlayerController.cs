@@ -4,7 +4,7 @@ using Castle.UI;
 using Castle;
 using Castle.Layouts;
 using Castle.UI.Components.GeneralLayouts;
-using Castle.Defines;
+using static Castle.Defines;
 using Castle.Generics;
 using System.Xml.Serialization;
 

@@ -4,7 +4,7 @@ using Castle.UI;
 using Castle;
 using Castle.Layouts;
 using Castle.UI.Components.GeneralLayouts;
-using Castle.Defines;
+using static Castle.Defines;
 using Castle.Generics;
 using System.Xml.Serialization;
 
@@ -71,7 +71,7 @@ namespace CyleTia.Widgets
 		{
 			if(widget.AnimatedController != null)
 			{
-				if(widget.AnimatedController.State == cuiAnimatedTexturedWindow.AnimationState.RUNNING)
+				if(widget.AnimatedController.State == cuiAnimatedTexturedWindow.AnimationState.PLAYING)
 				{
 					for(int i = 0; i < widget.KeyFrames.Count; i++) 
 					{
@@ -92,7 +92,7 @@ namespace CyleTia.Widgets
 		{
 			switch(state)
 			{
-				case cuiAnimatedTexturedWindow.AnimationState.RUNNING:
+				case cuiAnimatedTexturedWindow.AnimationState.PLAYING:
 					play(null);
 					break;
 				case cuiAnimatedTexturedWindow.AnimationState.STOPPED:

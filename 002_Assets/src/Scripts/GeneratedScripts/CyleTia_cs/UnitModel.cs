@@ -10,7 +10,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Xml.Serialization;
-using Attribute = Castle.Serialization.Attribute;
+//using Attribute = Castle.Serialization.Attribute;
 namespace CyleTia {
 	public abstract class UnitModel
 		: WidgetContainerBase

@@ -4,7 +4,7 @@ using Castle.Serialization;
 using System;
 using System.Xml.Serialization;
 using Castle.Generics;
-using Attribute = Castle.Serialization.Attribute;
+//using Attribute = Castle.Serialization.Attribute;
 namespace CyleTia {
 	[XmlType("CyleTia.WrittenResponseModuleData")] // Prevents run-time errors related to serialization when renaming this class.
 	public abstract class WrittenResponseModuleData : ModuleData {

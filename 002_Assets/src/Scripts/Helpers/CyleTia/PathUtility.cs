@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections;
+using ObjectPath = Castle.Generics.ObjectPath;
 
 namespace CyleTia {
 	public class PathUtility {

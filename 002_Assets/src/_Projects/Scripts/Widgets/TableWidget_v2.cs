@@ -11,7 +11,7 @@ using Castle.Units;
 using System.Xml.Serialization;
 using Castle.ObjectExtension;
 using Castle.AttributeExtension;
-using Attribute = Castle.Serialization.Attribute;
+//using Attribute = Castle.Serialization.Attribute;
 using Delegate = Castle.Generics.Delegate;
 
 namespace CyleTia.Widgets

@@ -2,7 +2,7 @@
 
 using System;
 using System.Xml.Serialization;
-using Castle.Defines;
+using static Castle.Defines;
 using CyleTia.Configuration;
 using UnityEngine;
 

@@ -222,7 +222,7 @@ namespace Castle
             {
                
                 dtReader_CSharpXML dtReader = new dtReader_CSharpXML();
-                dtReader.loadFromResource(mgr.DefaultDTSavePath);
+                dtReader.loadFromPath(mgr.DefaultDTSavePath);
                 mgr.dtMgr.linkManager(new dtSourceManager(dtReader));
                
                 cuiLayoutReader_XML winReader = new cuiLayoutReader_XML();

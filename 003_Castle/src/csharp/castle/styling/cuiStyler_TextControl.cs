@@ -7,8 +7,8 @@ namespace Castle
 {
     public class cuiStyler_TextControl : cuiStyler_Sourced
     {
-        Vector2i offset;
-        Vector2f relativeOffset;
+        Vector2i offset = new Vector2i(0, 0);
+        Vector2f relativeOffset = new Vector2f(0, 0);
         cuiTextControl sourceTextControl;
         bool useRelativeOffset = false;
 

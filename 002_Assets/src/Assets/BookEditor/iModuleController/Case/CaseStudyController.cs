@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 using Castle;
 using Castle.Generics;
-using Castle.Generics.ConditionalEvent;
+using static Castle.Generics.ConditionalEvent;
 
 using Castle.Layouts;
 
@@ -12,7 +12,7 @@ using Castle.Units;
 
 using Castle.Utilities;
 
-using Castle.Defines;
+using static Castle.Defines;
 
 using CyleTia.Guide;
 
@@ -409,7 +409,7 @@ namespace CyleTia.Case
                         if (caseV2 != null) {
                             this.popup_SyncTutorial.Unit = (CyleTia.Page)((PageRef)b.Page).Page;
                         } else if (caseV3 != null) {
-                            this.popup_SyncTutorial.Unit = ((PageFileInfo)((PageRef)b.Page).Page).Page;
+                            this.popup_SyncTutorial.Unit = (CyleTia.Page)((PageFileInfo)((PageRef)b.Page).Page).Page;
                         }
                     }
                     this.popup_SyncTutorial.TopWindow.Parent = b.Page.TopWindow.Parent;
@@ -459,7 +459,7 @@ namespace CyleTia.Case
 		}
 		
 		void handleBlockMessage_ProgressBarMessage(BlockCondition b, ProgressBarMessage m) {
-			iPage cPage = m.PagePath.resolve(ResolveCaseURL) as iPage;
+			iPage cPage = m.PagePath.resolve(ResolveCaseURL_FromPage(null)) as iPage;
 			if (cPage != null) {
 				cPage.ShowInProgressBar = m.ShowInProgressBar;			
 				caseview.HighlightButton(cPage.UID, m.Highlight);
@@ -469,7 +469,7 @@ namespace CyleTia.Case
 		}		
 		
 		void handleBlockMessage_PageOrderMessage(BlockCondition b, PageOrderMessage m) {
-			iPage cPage = m.PagePath.resolve(ResolveCaseURL) as iPage;
+			iPage cPage = m.PagePath.resolve(ResolveCaseURL_FromPage(null)) as iPage;
 			if (cPage != null) {
 				// modify cases that support it to move page references
 				CurrentCase.tryReorderPageInSection(cPage.UID, m.MoveToIndex);

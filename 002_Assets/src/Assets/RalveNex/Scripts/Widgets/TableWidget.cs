@@ -18,7 +18,7 @@ namespace CyleTia
 	namespace Widgets
 	{
 		[System.Xml.Serialization.XmlType("CyleTia.Widgets.TableWidget")]
-		public class TableWidget : Widget, iTableWidget
+		public class TableWidget : Widget, iTableWidget, LayoutModel
 		{
 			#region Constructor
 

@@ -16,12 +16,13 @@ namespace CyleTia
     using System.Linq;
 
 	[XmlType("CyleTia.QuestionAnswerWidget")]
-	public class QuestionAnswerWidget : Widget, GeneratedLayout, LayoutModel, Castle.Layouts.LayoutModel
+	public class QuestionAnswerWidget : Widget, GeneratedLayout, Castle.Layouts.LayoutModel
     {
 		// variables
 		public QuestionAnswerData data = new QuestionAnswerData();
 		public bool mutuallyExclusiveAnswers = false;
-		public enum Mode { RetryUntilCorrect, SingleAttempt };
+		[System.Xml.Serialization.XmlType("CyleTia.QuestionAnswerWidget.Mode")]
+		public enum Mode { RetryUntilCorrect, SingleAttempt, MultipleAttempts = RetryUntilCorrect };
 		public Mode mode = Mode.RetryUntilCorrect;
 
 		protected event QuestionAnswerWidgetQuestionEvent OnAnswered;
@@ -37,9 +38,10 @@ namespace CyleTia
 		[XmlIgnore]
 		public List<cuiRadioButton> buttons = new List<cuiRadioButton>();
 
+        [System.Xml.Serialization.XmlType("CyleTia.QuestionAnswerWidget.Style")]
         public enum Style { AnswerRows, AnswerColumns };
 		public Style style = Style.AnswerRows;
-		public cuiRadioButtonGroup.SelectionOptions SelectionOption = cuiRadioButtonGroup.SelectionOptions.None;
+		public cuiRadioButtonGroup.SelectionOptions SelectionOption = cuiRadioButtonGroup.SelectionOptions.MutuallyExclusive;
 		public string submitButtonPath = string.Empty;
 
 		private QuestionAnswerController controller;

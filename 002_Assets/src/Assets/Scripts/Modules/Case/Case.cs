@@ -15,7 +15,7 @@ namespace CyleTia
 	namespace Case
 	{
 		[XmlType("CyleTia.Case.Case")]
-        public class Case : Castle.ModuleModel, iCase
+        public class Case : ModuleModel, iCase
         {
             bool guideLockOpen = true;
 
@@ -97,9 +97,9 @@ namespace CyleTia
             }
 
             [XmlIgnore]
-            public override IList<Castle.ContainerModel> Containers
+            public override IList<ContainerModel> Containers
             {
-                get { return sections.Cast<Castle.ContainerModel>().ToList().AsReadOnly(); }
+                get { return sections.Cast<ContainerModel>().ToList().AsReadOnly(); }
             }
 
             public bool tryGetSectionByUID(string uid, out iSection section) 

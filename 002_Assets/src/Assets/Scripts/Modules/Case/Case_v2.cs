@@ -14,7 +14,7 @@ namespace CyleTia
 	namespace Case
 	{
         [XmlType("CyleTia.Case.Case_v2")]
-        public class Case_v2 : Castle.TrackedModuleModel, iCase
+        public class Case_v2 : TrackedModuleModel, iCase
         {
             bool guideLockOpen = true;
 

@@ -14,7 +14,7 @@ namespace CyleTia
 	namespace Case
 	{
         [XmlType("CyleTia.Case.Case_v3")]
-        public class Case_v3 : Castle.DistributedTrackedModuleModel, iCase
+        public class Case_v3 : DistributedTrackedModuleModel, iCase
         {
             bool guideLockOpen = true;
 

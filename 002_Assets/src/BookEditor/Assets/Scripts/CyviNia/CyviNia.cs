@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using Castle;
 using Castle.Utilities;
-using Castle.Defines;
+using static Castle.Defines;
 using Castle.Units;
 using System.IO;
 using CyleTia.Guide;
@@ -74,7 +74,7 @@ namespace CyleTia
         public iGuide guide;
         public iCase casestudy;
         public MenuBar.MenuBar menuBar;
-        public Glossary glossary;
+        public References.Glossary glossary;
         public Sim.Sim sim;
         public PeriodicTableModel periodicTable;
 
@@ -718,7 +718,7 @@ namespace CyleTia
                     }
                     else if (m.Type == Module.ModuleType.GlossaryModule)
                     {
-                        glossary = m.deserializeModel(mode) as Glossary;
+                        glossary = m.deserializeModel(mode) as References.Glossary;
                     }
                     else if (m.Type == Module.ModuleType.PeriodicTableModule)
                     {
@@ -783,7 +783,7 @@ namespace CyleTia
                     }
                     else if (m.Type == Module.ModuleType.GlossaryModule)
                     {
-                        glossary = m.deserializeModel(cauSerializer.DeserializeMode.EXCLUDE_EDITOR) as Glossary;
+                        glossary = m.deserializeModel(cauSerializer.DeserializeMode.EXCLUDE_EDITOR) as References.Glossary;
                     }
                     else if (m.Type == Module.ModuleType.PeriodicTableModule)
                     {

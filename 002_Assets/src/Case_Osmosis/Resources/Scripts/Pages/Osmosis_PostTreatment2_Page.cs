@@ -11,9 +11,9 @@ public class Osmosis_PostTreatment2_Page : CyleTia.Case.Page
 {
 	private bool	anim_changeNeuronRate = false;
 
-	public CyleTia.ObjectPath		PrioritizedTreatmentDataPath = new CyleTia.ObjectPath();
+	public Castle.Generics.ObjectPath		PrioritizedTreatmentDataPath = new Castle.Generics.ObjectPath();
 
-	public List <CyleTia.ObjectPath> 	PostData = new List <CyleTia.ObjectPath> ();
+	public List <Castle.Generics.ObjectPath> 	PostData = new List <Castle.Generics.ObjectPath> ();
 
 	[XmlIgnore]
 	public Castle.Generics.ObservableEvent OnHypertonicAnswer  = new Castle.Generics.ObservableEvent();
@@ -32,10 +32,10 @@ public class Osmosis_PostTreatment2_Page : CyleTia.Case.Page
 	public Castle.Generics.WindowPath	BeforeButton	= new Castle.Generics.WindowPath();
 	public Castle.Generics.WindowPath	DuringButton	= new Castle.Generics.WindowPath();
 	public Castle.Generics.WindowPath	AfterButton		= new Castle.Generics.WindowPath();
-	public CyleTia.ObjectPath		popUp_Before	= new CyleTia.ObjectPath();	
-	public CyleTia.ObjectPath		popUp_During	= new CyleTia.ObjectPath();	
-	public CyleTia.ObjectPath		popUp_After		= new CyleTia.ObjectPath();	
-	public CyleTia.ObjectPath		popUp_HypoDuring= new CyleTia.ObjectPath();	
+	public Castle.Generics.ObjectPath		popUp_Before	= new Castle.Generics.ObjectPath();	
+	public Castle.Generics.ObjectPath		popUp_During	= new Castle.Generics.ObjectPath();	
+	public Castle.Generics.ObjectPath		popUp_After		= new Castle.Generics.ObjectPath();	
+	public Castle.Generics.ObjectPath		popUp_HypoDuring= new Castle.Generics.ObjectPath();	
 	
 	public Castle.dtTextAlias			Results2CorrectAnswer	= new Castle.dtTextAlias("Results2CorrectAnswer");
 

@@ -5,7 +5,7 @@ using System.Xml.Serialization;
 using Cogent;
 using Castle;
 using Castle.Generics;
-using Attribute = Castle.Serialization.Attribute;
+using Attribute = Castle.Serialization.AttributeAttribute;
 using SimpleMainThreadTimer = Castle.Utilities.SimpleMainThreadTimer;
 using Vector2f = Castle.Units.Vector2f;
 
@@ -17,13 +17,16 @@ namespace CyleTia.Widgets
         , ISubmitableWidget
         , GeneratedLayout
     {
+        [System.Xml.Serialization.XmlType("CyleTia.Widgets.QuestionAnswerWidget_v2.Mode")]
         public enum Mode
         {
             RetryUntilCorrect,
             SingleAttempt,
-            Locked
+            Locked,
+            MultipleAttempts = RetryUntilCorrect
         }
 
+        [System.Xml.Serialization.XmlType("CyleTia.Widgets.QuestionAnswerWidget_v2.Style")]
         public enum Style
         {
             AnswerRows,

@@ -1,5 +1,5 @@
 using Castle;
-using Castle.Defines;
+using static Castle.Defines;
 using Castle.Layouts;
 using Castle.Units;
 using CyleTia.EditorLayouts;

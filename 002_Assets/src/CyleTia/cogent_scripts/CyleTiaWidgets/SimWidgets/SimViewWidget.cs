@@ -15,11 +15,11 @@ using XmlIgnore = System.Xml.Serialization.XmlIgnoreAttribute;
 using DefaultValue = System.ComponentModel.DefaultValueAttribute;
 using cuiWindowManagerMulti_Unity3DOrtho = Castle.cuiWindowManagerMulti_Unity3DOrtho;
 using cuiFactory = Castle.cuiFactory;
-using cuiMessage = Castle.cuiMessage;
+//using cuiMessage = Castle.cuiMessage; // no such type; unused
 using cuiCameraWindow = Castle.cuiCameraWindow;
 using dtSourceManager = Castle.dtSourceManager;
-using ManagedObjectBase = Castle.ManagedObjectBase;
-using dtSource_XML = Castle.dtSource_XML;
+//using ManagedObjectBase = Castle.ManagedObjectBase; // no such type; unused
+//using dtSource_XML = Castle.dtSource_XML; // no such type; unused
 
 
 namespace CyleTia.Widgets
@@ -34,6 +34,7 @@ namespace CyleTia.Widgets
         , IWidget
         , WidgetWithViews
     {
+        [XmlType("CyleTia.Widgets.SimViewWidget.StateEvent")]
         public class StateEvent
         {
             public String ObservedEventPath;
@@ -90,7 +91,7 @@ namespace CyleTia.Widgets
             get { return observedEvent;}
         }
 
-        private Sim sim = null;
+        private CyleTia.Sim.Sim sim = null;
         private cuiCameraWindow cameraWindow;
 
         public override void start()
@@ -306,7 +307,8 @@ namespace CyleTia.Widgets
 
         #endregion
         #region SimView
-        public Sim Sim
+        [XmlIgnore]
+        public CyleTia.Sim.Sim Sim
         {
             get { return sim; }
             set { sim = value; }

@@ -45,7 +45,7 @@ public class CaseSummaryModel_v3 : Page
     public List<Cog.Generics.WindowPath>    TextAreas = new List<Cog.Generics.WindowPath>();
     public List<Cog.Generics.WindowPath>    HelpTexts = new List<Cog.Generics.WindowPath>();
     public List<Cog.Generics.WindowPath>    ContextWindows = new List<Cog.Generics.WindowPath>();
-    [XmlArrayItem(Type = typeof(string), ElementName = "System.String"), XmlArrayItem(Type = typeof(string), ElementName = "string")]
+    [XmlArrayItem(Type = typeof(string), ElementName = "string")]
     public List<string>                     QuestionStrings = new List<string>();
 
     public Cog.Generics.WindowPath          ScrollingWindowPath = new Cog.Generics.WindowPath();

@@ -17,7 +17,7 @@ namespace CyleTia.Widgets
 	/// A non-specific layout widget that uses layout XML path and text XML path that can be easily assigned
 	/// </summary>
 	[XmlTypeAttribute("CyleTia.Widgets.LayoutWidget")]
-	public class LayoutWidget : Widget, TemplatableLayout
+	public class LayoutWidget : Widget, TemplatableLayout, WidgetWithViews
 	{
 		iLayoutContainer layoutContainer = null;
 		string defaultLayout = "BookEditor/Resources/Layouts/Widgets/LayoutWidget/LayoutWidget.xml";

@@ -62,7 +62,7 @@ namespace CyleTia.References {
 
 	}
 			
-	[System.Xml.Serialization.XmlTypeAttribute("CyleTia.References.Section")]
+	[System.Xml.Serialization.XmlTypeAttribute("CyleTia.References.PeriodicSection")]
   	public class PeriodicSection : Section
 	{
 		List<PeriodicEntry> _pEntries = new List<PeriodicEntry>();

@@ -7,58 +7,59 @@ using UnityEngine;
 using CyleTia.Sim;
 using Castle.Serialization;
 
-namespace CyleTia.Sim
+namespace Castle
 {
     /// <summary>
-    /// ComponentDataType represents how all data is represented in the XML file
+    /// cuiWindowDataType represents how all data is represented in the XML file
     /// </summary>
-    public class ComponentDataType
+    public class cuiWindowDataType
     {
-        protected ComponentDataType parent;
+        protected cuiWindowDataType parent;
         protected string type = string.Empty;
         protected string name = string.Empty;
         public List<cuiAttributePair> attributes = new List<cuiAttributePair>();
-        public List<ComponentDataType> children = new List<ComponentDataType>();
+        public List<cuiWindowDataType> children = new List<cuiWindowDataType>();
+        public List<cuiStylerDataType> stylers = new List<cuiStylerDataType>();
 
-        public ComponentDataType()
+        public cuiWindowDataType()
         {
             init(null, string.Empty, string.Empty);
         }
 
-        public ComponentDataType(ComponentDataType copy)
+        public cuiWindowDataType(cuiWindowDataType copy)
         {
             init(null, copy.type, copy.name);
             this.attributes = new List<cuiAttributePair>(copy.attributes);
-            this.children = new List<ComponentDataType>(copy.children.Count);
+            this.children = new List<cuiWindowDataType>(copy.children.Count);
             for (int i = 0; i < copy.children.Count; ++i)
             {
-                this.children.Add(new ComponentDataType(copy.children[i]));
+                this.children.Add(new cuiWindowDataType(copy.children[i]));
             }
         }
 
-        public ComponentDataType(string type, string name)
+        public cuiWindowDataType(string type, string name)
         {
             init(null, type, name);
         }
 
-        public ComponentDataType(ComponentDataType parent, string type, string name)
+        public cuiWindowDataType(cuiWindowDataType parent, string type, string name)
         {
             init(parent, type, name);
         }
 
-        private void init(ComponentDataType parent, string type, string name)
+        private void init(cuiWindowDataType parent, string type, string name)
         {
             this.parent = parent;
             this.type = type;
             this.name = name;
         }
 
-        public ComponentDataType Parent
+        public cuiWindowDataType Parent
         {
             get { return parent; }
         }
 
-        protected void setParent(ComponentDataType newParent)
+        protected void setParent(cuiWindowDataType newParent)
         {
             parent = newParent;
         }
@@ -78,6 +79,11 @@ namespace CyleTia.Sim
         public void addAttribute(string key, string type, string val)
         {
             attributes.Add(new cuiAttributePair(key, type, val));
+        }
+
+        public void addAttribute(string key, string val)
+        {
+            attributes.Add(new cuiAttributePair(key, val));
         }
 
         public void addAttribute(cuiAttributePair attr)
@@ -111,13 +117,13 @@ namespace CyleTia.Sim
             attributes.Remove(attr);
         }
 
-        public void addChild(ComponentDataType child)
+        public void addChild(cuiWindowDataType child)
         {
             child.parent = this;
             children.Add(child);
         }
 
-        public void removeChild(ComponentDataType child)
+        public void removeChild(cuiWindowDataType child)
         {
             if(child.Parent == this)
             {
@@ -133,13 +139,13 @@ namespace CyleTia.Sim
         /// <param name="path">The path to the thing you're looking for</param>
         /// <param name="top">The top level WDT, like the WindowName in the above example</param>
         /// <returns>WDT off the path, if it exists</returns>
-        public static ComponentDataType getWdtByPath(string path, ComponentDataType top)
+        public static cuiWindowDataType getWdtByPath(string path, cuiWindowDataType top)
         {
             string[] childrenToSearch = path.Split(':');
-            ComponentDataType toReturn = null;
+            cuiWindowDataType toReturn = null;
             if (top != null)
             {
-                foreach (ComponentDataType child in top.children)
+                foreach (cuiWindowDataType child in top.children)
                 {
                     if (child.name == childrenToSearch[childrenToSearch.Length - 1])
                     {
@@ -163,14 +169,14 @@ namespace CyleTia.Sim
         /// <param name="name">The name of the WDT to search for</param>
         /// <param name="top">The WDT at the top of the hierarchy</param>
         /// <returns>The closest WDT to top that is named </returns>
-        public static ComponentDataType getNearestWDT(string name, ComponentDataType top)
+        public static cuiWindowDataType getNearestWDT(string name, cuiWindowDataType top)
         {
-            List<ComponentDataType> nextLevel;
-            ComponentDataType ret = getNearestWDT(name, top, out nextLevel);
+            List<cuiWindowDataType> nextLevel;
+            cuiWindowDataType ret = getNearestWDT(name, top, out nextLevel);
 
             while (ret == null && nextLevel.Count > 0)
             {
-                List<ComponentDataType> thisLevel = null;
+                List<cuiWindowDataType> thisLevel = null;
                 ret = getNearestWDT(name, nextLevel[0], out thisLevel);
                 // remove the front of the list because we just looked it up
                 nextLevel.RemoveAt(0);
@@ -182,15 +188,15 @@ namespace CyleTia.Sim
             return ret;
         }
 
-        protected static ComponentDataType getNearestWDT(string name, ComponentDataType top, out List<ComponentDataType> nextLevel)
+        protected static cuiWindowDataType getNearestWDT(string name, cuiWindowDataType top, out List<cuiWindowDataType> nextLevel)
         {
-            nextLevel = new List<ComponentDataType>();
+            nextLevel = new List<cuiWindowDataType>();
             if (top.Name == name)
             {
                 return top;
             }
             nextLevel.Capacity = top.children.Count;
-            foreach (ComponentDataType child in top.children)
+            foreach (cuiWindowDataType child in top.children)
             {
                 nextLevel.Add(child);
             }
@@ -210,7 +216,7 @@ namespace CyleTia.Sim
             {
                 ret += tabs + "\t" + attr.Key + ": " + attr.Type + " : " + attr.Value + "\n";
             }
-            foreach (ComponentDataType compData in children)
+            foreach (cuiWindowDataType compData in children)
             {
                 ret += "\n" + compData.ToString(indent + 1);
             }
@@ -221,12 +227,13 @@ namespace CyleTia.Sim
         /// <summary>
         /// Some Data Types are more shallow copies than others. This gets a deep copy back for all of them.
         /// </summary>
-        /// <returns>Returns a deep copy of the ComponentDataType it's called on</returns>
-        public virtual ComponentDataType getDereferenceDataType()
+        /// <returns>Returns a deep copy of the cuiWindowDataType it's called on</returns>
+        public virtual cuiWindowDataType getDereferenceDataType()
         {
-            ComponentDataType newWDT = new ComponentDataType(null, Type, Name);
+            cuiWindowDataType newWDT = new cuiWindowDataType(null, Type, Name);
             newWDT.attributes = new List<cuiAttributePair>(attributes);
-            newWDT.children = new List<ComponentDataType>(children.Count);
+            newWDT.stylers = new List<cuiStylerDataType>(stylers);
+            newWDT.children = new List<cuiWindowDataType>(children.Count);
             for (int i = 0; i < children.Count; ++i)
             {
                 newWDT.children.Add(children[i].getDereferenceDataType());
@@ -238,16 +245,16 @@ namespace CyleTia.Sim
     /// <summary>
     /// wdbRef is used as a pointer to a whole window, including components.
     /// </summary>
-    public class cuiWindowReferenceType : ComponentDataType
+    public class cuiWindowReferenceType : cuiWindowDataType
     {
-        protected ComponentDataType sourceWDT;
+        protected cuiWindowDataType sourceWDT;
         public string replacementName = string.Empty;
         public string prefix = string.Empty;
         public string sourcePath = string.Empty;
 
         public List<cuiAttribute_Replacement> replaceAttributes = new List<cuiAttribute_Replacement>();
 
-        public cuiWindowReferenceType(ComponentDataType parent, string sourcePath, string replacementName, string prefix)
+        public cuiWindowReferenceType(cuiWindowDataType parent, string sourcePath, string replacementName, string prefix)
             : base(parent, string.Empty, string.Empty)
         {
             this.replacementName = replacementName;
@@ -271,12 +278,13 @@ namespace CyleTia.Sim
             }
         }
 
-        public void setDerefWindowDataType(ComponentDataType deref)
+        public void setDerefWindowDataType(cuiWindowDataType deref)
         {
             name = deref.Name;
             type = deref.Type;
             attributes.AddRange(deref.attributes);
-            foreach (ComponentDataType child in deref.children)
+            stylers.AddRange(deref.stylers);
+            foreach (cuiWindowDataType child in deref.children)
             {
                 this.addChild(child);
             }
@@ -325,17 +333,17 @@ namespace CyleTia.Sim
             }
         }
 
-        public override ComponentDataType getDereferenceDataType()
+        public override cuiWindowDataType getDereferenceDataType()
         {
-            ComponentDataType newWDT = base.getDereferenceDataType();
+            cuiWindowDataType newWDT = base.getDereferenceDataType();
 
             // apply the changes
             foreach (cuiAttribute_Replacement replace in replaceAttributes)
             {
-                ComponentDataType foundWDT = ComponentDataType.getWdtByPath(replace.window, newWDT);
+                cuiWindowDataType foundWDT = cuiWindowDataType.getWdtByPath(replace.window, newWDT);
                 if (foundWDT == null)
                 {
-                    foundWDT = ComponentDataType.getNearestWDT(replace.window, newWDT);
+                    foundWDT = cuiWindowDataType.getNearestWDT(replace.window, newWDT);
                 }
                 if (foundWDT != null)
                 {
@@ -359,6 +367,12 @@ namespace CyleTia.Sim
 
         public cuiAttributePair()
         {
+        }
+
+        public cuiAttributePair(string _attributeName, string _value)
+        {
+            attr = _attributeName;
+            value = _value;
         }
 
         public cuiAttributePair(string _attributeName, string _type, string _value)
@@ -385,6 +399,12 @@ namespace CyleTia.Sim
     public class cuiAttribute_Replacement : cuiAttributePair
     {
         public string window;
+
+        public cuiAttribute_Replacement(string _windowName, string _attributeName, string _value)
+            : base(_attributeName, _value)
+        {
+            window = _windowName;
+        }
 
         public cuiAttribute_Replacement(string _windowName, string _attributeName, string _type, string _value)
             : base(_attributeName, _type, _value)

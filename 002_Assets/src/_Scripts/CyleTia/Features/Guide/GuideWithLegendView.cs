@@ -4,7 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Castle;
-using Castle.Defines;
+using static Castle.Defines;
 using Castle.Generics;
 using Castle.Units;
 using CyleTia.Configuration;
@@ -98,8 +98,8 @@ namespace CyleTia.Guide
             legendMiniWindow = cuiWindow.makeWindow(TopWindow, "legend mini window");
             cuiStylerRelativeTo stylerRelativeTo = new cuiStylerRelativeTo();
             stylerRelativeTo.RelativeSize   = new Vector2f(0.99, 0.99);
-            stylerRelativeTo.SizeOptions    = cuiStylerRelativeTo.RelativeOptions.height;
-            stylerRelativeTo.PosOptions     = cuiStylerRelativeTo.RelativeOptions.size;
+            stylerRelativeTo.SizeOptions    = cuiStylerRelativeTo.RelativeOptions.HEIGHT;
+            stylerRelativeTo.PosOptions     = cuiStylerRelativeTo.RelativeOptions.WIDTHHEIGHT;
             stylerRelativeTo.Target         = legendMiniWindow;
             stylerRelativeTo.Source         = progressBarSource;
 
@@ -133,8 +133,8 @@ namespace CyleTia.Guide
             stylerRelativeTo.Target = popOutLegend;
             stylerRelativeTo.Source = TopWindow;
             stylerRelativeTo.RelativeSize   = new Vector2f(1f, 1f);
-            stylerRelativeTo.SizeOptions    = cuiStylerRelativeTo.RelativeOptions.both;
-            stylerRelativeTo.PosOptions     = cuiStylerRelativeTo.RelativeOptions.size;
+            stylerRelativeTo.SizeOptions    = cuiStylerRelativeTo.RelativeOptions.WIDTHHEIGHT;
+            stylerRelativeTo.PosOptions     = cuiStylerRelativeTo.RelativeOptions.WIDTHHEIGHT;
             
             //anchor to the project content
             cuiStylerAnchorTo stylerAnchorTo = new cuiStylerAnchorTo();
@@ -156,8 +156,8 @@ namespace CyleTia.Guide
             //size relative to the parent
             cuiStylerRelativeTo stylerRelativeTo2 = new cuiStylerRelativeTo();
             stylerRelativeTo2.RelativeSize = new Vector2f(0.4f, 0.4f);
-            stylerRelativeTo2.SizeOptions = cuiStylerRelativeTo.RelativeOptions.both;
-            stylerRelativeTo2.PosOptions = cuiStylerRelativeTo.RelativeOptions.size;
+            stylerRelativeTo2.SizeOptions = cuiStylerRelativeTo.RelativeOptions.WIDTHHEIGHT;
+            stylerRelativeTo2.PosOptions = cuiStylerRelativeTo.RelativeOptions.WIDTHHEIGHT;
             stylerRelativeTo2.Target = popoutMiniLegend;
             stylerRelativeTo2.Source = popOutLegend;
             //anchor to the pull out
@@ -199,8 +199,8 @@ namespace CyleTia.Guide
             fullLegendAnchor.Source = contentArea;
 
             fullLedgendSize.RelativeSize   = new Vector2f(1f, 1f);
-            fullLedgendSize.SizeOptions    = cuiStylerRelativeTo.RelativeOptions.both;
-            fullLedgendSize.PosOptions     = cuiStylerRelativeTo.RelativeOptions.size;
+            fullLedgendSize.SizeOptions    = cuiStylerRelativeTo.RelativeOptions.WIDTHHEIGHT;
+            fullLedgendSize.PosOptions     = cuiStylerRelativeTo.RelativeOptions.WIDTHHEIGHT;
 
             fullLegendAnchor.Horizontal    = AlignmentHorizontal.Center;
             fullLegendAnchor.Vertical      = AlignmentVertical.Center;
@@ -232,8 +232,8 @@ namespace CyleTia.Guide
                 stylerAnchorToFilters.Source = contentArea;
 
                 stylerRelativeToFilters.RelativeSize = new Vector2f(1f, 1f);
-                stylerRelativeToFilters.SizeOptions = cuiStylerRelativeTo.RelativeOptions.both;
-                stylerRelativeToFilters.PosOptions = cuiStylerRelativeTo.RelativeOptions.size;
+                stylerRelativeToFilters.SizeOptions = cuiStylerRelativeTo.RelativeOptions.WIDTHHEIGHT;
+                stylerRelativeToFilters.PosOptions = cuiStylerRelativeTo.RelativeOptions.WIDTHHEIGHT;
 
                 stylerAnchorToFilters.Horizontal = AlignmentHorizontal.Center;
                 stylerAnchorToFilters.Vertical = AlignmentVertical.Center;

@@ -3,7 +3,7 @@ using Castle;
 
 namespace CyleTia
 {
-	public interface iSection : iNamed, Castle.Serialization.iSerializable
+	public interface iSection : iNamed, iGloballyUniqueID, Castle.Serialization.iSerializable
 	{
 		bool Subsection
 		{

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Xml.Serialization;
 
 using Castle;
+using Castle.Layouts;
 using CyleTia.Sim;
 
 namespace CyleTia

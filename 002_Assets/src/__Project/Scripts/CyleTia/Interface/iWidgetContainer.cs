@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 namespace CyleTia
 {
-	public interface iWidgetContainer
+	public interface iWidgetContainer : iContainer
 	{
         IList<Widget> iwidgets { get; }
 

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 using Castle;
-using Castle.Defines;
+using static Castle.Defines;
 using Castle.Units;
 using Castle.Generics;
 

@@ -14,7 +14,7 @@ public class AuthenticateUser_Starter : MonoBehaviour {
 	
 	void Start () 
 	{
-		authGUI = new AuthenticateUser_GUI(manager,((CastleSetupTemp)castleSetup).castleConnection);
+		authGUI = new AuthenticateUser_GUI(manager,((CastleSetup)castleSetup).castleConnection);
 		authGUI.OnAuthentication += onAuth;
 		
 		

@@ -11,6 +11,7 @@ namespace Castle
         public enum ServerType
         {
             SABLEv2, SABLEv1, SABLE, RESEARCH, 
+            WEB_SABLE = SABLEv2, // the default of CastleSetup; its callers need a SABLEv2 connection
         }
         public ServerType Server;
         public string ApiVersion;

@@ -11,17 +11,21 @@ namespace Castle
     {
         public enum EventPriority
         {
-            HIGH, MID, LOW, VERBOSE
+            HIGH, MID, LOW, NOTICE, VERBOSE,
+            // names that callers of other versions use
+            MEDIUM = MID, MED = MID, NORMAL = MID, Normal = MID, DEFAULT = MID, STANDARD = MID
         }
 
         public enum EventClass
         {
-            APP_ERROR, APP_WARNING, APP_LOG, USER_ACTION, USER_CHOICE, DATA, USER_PROGRESS, EDIT_COMMENT
+            APP_ERROR, APP_WARNING, APP_LOG, USER_ACTION, USER_CHOICE, DATA, USER_PROGRESS, EDIT_COMMENT,
+            ACTION, ACTIVITY, AssessmentData, CONTENT, Knowledge_X10_Data, MULTIPLECHOICE, NAVIGATION, STAT
         }
 
         public enum EventInstance
         {
-            INSTANCE, BEGIN, END, CUMULATIVE
+            INSTANCE, BEGIN, END, CUMULATIVE,
+            ANSWER_CHOSEN, COMPLETE, Descriptive, INITIALIZE, NONE, NumberOfAttempts_Custom6, SINGLE, UNKOWN, SUCCESS
         }
 
         public enum EventAccess

@@ -85,9 +85,9 @@ namespace Castle
             }
             set
             {
+                tempRawValue = value;
                 if (aliasedText != null)
                 {
-                    tempRawValue = value;
                     aliasedText.RawValue = value;
                 }
             }

@@ -1,5 +1,7 @@
 namespace Castle {
-    public enum cmWebConnectionState { NOT_CONNECTED, ATTEMPT_AUTH, CANNOT_FIND_SERVER, PROXY_FAILED, AUTH_SUCCESS, AUTH_FAILED, AUTH_ERROR, NO_LICENSE };
+    public enum cmWebConnectionState { NOT_CONNECTED, ATTEMPT_AUTH, CANNOT_FIND_SERVER, PROXY_FAILED, AUTH_SUCCESS, AUTH_FAILED, AUTH_ERROR, NO_LICENSE, NULL,
+        // names that callers of other versions test: the same states as above
+        VALIDATED = AUTH_SUCCESS, INVALIDATED = AUTH_FAILED, AuthSuccessfull = AUTH_SUCCESS, AuthFailed = AUTH_FAILED, ConnectionError = CANNOT_FIND_SERVER };
 
     public delegate void AuthenticationDelegate(cmWebConnectionInterface sender, cmWebConnectionState state);
     public delegate void AssignmentDelegate(cmWebConnectionInterface sender, bool success, string assignmentID);

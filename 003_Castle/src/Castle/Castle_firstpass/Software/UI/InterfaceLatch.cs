@@ -1,4 +1,4 @@
-using Castle.Defines;
+using static Castle.Defines;
 using Castle.Units;
 using UnityEngine;
 

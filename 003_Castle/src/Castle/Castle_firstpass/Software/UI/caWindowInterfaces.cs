@@ -3,7 +3,7 @@ using Castle.Units;
 
 namespace Castle {
 	public interface cuiCameraWindowInteface {
-		event BasicWindowDelegate onCameraChange;
+		event Defines.BasicWindowDelegate onCameraChange;
 
 		object Camera { get; }
 	}

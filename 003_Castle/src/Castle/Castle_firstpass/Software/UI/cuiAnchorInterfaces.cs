@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Castle.Defines;
+using static Castle.Defines;
 using Castle.Units;
 
 namespace Castle {

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Castle.Units;
 using Castle;
-using Castle.Defines;
+using static Castle.Defines;
 
 namespace Castle {
     public enum cuiCameraClearFlags { Skybox, SolidColor, Depth, Nothing}

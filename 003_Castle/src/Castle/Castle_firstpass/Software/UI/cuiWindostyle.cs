@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Castle.Defines;
+using static Castle.Defines;
 using Castle.Attributes;
 
 namespace Castle {

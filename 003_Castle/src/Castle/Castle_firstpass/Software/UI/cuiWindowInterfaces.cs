@@ -1,6 +1,6 @@
 using UnityEngine;
 using Castle;
-using Castle.Defines;
+using static Castle.Defines;
 using Castle.Units;
 
 namespace Castle {

@@ -1,5 +1,5 @@
 using Castle;
-using Castle.Defines;
+using static Castle.Defines;
 
 public interface HierarchyController {
     event BasicWindowDelegate WindowSelected;

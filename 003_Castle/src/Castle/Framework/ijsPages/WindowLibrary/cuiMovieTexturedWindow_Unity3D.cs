@@ -6,7 +6,7 @@ using Castle.Generics;
 using Castle.Units;
 using Castle.Utilities;
 
-using cuiDefines = Castle.Generics.Defines;
+using cuiDefines = Castle.Defines;
 
 namespace Castle
 {

@@ -3,7 +3,7 @@ using UnityEngine;
 using Castle.Generics;
 using Castle.Units;
 
-using cuiDefines = Castle.Generics.Defines;
+using cuiDefines = Castle.Defines;
 using Castle;
 
 namespace Castle

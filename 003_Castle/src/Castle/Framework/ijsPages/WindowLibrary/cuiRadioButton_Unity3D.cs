@@ -3,7 +3,7 @@ using Castle.Generics;
 using Castle.Units;
 using Castle.Commons;
 
-using cuiDefines = Castle.Generics.Defines;
+using cuiDefines = Castle.Defines;
 using Castle;
 
 namespace Castle

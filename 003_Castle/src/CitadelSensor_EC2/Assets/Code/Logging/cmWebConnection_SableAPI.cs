@@ -226,7 +226,7 @@ namespace Castle
 	                request.Credentials     = CredentialCache.DefaultCredentials;
 	                request.CookieContainer = cookieJar;
 	                request.Method          = "POST";
-                    request.Proxy           = (WebProxy)voidTestProxy((WebProxy)request.Proxy);
+                    request.Proxy           = (WebProxy)voidTestProxy(request.Proxy as WebProxy) ?? request.Proxy; // .NET 10's default proxy is no WebProxy: keep it
                 }
                 catch (Exception ex1)
                 {
@@ -393,7 +393,7 @@ namespace Castle
                 }
                 else
                 {
-                    cuiWindowManager_Unity.get().OnUpdateOnce += delegate() { if( onAssignmentRequestReply != null ) { onAssignmentRequestReply( this, true, AssignmentID );} 
+                    cuiWindowManager_Unity.get().OnUpdateOnce += delegate() { if( onAssignmentRequestReply != null ) { onAssignmentRequestReply( this, false, AssignmentID );} 
                     };
                 }
             }

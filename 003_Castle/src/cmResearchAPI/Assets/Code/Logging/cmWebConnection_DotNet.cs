@@ -195,7 +195,7 @@ namespace Castle
 	                request.Credentials     = CredentialCache.DefaultCredentials;
 	                request.CookieContainer = cookieJar;
 	                request.Method          = "POST";
-	                request.Proxy           = (WebProxy)voidTestProxy((WebProxy)request.Proxy);
+	                request.Proxy           = (WebProxy)voidTestProxy(request.Proxy as WebProxy) ?? request.Proxy; // .NET 10's default proxy is no WebProxy: keep it
                 }
                 catch (Exception ex1)
                 {

@@ -55,8 +55,8 @@ namespace Castle
             }
             public string AssignmentID
             {
-                get { return inst.SessionToken; }
-                set { inst.SessionToken = value; }
+                get { return inst.AssignmentID; }
+                set { inst.AssignmentID = value; }
             }
             public string SessionToken
             {

@@ -61,6 +61,9 @@ namespace Castle
 			/// No buttons in the group will do anything no matter how many times they are clicked.
 			/// </summary>
 			Locked,
+			// the names other versions of the code use
+			ONE = MutuallyExclusive, Single = MutuallyExclusive, BUTTON_PRESSED = MutuallyExclusive,
+			ALWAYS_FORCE = MutuallyExclusive_PreventRelease, TOGGLE_ONE = Checkbox,
 		};
 
 		/// <summary>

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using Castle;
 using Castle.Generics;
 using Castle.Controllers;
-using Castle.Defines;
+using static Castle.Defines;
 using Castle.Layouts;
 using Castle.Units;
 using Castle.Traversal;
@@ -18,7 +18,7 @@ using CyleTia.Sim;
 namespace CyleTia.Widgets
 {
 	[XmlTypeAttribute("CyleTia.Widgets.SimWidget_v2")]
-	public class SimWidget_v2: PopUpWidget_v2, AnimationController, TemplatableLayout
+	public class SimWidget_v2: PopUpWidget_v2, AnimationController, TemplatableLayout, iSimWidget
 	{
 		[XmlIgnoreAttribute]
 		public bool AutoPlay { get { for(int i=0; i<sim.SimScenes.Count; ++i) if(sim.SimScenes[i].AnimationController != null) return sim.SimScenes[i].AnimationController.playOnStart; return false; } set{} }
@@ -291,7 +291,7 @@ namespace CyleTia.Widgets
 					
 					try
 					{
-						if(StateEvents[i].Trigger_LoadSimState != null && StateEvents[i].Trigger_PlayAnimation.resolve(new ObservableEventPathResolverDel(Unit.ObservableEventPathResolverDel)) != null)
+						if(StateEvents[i].Trigger_PlayAnimation != null && StateEvents[i].Trigger_PlayAnimation.resolve(new ObservableEventPathResolverDel(Unit.ObservableEventPathResolverDel)) != null)
 						{
 							StateEvents[i].Trigger_PlayAnimation.ObservedEvent.onFire -= playAnimation;
 							StateEvents[i].Trigger_PlayAnimation.ObservedEvent.onFire += playAnimation;

@@ -376,7 +376,7 @@ namespace CyleTia.Case
 			{
 				if (section.AccessLevel != AccessLevelRight.HIDDEN)
 				{
-					Section sectionInList = new Section(section.UID, section.TOC_Color, section.Title, true, false, false);
+					global::ProgressBar.Section sectionInList = new global::ProgressBar.Section(section.UID, section.TOC_Color, section.Title, true, false, false);
 					foreach (iPage entry in section.iPages)
 					{
             if (CyviNia.RunAsBuild)

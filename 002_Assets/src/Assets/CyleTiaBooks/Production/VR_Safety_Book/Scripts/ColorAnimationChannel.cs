@@ -1,5 +1,5 @@
 using UnityEngine;
-using CyleTia.Resources;
+//using CyleTia.Resources;
 
 public class ColorAnimationChannel : MonoBehaviour
 {

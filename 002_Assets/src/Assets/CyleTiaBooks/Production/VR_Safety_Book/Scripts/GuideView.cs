@@ -5,7 +5,7 @@ using Castle;
 using Castle.Generics;
 using CyleTia;
 using CyleTia.Guide;
-using Castle.Defines;
+using static Castle.Defines;
 using Castle.Units;
 using CyleTia.Configuration;
 using System.Linq;

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-using CyleTia.Defines;
+//using CyleTia.Defines;
 using CyleTia.Generics;
 using CyleTia.Models;
 using CyleTia.Views;

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using CyleTia.Models;
 using Castle;
 using Castle.SableAPIv2;
+using Castle.Utilities;
 
 namespace CyleTia {
   public class BackgroundMusicController {

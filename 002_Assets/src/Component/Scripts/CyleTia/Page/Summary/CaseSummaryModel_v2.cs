@@ -9,7 +9,7 @@ using CyleTia;
 using Castle.Utilities;
 using Castle.Serialization;
 using Castle.Annotations;
-using Castle.Defines;
+using static Castle.Defines;
 using Castle.Generics;
 using Castle.Units;
 

@@ -8,12 +8,15 @@ using UnityEngine;
 using System;
 using Castle.Entities;
 using Castle.UI;
-using Castle.Defines;
+using static Castle.Defines;
 using Castle.Generics;
 using Castle.Layouts;
 using Castle.UI.Components.GeneralLayouts;
 using System.Xml.Serialization;
 using Castle.XML.Readers;
+using CL = Castle.cmEvent.EventClass;
+using PR = Castle.cmEvent.EventPriority;
+using IN = Castle.cmEvent.EventInstance;
 
 namespace CyleTia 
 {

@@ -5,7 +5,7 @@ using Castle;
 using Castle.Generics;
 using Castle.Units;
 using Castle.Utilities;
-using Castle.Defines;
+using static Castle.Defines;
 
 namespace ProgressBar
 {
@@ -31,6 +31,7 @@ namespace ProgressBar
 		private cuiWindow nonScrollingProgressBar = null;
 		protected List<cuiRadioButton> sectionButtonList = new List<cuiRadioButton>();
 		protected cuiRadioButtonGroup sectionGroup;
+		protected cuiRadioButtonGroup menu { get { return sectionGroup; } } // sections and their entry groups (FoldingProgressBarController)
 		
 		protected cuiLayoutReader_XML layoutReader = new cuiLayoutReader_XML();
 		protected List<Section> sections = new List<Section>();

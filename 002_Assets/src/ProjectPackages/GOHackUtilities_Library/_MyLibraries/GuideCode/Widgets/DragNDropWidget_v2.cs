@@ -5,7 +5,7 @@ using UnityEngine;
 using CyleTia.Widgets;
 
 using Castle;
-using Castle.Defines;
+using static Castle.Defines;
 using Castle.Events;
 using Castle.Units;
 using Castle.Generics;
@@ -21,7 +21,8 @@ namespace CyleTia
 	[XmlTypeAttribute("CyleTia.DragNDropWidget_v2")]
 	public class DragNDropWidget_v2 : Widgets.PopUpWidget_v2, iDragNDropWidget 
 	{
-		public enum Mode { RetryUntilCorrect, Pretest_SingleAttempt }
+		[System.Xml.Serialization.XmlType("CyleTia.DragNDropWidget_v2.Mode")]
+		public enum Mode { RetryUntilCorrect, Pretest_SingleAttempt, Test = RetryUntilCorrect }
 		
 		private Mode _mode = Mode.RetryUntilCorrect;
 		private int numberOfAttempts = 0;
@@ -193,7 +194,7 @@ namespace CyleTia
                 {
                     cuiSnappableDraggableWindow dragWindow = null;
 
-                    dragWindow = TopWindow.Parent.getWindowByPath(data[i].DragWindowPath) as cuiSnappableDraggableWindow;
+                    dragWindow = TopWindow.Parent.getWindowByPath(data[i].DragWindowPath, false, false) as cuiSnappableDraggableWindow;
                     if(dragWindow == null) 
                     {
                         dragWindow = cuiFactory.makeCuiSnappableDraggableWindow((String)(data[i].DragWindowPath),
@@ -330,6 +331,7 @@ namespace CyleTia
         }
         
         public override void end() {
+        	base.end();
         	if(controller != null) {
         		controller.Dispose();
         		controller = null;
@@ -339,7 +341,7 @@ namespace CyleTia
         public void lockDragWindow(string name)
         {
             dragWindows.Find(s=>s.Name == name).locked = true;
-            data.Find(s => s.DragWindowPath.List[s.DragWindowPath.List.Length - 1] == name).locked = true;
+            data.Find(s => s.DragWindowPath.str.Split(':')[s.DragWindowPath.str.Split(':').Length - 1] == name).locked = true;
         }
 
         private void OnUpdate()

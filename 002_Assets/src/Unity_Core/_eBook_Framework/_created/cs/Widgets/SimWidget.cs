@@ -7,14 +7,14 @@ using UnityEngine;
 using DG.Tweening;
 
 using Castle;
-using Castle.Defines;
+using static Castle.Defines;
 
-using Cog;
-using Cog.Defines;
+//using Cog;
+//using Cog.Defines;
 
 using Castle.Layouts;
 
-using Cog.Utility;
+//using Cog.Utility;
 
 using Castle.dtSourceManagement;
 using Castle.Serialization;
@@ -29,11 +29,12 @@ namespace CyleTia.Widgets
 	[XmlType("CyleTia.Widgets.SimWidget")]
 	public class SimWidget : Widget
 		, TemplatableLayout, iLayoutContainedObject
-		, SimView
+		, SimView, iSimWidget
 	{
 		
 
 		
+		[XmlType("CyleTia.Widgets.SimWidget.StateEvent")]
 		public class StateEvent
 		{
 			public string ObservedEventPath;
@@ -450,7 +451,7 @@ namespace CyleTia.Widgets
 				{
 					if( Sim.SimScenes[i].AnimationController != null ) return Sim.SimScenes[i].AnimationController.State;
 				}
-				return cuiAnimatedTexturedWindow.AnimationState.ANIMATION_STATE_COMPLETE;
+				return cuiAnimatedTexturedWindow.AnimationState.STOPPED;
 			}
 			set{}
 		}
@@ -476,7 +477,7 @@ namespace CyleTia.Widgets
 		void broadcast_OnAnimationStateChange( AnimationController sender, string animationName, cuiAnimatedTexturedWindow.AnimationState state )
 		{ 
 			_OnAnimationStateChange.fire( this, animationName, state );
-			if ( state == cuiAnimatedTexturedWindow.AnimationState.ANIMATION_STATE_COMPLETE ) _onStop.fire( this, animationName );
+			if ( state == cuiAnimatedTexturedWindow.AnimationState.STOPPED ) _onStop.fire( this, animationName );
 		}
 
 		public float Progress{

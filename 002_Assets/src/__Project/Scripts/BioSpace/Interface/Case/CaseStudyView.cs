@@ -1,5 +1,5 @@
 using Castle;
-using CyleTia.ProgressBar;
+using ProgressBar;
 using System;
 using UnityEngine;
 

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Castle;
+using Castle.Layouts;
 
 namespace CyleTia.Widgets
 {

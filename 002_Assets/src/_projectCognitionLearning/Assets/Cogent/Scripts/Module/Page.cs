@@ -13,6 +13,7 @@ namespace CyleTia {
 
 		public enum PageLayoutDestroy {
 			Controller_Default,
+			Default = Controller_Default,
 			Never_Destroy,
 			Always_Destroy,
 

@@ -6,7 +6,7 @@ using Castle.Units;
 using Castle.Utilities;
 
 using CyleTia;
-using CyleTia.Resources;
+//using CyleTia.Resources;
 using CyleTia.Guide;
 using CyleTia.Case;
 

@@ -22,6 +22,24 @@ namespace Castle
 			Disabled,
 			Focused,
 			DetectionMask,
+			// names other versions of the code use
+			NORMAL = Normal,
+			Up = Normal,
+			Released = Normal,
+			RELEASED = Normal,
+			ON_NEUTRAL = Normal,
+			Active = Normal,
+			Ready = Normal,
+			OnHover = Hover,
+			DEPRESSED = Depressed,
+			Down = Depressed,
+			DOWN = Depressed,
+			SELECTED = Depressed,
+			Activated = Depressed,
+			ON_RELEASE = Depressed,
+			Highlighted = Depressed,
+			DISABLED = Disabled,
+			Blocked = Disabled,
 		}
 		public enum ButtonStateTransition
 		{
@@ -42,7 +60,7 @@ namespace Castle
 				if (_stateEnumList == null) {
 					_stateEnumList = new List<ButtonState> ();
 					foreach (ButtonState bs in System.Enum.GetValues(typeof(ButtonState))) {
-						_stateEnumList.Add(bs);
+						if (!_stateEnumList.Contains(bs)) _stateEnumList.Add(bs);
 					}
 				}
 				return _stateEnumList;
@@ -390,7 +408,7 @@ namespace Castle
 		}
 
 		protected virtual void onWindowShow(cuiWindow sender, bool goShow) {
-			if (!goShow && State == ButtonState.Depressed || State == ButtonState.Hover) {
+			if (!goShow && (State == ButtonState.Depressed || State == ButtonState.Hover)) {
 				released ();
 			} else {
 				updateGraphicByState();

@@ -11,7 +11,7 @@ namespace Castle
 		/*
 		 * enum for KeyState transitions
 		 */
-		public enum KeyState {UP, DOWN, PRESS, RELEASE, ERROR}
+		public enum KeyState {UP, DOWN, PRESS, RELEASE, ERROR, Down = PRESS, Up = RELEASE, KEY_DOWN = PRESS} // Down, Up, KEY_DOWN: names other versions of the code use, for the frame a key goes down or up
 		
 		/*
 		 * A list of KeyCodes with state

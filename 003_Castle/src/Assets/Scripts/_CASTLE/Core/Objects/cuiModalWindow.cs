@@ -37,7 +37,8 @@ namespace Castle
 		}
 		public enum ModalWindowState{
 			Closed,
-			Open
+			Open,
+			CLOSED = Closed // a name other versions of the code use
 		}
 		public cuiWindowAnchor Anchor {
 			get{ return anchor;}

@@ -12,6 +12,7 @@ namespace Castle
         protected cmWebConnectionInterface connect;
         private Mutex writeMutex = new Mutex(false);
         private Mutex aliveMutex = new Mutex(false);
+        private AutoResetEvent wake = new AutoResetEvent(false); // in place of Thread.Suspend/Resume, which .NET 10 does not support
         protected string url = string.Empty;
         protected string urlParams = string.Empty;
         protected Queue<string> evQueue = new Queue<string>();
@@ -33,6 +34,7 @@ namespace Castle
             if (writeThread == null)
             {
                 writeThread = new Thread(new ThreadStart(fullWrite));
+                writeThread.IsBackground = true; // on .NET 10 a foreground thread that never ends keeps the program from ending
             }
                     
             alive = true;
@@ -60,10 +62,7 @@ namespace Castle
             { 
                 writeMutex.WaitOne();
                 evQueue.Enqueue(ev);
-                if (writeThread.ThreadState == System.Threading.ThreadState.Suspended)
-                {
-                    writeThread.Resume();
-                }
+                wake.Set();
                 writeMutex.ReleaseMutex();
             }
             else
@@ -76,7 +75,7 @@ namespace Castle
         {
             while (!connect.AuthenticationDone)
             {
-                writeThread.Suspend();
+                wake.WaitOne();
             }
             aliveMutex.WaitOne();
             bool t = alive;

@@ -95,10 +95,10 @@ public class cuiWindowManager_Unity3DOrtho : cuiWindowManager_Unity
   {
     cuiWindowManager_Unity.instances.Add((cuiWindowManager_Unity) this);
     this.castle_layer = Castle.cuiLayerManager.WithdrawCastleLayer();
-    this.cauGameObjectPool.Reserve((int) this.InitCastleGameObjectPool);
+    cauGameObjectPool.Reserve((int) this.InitCastleGameObjectPool);
     if (this.InputCollector == null)
       this.InputCollector = (Castle.cuiInputCollector) new Castle.cuiInputCollector_Unity();
-    this.guiHome = this.cauGameObjectPool.Withdraw("Castle.Home.Layer" + this.CASTLE_LAYER.ToString());
+    this.guiHome = cauGameObjectPool.Withdraw("Castle.Home.Layer" + this.CASTLE_LAYER.ToString());
     this.guiHome.layer = this.CASTLE_LAYER;
     this.guiHome.transform.position = this.transform.position;
     this.guiHome.transform.parent = this.gameObject.transform;
@@ -115,7 +115,7 @@ public class cuiWindowManager_Unity3DOrtho : cuiWindowManager_Unity
     if ((UnityEngine.Object) cuiWindowManager_Unity3DOrtho.audioListener == (UnityEngine.Object) null && !this.inLayoutEditorMode)
       cuiWindowManager_Unity3DOrtho.audioListener = this.guiHome.AddComponent<AudioListener>();
     this.CastleCameras.Add(new Castle.cuiWindowManagerCamera(this.guiHome, this, Castle.cuiLayerManager.DefaultLayer));
-    this.guiTop = this.cauGameObjectPool.Withdraw("Castle.GUITop");
+    this.guiTop = cauGameObjectPool.Withdraw("Castle.GUITop");
     this.guiTop.transform.parent = this.guiHome.transform;
     this.guiTop.transform.localEulerAngles = new Vector3(0.0f, 0.0f, 0.0f);
     this.guiTop.transform.localPosition = Vector3.zero;
@@ -180,8 +180,8 @@ public class cuiWindowManager_Unity3DOrtho : cuiWindowManager_Unity
       this.CastleCameras[0].Dispose();
       this.CastleCameras.RemoveAt(0);
     }
-    this.cauGameObjectPool.DestroyThis(this.guiTop);
-    this.cauGameObjectPool.DestroyThis(this.guiHome);
+    cauGameObjectPool.DestroyThis(this.guiTop);
+    cauGameObjectPool.DestroyThis(this.guiHome);
   }
 
   protected void updateCameraPosition(Castle.cuiViewport sender)
@@ -240,7 +240,7 @@ public class cuiWindowManager_Unity3DOrtho : cuiWindowManager_Unity
         Castle.cuiCameraWindow cuiCameraWindow = (object) linkedListNode.Value as Castle.cuiCameraWindow;
         if (windowList.Count > 0)
         {
-          this.CastleCameras.Add(innerQueue.Count <= 0 ? new Castle.cuiWindowManagerCamera(this.guiHome, (cuiWindowManager_Unity) this, Castle.cuiLayerManager.WithdrawCastleLayer()) : innerQueue.Dequeue());
+          this.CastleCameras.Add(innerQueue.Count <= 0 ? new Castle.cuiWindowManagerCamera(this.guiHome, this, Castle.cuiLayerManager.WithdrawCastleLayer()) : innerQueue.Dequeue());
           this.CastleCameras[this.CastleCameras.Count - 1].Enable = true;
           this.CastleCameras[this.CastleCameras.Count - 1].Depth = DefaultCameraDepth + num * 2;
           this.CastleCameras[this.CastleCameras.Count - 1].setOrdererWindowList(windowList);
@@ -255,7 +255,7 @@ public class cuiWindowManager_Unity3DOrtho : cuiWindowManager_Unity
     }
     if (windowList.Count > 0)
     {
-      this.CastleCameras.Add(innerQueue.Count <= 0 ? new Castle.cuiWindowManagerCamera(this.guiHome, (cuiWindowManager_Unity) this, Castle.cuiLayerManager.WithdrawCastleLayer()) : innerQueue.Dequeue());
+      this.CastleCameras.Add(innerQueue.Count <= 0 ? new Castle.cuiWindowManagerCamera(this.guiHome, this, Castle.cuiLayerManager.WithdrawCastleLayer()) : innerQueue.Dequeue());
       this.CastleCameras[this.CastleCameras.Count - 1].Enable = true;
       this.CastleCameras[this.CastleCameras.Count - 1].Depth = DefaultCameraDepth + num * 2;
       this.CastleCameras[this.CastleCameras.Count - 1].setOrdererWindowList(windowList);

@@ -2,7 +2,7 @@ using Castle;
 using Castle.Generics;
 using Castle.Units;
 using System.Collections.Generic;
-using Defines;
+using static Castle.Defines;
 
 namespace Castle
 {

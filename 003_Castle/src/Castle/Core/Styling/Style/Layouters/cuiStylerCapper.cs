@@ -3,7 +3,7 @@ using Castle.Generics;
 using Castle.Units;
 using Castle.Utilities;
 using System.Collections.Generic;
-using Defines;
+using static Castle.Defines;
 
 namespace Castle
 {

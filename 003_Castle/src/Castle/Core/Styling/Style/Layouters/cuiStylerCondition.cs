@@ -1,4 +1,4 @@
-using Defines;
+using static Castle.Defines;
 using Castle.Units;
 
 namespace Castle

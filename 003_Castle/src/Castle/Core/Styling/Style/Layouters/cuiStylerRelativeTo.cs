@@ -1,7 +1,7 @@
 using System;
 using Castle.Generics;
 using Castle.Units;
-using Defines;
+using static Castle.Defines;
 using System.Collections.Generic;
 
 namespace Castle
@@ -15,10 +15,10 @@ namespace Castle
 		private Vector2i			sizeSourceCache;
 		private Vector2i			screenPosSourceCache;
 		private bool				useRelativeOffset		= false;
-		private Vector2i			offset;
-		private Vector2f			relativeOffset;
-		private Vector2i			padding;
-		private Vector2f			screenRelativePadding;
+		private Vector2i			offset = new Vector2i(0, 0);
+		private Vector2f			relativeOffset = new Vector2f(0, 0);
+		private Vector2i			padding = new Vector2i(0, 0);
+		private Vector2f			screenRelativePadding = new Vector2f(0, 0);
 		private bool				useScreenRelativePadding= false;
 		private RelativeOptions		sizeOptions				= RelativeOptions.NONE;
 		private RelativeOptions		posOptions				= RelativeOptions.NONE;

@@ -16,7 +16,7 @@ namespace Castle
 		}
 
 		public class savedPackets : Castle.Serialization.iSerializable {
-			public List<KeyValuePair<cmEvent, bool>> events;
+			public List<SerializableKeyValuePair<cmEvent, bool>> events;
 			public string assignmentAttemptID = string.Empty;
 			public string applicationID = string.Empty;
 			public string rubricVersionID = string.Empty;
@@ -28,7 +28,7 @@ namespace Castle
 				this.assignmentAttemptID = assignmentAttemtID;
 				this.applicationID = applicationID;
 				this.rubricVersionID = rubricVersionID;
-				this.events = new List<KeyValuePair<cmEvent, bool>>();
+				this.events = new List<SerializableKeyValuePair<cmEvent, bool>>();
 			}
 		}
 

@@ -70,7 +70,7 @@ namespace Castle
                 Debug.Log("mouse event open keyboard");
 
                 Boolean passwordMode = false;
-                if(mode == TextFieldMode.Password)
+                if(mode == cuiTextField.TextFieldMode.Password)
                 { passwordMode = true; }
 
                 cuiVirtualKeyboard.show(true, this, VirtualKeyboardType, Value, this.contextWindow, VirtualKeyboardMultiLine, this.ShowInput, passwordMode);

@@ -14,9 +14,8 @@ public class Osmosis_DiagnosisTreatment1_PAGE : CyleTia.Case.Page {
 	/*
 	 * Server Paths
 	 */
-	public List<CyleTia.ObjectPath> QAv2_List = new List<CyleTia.ObjectPath>();
+	public List<Castle.Generics.ObjectPath> QAv2_List = new List<Castle.Generics.ObjectPath>();
 
-	[XmlArrayItem("System.String", Type=typeof(string))]
 	[XmlArrayItem("string", Type=typeof(string))]
 	public List<string> DtTextID_List = new List<string>();
 

@@ -29,10 +29,12 @@ namespace CyleTia.Widgets
 		/// <summary>
 		/// Modes.
 		/// </summary>
+		[System.Xml.Serialization.XmlType("CyleTia.Widgets.MultiSubmitableWidget.Mode")]
 		public enum Mode
 		{
 			AggregateAnswers,
-			SendIndividualAnswers
+			SendIndividualAnswers,
+			Test = AggregateAnswers
 		};
 		public Mode mode;
 		
@@ -56,6 +58,7 @@ namespace CyleTia.Widgets
 		public override void start ()
 		{
 			base.start ();
+			widgets.Clear();
 			for (int i = 0; i < widgetPaths.Count; i++)
 			{
 				try

@@ -105,21 +105,24 @@ public class MultipleChoiceData : iSerializable
 }
 namespace CyleTia{
 	[XmlType("CyleTia.MultipleChoiceWidget")]
-	public class MultipleChoiceWidget : Widget, Castle.iNamed, Castle.iGloballyUniqueID, IDisposable, iAdditiveLayout, iContainedObject, iLayoutContainedObject, iGloballyUniqueID, iNamedObject, Castle.Layouts.LayoutModelReadonly, GeneratedLayout, LayoutModel, IWidget, WidgetWithViews, Castle.Layouts.LayoutModel
+	public class MultipleChoiceWidget : Widget, Castle.iNamed, Castle.iGloballyUniqueID, IDisposable, iAdditiveLayout, iContainedObject, iLayoutContainedObject, iNamedObject, Castle.Layouts.LayoutModelReadonly, GeneratedLayout, IWidget, WidgetWithViews, Castle.Layouts.LayoutModel
 	{
 		#region Nested Types
 
 		#region Nested type: Mode Enum
+		[System.Xml.Serialization.XmlType("CyleTia.MultipleChoiceWidget.Mode")]
 		public enum Mode
 		{
 			/// <summary>
 			/// A multiple choice widget that can only be attempted once
 			/// </summary>
-			SingleAttempt
+			SingleAttempt,
+			Test = SingleAttempt
 		}
 		#endregion
 
 		#region Nested type: Style Enum
+		[System.Xml.Serialization.XmlType("CyleTia.MultipleChoiceWidget.Style")]
 		public enum Style
 		{
 			AnswerRows,

@@ -2,7 +2,7 @@ using UnityEngine;
 using System;
 using System.Net;
 using System.Collections.Generic;
-using Defines;
+using static Castle.Defines;
 
 namespace Castle
 {
@@ -201,7 +201,7 @@ namespace Castle
                 cuiWindowManager_Unity.get().OnUpdateOnce += delegate()
                 {
                     if (this.onAssignmentRequestReply != null)
-                        this.onAssignmentRequestReply(this, true, this.AssignmentID);
+                        this.onAssignmentRequestReply(this, false, this.AssignmentID);
                 };
             }
         }

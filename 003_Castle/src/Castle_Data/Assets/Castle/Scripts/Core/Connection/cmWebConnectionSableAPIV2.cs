@@ -2,7 +2,7 @@ using UnityEngine;
 using System;
 using System.Net;
 using System.Collections.Generic;
-using Defines;
+using static Castle.Defines;
 using SimpleJSON;
 using System.IO;
 
@@ -156,7 +156,7 @@ namespace Castle
                 
                 if (sender.ReplyException != null)
                 {
-                    Debug.Log("failed auth: reply message: " + authenticationReply.message.ToLower() + ", exception type: " + ((WebException) sender.ReplyException).Status.ToString());
+                    Debug.Log("failed auth: reply message: " + authenticationReply.message.ToLower() + ", exception type: " + (sender.ReplyException is WebException ? ((WebException) sender.ReplyException).Status.ToString() : sender.ReplyException.GetType().Name));
                 }
                 else
                 {

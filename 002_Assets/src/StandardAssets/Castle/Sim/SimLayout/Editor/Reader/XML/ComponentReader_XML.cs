@@ -16,7 +16,7 @@ namespace CyleTia.Sim
     public class ComponentReader_XML
 	{
         protected bool isResourcePath = false;
-        protected List<ComponentDataType> windowDataType = new List<ComponentDataType>();
+        protected List<cuiWindowDataType> windowDataType = new List<cuiWindowDataType>();
         protected string sourcePath = string.Empty;
 
         public ComponentReader_XML()
@@ -32,7 +32,7 @@ namespace CyleTia.Sim
             return top;
         }
 
-        public ComponentDataType getTopWindowDataType()
+        public cuiWindowDataType getTopWindowDataType()
         {
             if (windowDataType != null && windowDataType.Count > 0)
             {
@@ -56,9 +56,9 @@ namespace CyleTia.Sim
         }
 
         /// <summary>
-        /// Return the list of top level ComponentDataTypes loaded from resource
+        /// Return the list of top level cuiWindowDataTypes loaded from resource
         /// </summary>
-        public List<ComponentDataType> getWindowsDataType()
+        public List<cuiWindowDataType> getWindowsDataType()
         {
             return windowDataType;
         }
@@ -67,7 +67,7 @@ namespace CyleTia.Sim
         /// Loads layout definition (XML file) from Resources/[filename].
         /// </summary>
         /// <param name="filename"></param>
-		public void loadFromResource(string filename, ComponentDataType parent = null)
+		public void loadFromResource(string filename, cuiWindowDataType parent = null)
 		{
             windowDataType.Clear();
             var doc = new XmlDocument();
@@ -99,7 +99,7 @@ namespace CyleTia.Sim
         /// Loads layout definition (XML file) from file.
         /// </summary>
         /// <param name="path"></param>
-        public void loadFromPath(string path, ComponentDataType parent = null)
+        public void loadFromPath(string path, cuiWindowDataType parent = null)
         {
             if (!File.Exists(path) && File.Exists(Path.Combine(Application.dataPath, path)))
             {
@@ -116,7 +116,7 @@ namespace CyleTia.Sim
         /// Loads layout definition (XML file) from value.
         /// </summary>
         /// <param name="xmlString"></param>
-        public void loadValue(string xmlString, ComponentDataType parent = null)
+        public void loadValue(string xmlString, cuiWindowDataType parent = null)
         {
             XmlDocument doc = new XmlDocument();
             doc.XmlResolver = null;
@@ -129,7 +129,7 @@ namespace CyleTia.Sim
         /// populate windows.
         /// </summary>
         /// <param name="xmlDoc"></param>
-		protected ComponentDataType parseXML(XmlDocument xmlDoc, ComponentDataType parent = null)
+		protected cuiWindowDataType parseXML(XmlDocument xmlDoc, cuiWindowDataType parent = null)
 		{
             XmlNodeList nodeList = xmlDoc.GetElementsByTagName("castleUiLayout");
             if (nodeList.Count != 1)
@@ -145,7 +145,7 @@ namespace CyleTia.Sim
             return null;
 		}
 
-        protected void read(XmlNode node, ComponentDataType parent)
+        protected void read(XmlNode node, cuiWindowDataType parent)
         {
             if (node.Name == "GameObject"
                 || node.Name == "Component"
@@ -162,7 +162,7 @@ namespace CyleTia.Sim
             }
         }
 
-        protected void readWDT(XmlNode node, ComponentDataType parent)
+        protected void readWDT(XmlNode node, cuiWindowDataType parent)
         {
             if (node.Name == "GameObject"
                 || node.Name == "Component"
@@ -171,14 +171,14 @@ namespace CyleTia.Sim
                 || node.Name == "Collection"
                 )
             {
-                ComponentDataType newComponent;
+                cuiWindowDataType newComponent;
                 if (node.Attributes["type"] != null)
                 {
-                    newComponent = new ComponentDataType(parent, node.Attributes["type"].Value, node.Attributes["name"].Value);
+                    newComponent = new cuiWindowDataType(parent, node.Attributes["type"].Value, node.Attributes["name"].Value);
                 }
                 else
                 {
-                    newComponent = new ComponentDataType(parent, typeof(GameObject).ToString(), node.Attributes["name"].Value);
+                    newComponent = new cuiWindowDataType(parent, typeof(GameObject).ToString(), node.Attributes["name"].Value);
                 }
                 if (parent == null)
                 {
@@ -226,7 +226,7 @@ namespace CyleTia.Sim
         /// </summary>
         /// <param name="node">The XML Node to read from</param>
         /// <param name="parent">The data type the reference is added to</param>
-        protected void readWDTRef(XmlNode node, ComponentDataType parent)
+        protected void readWDTRef(XmlNode node, cuiWindowDataType parent)
         {
             if (node.Name == "wdtref" || node.Name == "wdt-ref")
             {
@@ -280,7 +280,7 @@ namespace CyleTia.Sim
                     caResourcePool.deposit<TextAsset>(ref textAsset);
 
                 }
-				ComponentDataType newWDT = wdbRef;
+				cuiWindowDataType newWDT = wdbRef;
 				if (newWDT == null)
 				{
 					newWDT = parent;
@@ -300,10 +300,10 @@ namespace CyleTia.Sim
                         winPath = childNode.Attributes["child"].Value;
                         childName = childNode.InnerText;
 
-                        ComponentDataType foundWDT = ComponentDataType.getNearestWDT(winSplitter[0], wdbRef);
+                        cuiWindowDataType foundWDT = cuiWindowDataType.getNearestWDT(winSplitter[0], wdbRef);
                         for(int i=1; i < winSplitter.Length; ++i)
                         {
-                            foundWDT = ComponentDataType.getNearestWDT(winSplitter[i], foundWDT);
+                            foundWDT = cuiWindowDataType.getNearestWDT(winSplitter[i], foundWDT);
                         }
                         cuiWindowReferenceType wdbChildRef = new cuiWindowReferenceType(foundWDT, childName, winPath, prefix);
                         if (path != string.Empty)
@@ -341,12 +341,12 @@ namespace CyleTia.Sim
         /// <param name="parent"></param>
         /// <param name="depth"></param>
         /// <returns></returns>
-        protected ComponentDataType findClosestChild(string name, ComponentDataType parent, ref int depth)
+        protected cuiWindowDataType findClosestChild(string name, cuiWindowDataType parent, ref int depth)
         {
-            ComponentDataType closest = null;
+            cuiWindowDataType closest = null;
             int closestDepth = -1;
             // prefer direct children to indirect children
-            foreach (ComponentDataType child in parent.children)
+            foreach (cuiWindowDataType child in parent.children)
             {
                 if (child.Name == name)
                 {
@@ -359,10 +359,10 @@ namespace CyleTia.Sim
             // search children for the Name if we didn't find it in the parent
             if (closest == null)
             {
-                foreach (ComponentDataType child in parent.children)
+                foreach (cuiWindowDataType child in parent.children)
                 {
                     int layerDepth = depth+1;
-                    ComponentDataType ret = findClosestChild(name, child, ref layerDepth);
+                    cuiWindowDataType ret = findClosestChild(name, child, ref layerDepth);
                     if (ret != null)
                     {
                         if (closestDepth == -1)
@@ -384,10 +384,10 @@ namespace CyleTia.Sim
             return closest;
         }
 
-        private void applyNamePrefix(ComponentDataType wdt, string prefix)
+        private void applyNamePrefix(cuiWindowDataType wdt, string prefix)
         {
             wdt.Name = prefix + wdt.Name;
-            foreach (ComponentDataType child in wdt.children)
+            foreach (cuiWindowDataType child in wdt.children)
             {
                 applyNamePrefix(child, prefix);
             }

@@ -2,13 +2,13 @@ using System;
 using System.Collections.Generic;
 using Castle.Generics;
 using Castle;
-using Castle.Defines;
+using static Castle.Defines;
 using Castle.Layouts;
 using Castle.Serialization;
 using Castle.Units;
 using System.Linq;
 using System.Xml.Serialization;
-using Attribute = Castle.Serialization.Attribute;
+//using Attribute = Castle.Serialization.Attribute;
 
 namespace CyleTia
 {
@@ -22,10 +22,12 @@ namespace CyleTia
 		/// The style sheet.
 		/// </summary>
 		public string StyleSheet = "BookEditor/Resources/Layouts/Widgets/DragNDrop/ListStyle_Green.xml";
+		[System.Xml.Serialization.XmlType("CyleTia.DragNDropWidget.Mode")]
 		public enum Mode
 		{
 			RetryUntilCorrect,
-			Pretest_SingleAttempt
+			Pretest_SingleAttempt,
+			Test = RetryUntilCorrect
 		};
 		
 		Mode _mode;

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using Castle;
 using Castle.Units;
 using Castle.Utilities;
-using Castle.Defines;
+using static Castle.Defines;
 
 using Debug = UnityEngine.Debug;
 

@@ -1,6 +1,6 @@
 using Castle;
 using Castle.Units;
-using Castle.Defines;
+using static Castle.Defines;
 using Castle.Utilities;
 using Castle.Layouts;
 using Castle.ActionStep;

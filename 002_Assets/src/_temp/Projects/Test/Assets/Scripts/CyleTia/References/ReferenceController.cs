@@ -5,7 +5,7 @@ using Castle.Units;
 using Castle.ActionStep;
 using Castle.Utilities;
 using Castle.Layouts;
-using Castle.Defines;
+using static Castle.Defines;
 
 namespace CyleTia
 {

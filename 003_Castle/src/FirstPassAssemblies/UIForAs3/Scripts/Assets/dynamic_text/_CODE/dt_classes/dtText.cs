@@ -16,15 +16,6 @@ using UnityEngine;
 namespace Castle
 {
     /// <summary>
-    /// Interface for objects that reference fonts.
-    /// </summary>
-    public interface dtAliasable
-    {
-        String FontAlias { get;set; }
-        String fontID    { get; }
-    }
-
-    /// <summary>
     /// Dynamically font referencing text object.
     /// 
     /// Holds information about a header and collection of strings stored under a unique identifier uid. Internal and external text referencing is also handled.

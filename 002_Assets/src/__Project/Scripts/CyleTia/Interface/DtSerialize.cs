@@ -1,0 +1,7 @@
+namespace CyleTia
+{
+	/// <summary>
+	/// Asks the owner to save (serialize) the state of a page.
+	/// </summary>
+	public delegate void DtSerialize();
+}

@@ -1,0 +1,7 @@
+namespace CyleTia
+{
+	/// <summary>
+	/// An event of a written response widget (text changed, submitted).
+	/// </summary>
+	public delegate void WrittenResponseWidgetEvent(iWrittenResponseWidget sender);
+}

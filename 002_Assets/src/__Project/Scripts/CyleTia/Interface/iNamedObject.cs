@@ -1,0 +1,10 @@
+namespace CyleTia
+{
+	/// <summary>
+	/// A model object that carries a name.
+	/// </summary>
+	public interface iNamedObject
+	{
+		string Name { get; set; }
+	}
+}
