@@ -13,6 +13,7 @@ namespace UnityEngine
 		static readonly List<Object> s_DestroyQueue = new List<Object>();
 		static readonly List<Event> s_PendingEvents = new List<Event>();
 		static readonly List<Event> s_FrameEvents = new List<Event>();
+		static readonly List<Event> s_Typed = new List<Event>();
 		static readonly List<string> s_ResourceRoots = new List<string>();
 		static double s_FixedAccumulator;
 		static string s_DataPath;
@@ -175,7 +176,8 @@ namespace UnityEngine
 			Step();
 		}
 
-		// Typed at the next Step(): Input.inputString, and per character a key event and a character event, as Unity sends them.
+		// Typed at the next Step(): Input.inputString, and per character a key event and a character event, as Unity sends them;
+		// the keys go up again at the Step() after.
 		public static void TypeText(string text)
 		{
 			foreach (char c in text)
@@ -188,6 +190,7 @@ namespace UnityEngine
 					e.keyCode = key;
 					e.shift = char.IsUpper(c);
 					s_PendingEvents.Add(e);
+					s_Typed.Add(e);
 				}
 				e = NewEvent(EventType.KeyDown);
 				e.character = c == '\r' ? '\n' : c;
@@ -244,6 +247,11 @@ namespace UnityEngine
 				}
 				else if (e.type == EventType.KeyUp)
 					Input.s_Keys.Remove(e.keyCode);
+			}
+			foreach (Event e in s_FrameEvents)
+			{
+				if (e.type == EventType.KeyDown && e.keyCode != KeyCode.None && e.character == '\0' && s_Typed.Remove(e))
+					KeyUp(e.keyCode);
 			}
 		}
 
@@ -484,6 +492,7 @@ namespace UnityEngine
 			s_Coroutines.Clear();
 			s_DestroyQueue.Clear();
 			s_PendingEvents.Clear();
+			s_Typed.Clear();
 			s_FrameEvents.Clear();
 			s_FixedAccumulator = 0;
 			s_MouseGUI = new Vector2(0f, 0f);
