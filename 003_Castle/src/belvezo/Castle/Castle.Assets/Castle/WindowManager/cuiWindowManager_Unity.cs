@@ -345,8 +345,7 @@
             }
 
             if (_onUpdateOnce != null) {
-                Delegate[] dels = _onUpdateOnce.GetInvocationList();
-                _onUpdateOnce = null;
+                Delegate[] dels = System.Threading.Interlocked.Exchange(ref _onUpdateOnce, null).GetInvocationList();	// a worker thread may add a reply meanwhile
                 for (int i = 0; i < dels.Length; i++)
                     dels[i].DynamicInvoke(null);
             }

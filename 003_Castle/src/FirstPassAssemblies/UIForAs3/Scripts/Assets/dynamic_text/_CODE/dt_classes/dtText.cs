@@ -134,7 +134,7 @@ namespace Castle
                             { 
                                 if (refID.StartsWith("Anti"))
                                     Debug.Log(getUID() + " cannot find refID:" + refID + " in Singleton?: " + dtManager.getDTManager().hasText(refID));
-                                obj = makeText(dtManager.getDTManager(), refID, "$$" + refID);
+                                obj = dtManager.getDTManager().existsText(refID) ? dtManager.getDTManager().getText(refID) : makeText(dtManager.getDTManager(), refID, "$$" + refID); // a text of the singleton or of another source: use it, do not overwrite it
                             }
                             else
                             {
