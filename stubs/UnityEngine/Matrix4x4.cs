@@ -1,4 +1,4 @@
-// A plain stand-in for Unity's Matrix4x4 (public fields mRC; identity, TRS, MultiplyPoint3x4 for the GUI matrix).
+// A plain stand-in for Unity's Matrix4x4 (public fields mRC; identity, TRS for the GUI matrix).
 namespace UnityEngine
 {
 	public struct Matrix4x4
@@ -30,14 +30,6 @@ namespace UnityEngine
 			m.m03 = pos.x; m.m13 = pos.y; m.m23 = pos.z;
 			m.m33 = 1f;
 			return m;
-		}
-
-		public Vector3 MultiplyPoint3x4(Vector3 p)
-		{
-			return new Vector3(
-				m00 * p.x + m01 * p.y + m02 * p.z + m03,
-				m10 * p.x + m11 * p.y + m12 * p.z + m13,
-				m20 * p.x + m21 * p.y + m22 * p.z + m23);
 		}
 	}
 }

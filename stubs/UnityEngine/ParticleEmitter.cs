@@ -9,7 +9,6 @@ namespace UnityEngine
 		public bool emit { get { return m_Emit; } set { m_Emit = value; } }
 		public float minEmission { get; set; }
 		public float maxEmission { get; set; }
-		public int particleCount { get { return m_ParticleCount; } }
 
 		public void Emit(int count)
 		{
