@@ -321,13 +321,12 @@ public class AdvancedMath {
 	public static bool LineSegIntersect(Vector3 a, Vector3 b, Vector3 c, Vector3 d){
 		
 		Debug.Log (a + " : " + b + " : " + c + " : " + d);
-		float bDistance = Vector3.Distance (a, b);
-		float dDistance = Vector3.Distance (c, d);
-		float f1 = (Vector3.Distance (c, a) * dDistance) / (bDistance * dDistance);
-		Vector3 c1 = ((a - c) * bDistance) / (bDistance * dDistance);
+		Vector3 rq = Vector3.Cross (b - a, d - c);
+		float f1 = Vector3.Dot (Vector3.Cross (c - a, d - c), rq) / rq.sqrMagnitude;
+		float f2 = Vector3.Dot (Vector3.Cross (c - a, b - a), rq) / rq.sqrMagnitude;
 		
-		if (bDistance * dDistance == 0) {
-			if (Vector3.Distance(c, a) * bDistance == 0) {
+		if (rq.sqrMagnitude == 0) {
+			if (Vector3.Cross (c - a, b - a).sqrMagnitude == 0) {
 				Debug.Log ("Collinear");
 				return true;
 			}else {
@@ -336,7 +335,7 @@ public class AdvancedMath {
 			}
 		}
 
-		if (0 <= f1 && f1 <= 1 && 0 <= f1 && f1 <= 1) {
+		if (0 <= f1 && f1 <= 1 && 0 <= f2 && f2 <= 1 && Mathf.Abs (Vector3.Dot (c - a, rq)) <= 1e-5f * rq.magnitude * (c - a).magnitude) {
 			Debug.Log ("Intersect");
 			return true;
 		}else{

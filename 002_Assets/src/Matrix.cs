@@ -110,9 +110,9 @@ public class Matrix {
             t = new Matrix(m.columns, m.rows);
         }
 
-        for (int x = 0; x < rows; x++) {
-            for (int y = 0; y < columns; y++) {
-                t[y, x] = this[x, y];
+        for (int x = 0; x < m.rows; x++) {
+            for (int y = 0; y < m.columns; y++) {
+                t[y, x] = m[x, y];
             }
         }
 
@@ -211,24 +211,25 @@ public class Matrix {
     }
 
     public static Matrix operator *(Matrix a, float c) {
+        Matrix m = new Matrix(a.rows, a.columns);
         for (int x = 0; x < a.rows; x++) {
             for (int y = 0; y < a.columns; y++) {
-                MatrixGarbageManager.getTempMatrix(a.rows, a.columns).values[x * MatrixGarbageManager.getTempMatrix(a.rows, a.columns).columns + y] = a.values[x * a.columns + y] * c;
+                m.values[x * m.columns + y] = a.values[x * a.columns + y] * c;
             }
         }
 
-        return MatrixGarbageManager.getTempMatrix(a.rows, a.columns);
+        return m;
     }
 
     public static Matrix operator *(Matrix a, Matrix b) {
         if (a.columns == b.rows) {
+            Matrix m = new Matrix(a.rows, b.columns);
             for (int x = 0; x < a.rows; x++) {
                 for (int y = 0; y < b.columns; y++) {
-                    MatrixGarbageManager.getTempFloatArray1(b.columns)[y] = dot(a.GetRow(x), b.GetColumn(y));
+                    m[x, y] = dot(a.GetRow(x), b.GetColumn(y));
                 }
-                MatrixGarbageManager.getTempMatrix(a.rows, b.columns).SetRow(x, MatrixGarbageManager.getTempFloatArray1(b.columns));
             }
-            return MatrixGarbageManager.getTempMatrix(a.rows, b.columns);
+            return m;
         }
 
         Debug.Log("Number of columns in Matrix a does not match number of rows in Matrix b.");

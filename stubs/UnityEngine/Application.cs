@@ -56,6 +56,8 @@ namespace UnityEngine
 		public static void CaptureScreenshot(string filename, int superSize)
 		{
 			Debug.Log("CaptureScreenshot: " + filename);
+			// nothing is drawn: a blank 1x1 PNG stands for the picture
+			System.IO.File.WriteAllBytes(filename, System.Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNkYPhfDwAChwGA60e6kgAAAABJRU5ErkJggg=="));
 		}
 
 		// Unity sends OnApplicationQuit to every script; one of them may call CancelQuit to stay.

@@ -120,7 +120,7 @@ namespace CyleTia.Book
 			
 			cuiTextControl.onAllAnchorPick += listenForAnchor;
 
-			openTOCView();
+			if (runAuth) openLaunchView(); else openTOCView();
 			
 		}
 		
@@ -163,6 +163,7 @@ namespace CyleTia.Book
 
 		void OnDestroy() {
             inst.Remove(this);
+			cuiTextControl.onAllAnchorPick -= listenForAnchor;
 		}
 
 		public void OnApplicationQuit()
@@ -247,12 +248,11 @@ namespace CyleTia.Book
 		
 		private void gotoPage(Page page) {
 			var oldPage = bookview.CurrentPage;
+			bookview.CurrentPage = page;
 			if (oldPage != null && oldPage != page)
 			{
 				oldPage.destroyTopWindow();
 			}
-			
-			bookview.CurrentPage = page;
 			
 			caResourcePool.unloadUnused();
 		}

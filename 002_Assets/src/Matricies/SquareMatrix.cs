@@ -40,9 +40,9 @@ public class SquareMatrix : Matrix {
 		for(int r = 0; r < size; r++){
 			for(int c = 0; c < size; c++){
 				if(r == c){
-					tempID[r] = 1;
+					tempID[c] = 1;
 				}else{
-					tempID[r] = 0;
+					tempID[c] = 0;
 				}
 			}
 			
@@ -183,7 +183,7 @@ public class SquareMatrix : Matrix {
 			for(int c = 0; c < sm.size; c++){
 				pi*=sm[c,tpermutes[r][c]];
 			}
-			tempD += tsigns[tsigns.Length-r-1]*pi;
+			tempD += tsigns[r]*pi;
 		}
 		return tempD;
 	}
@@ -195,7 +195,7 @@ public class SquareMatrix : Matrix {
 			for(int c = 0; c < sm.size; c++){
 				pi*=sm[c,tpermutes[r][c]];
 			}
-			tempD += tsigns[tsigns.Length-r-1]*pi;
+			tempD += tsigns[r]*pi;
 		}
 		return tempD;
 	}
@@ -232,31 +232,12 @@ public class SquareMatrix : Matrix {
 	
 	int[] FindSigns (List<List<int>> list, int matrixSize) {
 		signs = new int[list.Count];
-        tempSize = matrixSize;
-
 		for(int i = 0; i < list.Count; i++){
-            tempI = i;
-			if(matrixSize%2 == 0){
-				if(tempI/tempSize%2==0){
-					if(i%2==0){
-						signs[i] = -1;
-					}else{
-						signs[i] = 1;
-					}
-				}else{
-					if(i%2==0){
-						signs[i] = -1;
-					}else{
-						signs[i] = 1;
-					}
-				}
-			}else{
-				if(i%2==0){
-					signs[i] = 1;
-				}else{
-					signs[i] = -1;
-				}
-			}
+			signs[i] = 1;
+			for(int a = 0; a < matrixSize; a++)
+				for(int b = a+1; b < matrixSize; b++)
+					if(list[i][a] > list[i][b])
+						signs[i] = -signs[i];
 		}
 		return signs;
 	}
@@ -291,9 +272,7 @@ public class SquareMatrix : Matrix {
 	}
 	
 	public static SquareMatrix operator* (SquareMatrix sm, float s){
-		if(scaled == null || scaled.size !=  sm.size){
-			scaled = new SquareMatrix(sm.size);
-		}
+		scaled = new SquareMatrix(sm.size);
 		for(int r = 0; r < sm.size; r++){
 			for(int c = 0; c < sm.size;c++){
 				scaled[r,c] = sm[r,c]*s;

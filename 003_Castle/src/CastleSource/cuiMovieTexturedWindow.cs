@@ -69,11 +69,11 @@ namespace Castle
 			{
 				if( Configuration.EnableMobileMoviePlugin == true ) 
 				{
-					movieWindow = cuiMovieTexturedWindow_Theora.makeMovieTexturedWindow_Theora (parent, string.Empty, name);
+					movieWindow = cuiMovieTexturedWindow_Theora.makeMovieTexturedWindow_Theora (parent, movieTexture, name); // mend (castle_ui.md §5.3): the path was dropped
 				}
 				else
 				{
-					movieWindow = cuiMovieTexturedWindow_Unity3D.makeMovieTexturedWindow_Unity3D (parent, string.Empty, name);
+					movieWindow = cuiMovieTexturedWindow_Unity3D.makeMovieTexturedWindow_Unity3D (parent, movieTexture, name); // mend (castle_ui.md §5.3): the path was dropped
 				}
 			}
 			return movieWindow;

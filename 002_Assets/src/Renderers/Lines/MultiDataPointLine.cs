@@ -235,7 +235,6 @@ public class MultiDataPointLine {
 	   tridiag.SetRow(2, new float[]{0,_1th2,two_1th2});
 	   
 	   deriv = (Matrix)tridiag.Inverse * answer3;
-	   deriv *= -1;
 	   
 	   float zero = deriv[0,0] * h1 - differenceOneth1;
 	   float two = -deriv[2,0] *h2 + differenceOneth2;

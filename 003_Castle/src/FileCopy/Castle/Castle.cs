@@ -447,6 +447,7 @@ public class cuiTextMeshWindowAnchor_Unity3DOrtho : cuiWindowAnchor_Unity3DOrtho
     //event listeners
     protected void onFontChange(dtFontInterface font) {
         Debug.Log("<color=red>"+ Target.Name + " onFontChange: " + font.getUID() + "</color>");
+        this.font = font;	// the Target setter listens to the target's font without setFont
         this.generateStyle();
         this.textDOM = new TextDOM(target.DrawValue, font, null, true);
         this.UpdateReformatText = true;

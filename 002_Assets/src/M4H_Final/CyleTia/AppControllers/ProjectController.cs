@@ -111,6 +111,7 @@ namespace CyleTia
                     {
                         UnityEngine.Debug.LogWarning("saveProject: " + module.Name);
                         module.DirectoryPath = directory;
+                        Directory.CreateDirectory(Path.GetDirectoryName(UnityPaths.Join(directory, module.PathToModelXML))); // the model path may name folders under the user's folder
                         module.serializeModel();
                     }
                 }

@@ -92,7 +92,7 @@ namespace CyleTia
 
         public void performQuit()
         {
-            foreach (ModuleController modControl in Model.Controllers)
+            foreach (IDisposable modControl in Model.Controllers) // the list also holds the login and continue controllers, which are no ModuleControllers
             {
                 try
                 {
@@ -116,7 +116,7 @@ namespace CyleTia
 
             readyToQuit = true;
 
-            System.Diagnostics.Process.GetCurrentProcess().Kill();
+            UnityEngine.Application.Quit(); // was Process.Kill(): the player quits through the host, which a kill would take down with it
         }
 
         private void retrySave(cuiButton sender)

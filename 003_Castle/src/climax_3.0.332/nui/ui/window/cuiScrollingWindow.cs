@@ -65,7 +65,7 @@ namespace Castle
 			}
 		}
 
-		protected Vector2i scrollSize;
+		protected Vector2i scrollSize = new Vector2i(); // mend: Vector2i is a class here, so a null size made checkMinimumScrollSize throw when Size was set before any child
 
         public event Defines.BasicWindowDelegate onAutoScrollSizeChange;
 

@@ -18,6 +18,8 @@ public class GlobalGradientLineColorer : LineColorer
 
     public override void  Update(Vector3[] verts)
     {
+        if (vertColors == null || vertColors.Length != verts.Length)
+            vertColors = new Color[verts.Length];
         float range = pts[1] - pts[0];
         for (int j = 0; j < verts.Length; j++)
             vertColors[j] = Color.Lerp(cols[0], cols[1], (verts[j].x - pts[0]) / (range));

@@ -27,6 +27,8 @@ public class HighlightLineColorer : LineColorer
     
     public override void Update(Vector3[] verts)
     {
+        if (vertColors == null || vertColors.Length != verts.Length)
+            vertColors = new Color[verts.Length];
 
         bColorer.Update(verts);
         

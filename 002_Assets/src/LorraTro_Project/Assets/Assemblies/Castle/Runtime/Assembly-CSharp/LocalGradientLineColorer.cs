@@ -15,6 +15,8 @@ public class LocalGradientLineColorer : LineColorer
 
     public override void Update(Vector3[] verts)
     {
+        if (vertColors == null || vertColors.Length != verts.Length)
+            vertColors = new Color[verts.Length];
         for (int j = 0; j < vertColors.Length; j++)
         {
             HorizontalGradient(j);

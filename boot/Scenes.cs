@@ -1,0 +1,65 @@
+using System;
+using System.Text;
+using Castle;
+using CyleTia.Book;
+using UnityEngine;
+
+namespace Boot
+{
+	// What each Unity scene held: its GameObjects, their components and the Inspector's field values, added in the
+	// order Unity's script execution order would start them (window manager, CastleSetup, then the app root).
+	public static class Scenes
+	{
+		public static readonly string[] Names = { "book", "login" };
+
+		// Builds the scene and runs its first frames (the Start messages). Returns the window manager: the book's
+		// holds many top windows; the login screen swaps the one top window of the single-window manager.
+		public static cuiWindowManager_Unity Build(string scene)
+		{
+			GameObject gui = new GameObject("Castle.Instance");
+			cuiWindowManager_Unity mgr = scene == "book" ? gui.AddComponent<cuiWindowManagerMulti_Unity3DOrtho>() : gui.AddComponent<cuiWindowManager_Unity3DOrtho>();
+			Host.Step();
+			CastleSetup sable = new GameObject("CastleSetup").AddComponent<CastleSetup>();
+			sable.connectAPI = cmConfiguration.ServerType.SABLEv2;
+			Host.Step();
+			if (scene == "book")
+			{
+				BookController book = new GameObject("Book").AddComponent<BookController>();
+				book.mgr = (cuiWindowManagerMulti_Unity3DOrtho)mgr;
+				book.sable = sable;
+			}
+			else if (scene == "login")
+			{
+				SableAuthStartup login = new GameObject("Login").AddComponent<SableAuthStartup>();
+				login.windowMgr = mgr;
+				login.setup = sable;
+			}
+			else
+				throw new ArgumentException("unknown scene '" + scene + "' (scenes: " + string.Join(", ", Names) + ")");
+			Host.RunFrames(3);
+			return mgr;
+		}
+
+		// The visible window tree from the window manager's top window: type, name, screen position, size, text.
+		public static string Dump(cuiWindowManager_Unity mgr)
+		{
+			StringBuilder sb = new StringBuilder();
+			Dump(mgr.getTopWindow(), "", sb);
+			return sb.ToString();
+		}
+
+		static void Dump(cuiWindow w, string indent, StringBuilder sb)
+		{
+			if (!w.Show)
+				return;
+			sb.Append(indent + w.GetType().Name + " '" + w.Name + "' " + w.ScreenPos.x + "," + w.ScreenPos.y + " " + w.Size.x + "x" + w.Size.y);
+			if (w is cuiColorWindow && !string.IsNullOrEmpty(((cuiColorWindow)w).ResourcePath))
+				sb.Append(" colour " + ((cuiColorWindow)w).ResourcePath);
+			if (w is cuiTextControl && !string.IsNullOrEmpty(((cuiTextControl)w).Value))
+				sb.Append(" \"" + ((cuiTextControl)w).Value.Replace("\n", "\\n") + "\"");
+			sb.Append("\n");
+			foreach (cuiWindow c in w.SubWindows)
+				Dump(c, indent + "  ", sb);
+		}
+	}
+}

@@ -1,0 +1,382 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text.Json;
+using System.Runtime.CompilerServices;
+using Castle.Units;
+using System.Text;
+using System.Threading;
+using Castle;
+using CyleTia;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	// The case-study player (issue 7): CyviNia in the scene as Unity held it, against the Sable stand-in.
+	[Collection("Host")]
+	public class CaseTests : IDisposable
+	{
+		// A quit shuts Castle's GameObject pool down for the rest of the process; a new start begins with it open.
+		class FreshGameObjectPool : cauGameObjectPool
+		{
+			public static void Open()
+			{
+				shutdown = false;
+			}
+		}
+
+		SableServerFixture sable;
+		string dir;
+		double frameStep;
+		List<CastleSetup> setups = new List<CastleSetup>();
+
+		public CaseTests(SableServerFixture sable)
+		{
+			this.sable = sable;
+			Host.Reset();
+			frameStep = Host.FrameStep;
+			dir = Path.Combine(Path.GetTempPath(), "c17_" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(dir);
+			Host.DataPath = dir;
+			Host.PersistentDataPath = Path.Combine(dir, "persistent");
+			Directory.CreateDirectory(Host.PersistentDataPath);
+			File.WriteAllText(Path.Combine(dir, "server.conf"), ServerConf(sable.Port));
+			string repo = Path.GetFullPath(Path.Combine(ThisFolder(), "..", ".."));
+			foreach (string root in new string[] { Path.Combine(repo, "001_Assets"), Path.Combine(repo, "002_Assets"), Path.Combine(repo, "003_Castle") })
+				if (Directory.Exists(root) && !Host.ResourceRoots.Contains(root))
+					Host.ResourceRoots.Add(root);
+		}
+
+		public void Dispose()
+		{
+			foreach (CastleSetup s in setups)
+			{
+				if (s.castleConnection is cmWebConnection_SableAPI_v2)
+					((cmWebConnection_SableAPI_v2)s.castleConnection).close();
+			}
+			Host.Reset();
+			FreshGameObjectPool.Open();
+			ForgetStaticListeners();
+			Host.FrameStep = frameStep;
+			try { Directory.Delete(dir, true); } catch (Exception) { }
+		}
+
+		#region scene and helpers
+
+		static string ThisFolder([CallerFilePath] string file = "")
+		{
+			return Path.GetDirectoryName(file);
+		}
+
+		static string ServerConf(int port)
+		{
+			string b = "http://127.0.0.1:" + port;
+			return "<cmConfiguration><Server>SABLEv2</Server>"
+				+ "<AuthenticationURL>" + b + "/api/v1/tokens</AuthenticationURL><AssignmentURL>" + b + "/api/v1/assignments</AssignmentURL>"
+				+ "<MetricURL>" + b + "/api/v1/metrics</MetricURL><ForgotPasswordURL>" + b + "/users/sign_in</ForgotPasswordURL>"
+				+ "<ProxyURL>none</ProxyURL><DataSaveURL>" + b + "/api/v1/metrics</DataSaveURL></cmConfiguration>";
+		}
+
+		// The `case` scene as the Unity scene held it, in Unity's order: the window manager, CastleSetup, then CyviNia
+		// with its Inspector fields. Start runs on the first frame; CyviNia counts its start down over 30 frames.
+		CyviNia BuildCaseScene()
+		{
+			GameObject gui = new GameObject("Castle.Instance");
+			cuiWindowManagerMulti_Unity3DOrtho mgr = gui.AddComponent<cuiWindowManagerMulti_Unity3DOrtho>();
+			GameObject castle = new GameObject("CastleSetup");
+			CastleSetup setup = castle.AddComponent<CastleSetup>();
+			GameObject app = new GameObject("CyviNia");
+			CyviNia cyvinia = app.AddComponent<CyviNia>();
+			cyvinia.mgr = mgr;
+			cyvinia.sable = setup;
+			cyvinia.RunType = CyleTia.Module.PlayerType.CaseModule;
+			cyvinia.runAuth = true;
+			cyvinia.runAsBuild = true;
+			Host.Step();
+			setups.Add(setup);
+			return cyvinia;
+		}
+
+		// Steps frames (server replies reach the program in the window manager's Update) until done, for at most 15 s.
+		static bool StepUntil(Func<bool> done)
+		{
+			DateTime until = DateTime.Now.AddSeconds(15);
+			while (!done() && DateTime.Now < until)
+			{
+				Host.Step();
+				Thread.Sleep(5);
+			}
+			return done();
+		}
+
+		static cuiWindow Top()
+		{
+			cuiWindowManager_Unity mgr = cuiWindowManager_Unity.get();
+			Assert.True(mgr != null && mgr.getTopWindow() != null, "no window manager\n" + string.Join("\n", Host.GetLogLines()));
+			return mgr.getTopWindow();
+		}
+
+		// The visible window with that name, or null.
+		static cuiWindow Shown(string name)
+		{
+			return Visible(Top()).FirstOrDefault(w => w.Name == name);
+		}
+
+		static IEnumerable<cuiWindow> Visible(cuiWindow w)
+		{
+			if (!w.Show)
+				yield break;
+			yield return w;
+			foreach (cuiWindow c in w.SubWindows.ToArray())
+				foreach (cuiWindow v in Visible(c))
+					yield return v;
+		}
+
+		static void Click(cuiWindow w)
+		{
+			Vector2i c = w.getScreenPos() + w.Size / 2f;
+			Host.Click(c.x, c.y);
+			Host.RunFrames(2);
+		}
+
+		static void ClickShown(string name)
+		{
+			cuiWindow w = null;
+			Assert.True(StepUntil(() => (w = Shown(name)) != null), name + " is not shown\n" + Tree(Top()));
+			Click(w);
+		}
+
+		static void TypeInto(cuiWindow field, string text)
+		{
+			Click(field);
+			Click(field);
+			Host.TypeText(text);
+			Host.RunFrames(2);
+		}
+
+		static string Text(string name)
+		{
+			cuiWindow w = Shown(name);
+			return w is cuiTextControl ? ((cuiTextControl)w).Value : null;
+		}
+
+		static string Tree(cuiWindow w)
+		{
+			StringBuilder sb = new StringBuilder();
+			Tree(w, "", sb);
+			return sb.ToString();
+		}
+
+		static void Tree(cuiWindow w, string indent, StringBuilder sb)
+		{
+			if (!w.Show)
+				return;
+			sb.Append(indent + w.GetType().Name + " " + w.Name + " " + w.ScreenPos + " " + w.Size);
+			if (w is cuiTextControl)
+				sb.Append(" '" + ((cuiTextControl)w).Value + "'");
+			sb.Append("\n");
+			foreach (cuiWindow c in w.SubWindows)
+				Tree(c, indent + "  ", sb);
+		}
+
+		void SignIn(string user, string password)
+		{
+			Assert.True(StepUntil(() => Shown("SubmitButton") != null), "no login view\n" + Log());
+			TypeInto(Shown("User").getAllSubWindowsByType<cuiTextControlDynamic>()[0], user);
+			TypeInto(Shown("Pass").getAllSubWindowsByType<cuiTextControlDynamic>()[0], password);
+			Host.PressKey(KeyCode.Return);
+			Host.RunFrames(2);
+		}
+
+		static string Value(string parent)
+		{
+			return Shown(parent).getAllSubWindowsByType<cuiTextControlDynamic>()[0].Value;
+		}
+
+		static cuiButton.ButtonState State(string name)
+		{
+			return ((cuiButton)Shown(name)).State;
+		}
+
+		string Log()
+		{
+			return string.Join("\n", Host.GetLogLines());
+		}
+
+		JsonElement Received(string what)
+		{
+			return JsonDocument.Parse(sable.Received()).RootElement.GetProperty(what);
+		}
+
+		JsonElement[] ReceivedFor(string what, string user)
+		{
+			return Received(what).EnumerateArray().Where(e => e.TryGetProperty("username", out JsonElement u) && u.GetString() == user).ToArray();
+		}
+
+		// Picks a radio button of a selection view and submits it.
+		static void Choose(string view, string button)
+		{
+			Assert.True(StepUntil(() => Shown(view) != null), view + " is not shown\n" + Tree(Top()));
+			ClickShown(button);
+			ClickShown("SubmitButton");
+		}
+
+		// From the scene's start to the opened case module: sign in, the course section (when asked), the track.
+		void StartCase(string user, string section, string track)
+		{
+			SignIn(user, user);
+			if (section != null)
+				Choose("SelectionView", section);
+			Choose("TrackSelectionView", track);
+			Assert.True(StepUntil(() => Shown("SimpleCaseStudyView") != null && Shown("CaseIntro") != null), "the case did not open\n" + Tree(Top()) + Log());
+		}
+
+		// The intro page's block (1 s) unlocks the History page and asks for a save of all modules.
+		static void WaitForIntroBlock()
+		{
+			Assert.True(StepUntil(() => State("HistoryEntryButton") != cuiButton.ButtonState.Disabled), "History stayed locked");
+		}
+
+		// Ends the run as the player's process would end: the old scene and its connection are gone.
+		void Restart()
+		{
+			foreach (CastleSetup s in setups)
+			{
+				if (s.castleConnection is cmWebConnection_SableAPI_v2)
+					((cmWebConnection_SableAPI_v2)s.castleConnection).close();
+			}
+			setups.Clear();
+			Host.Reset();
+			FreshGameObjectPool.Open();
+			ForgetStaticListeners();
+		}
+
+		// CyviNia and the case controller listen to every button and text link through static events; a new process has none.
+		static void ForgetStaticListeners()
+		{
+			typeof(cuiButton).GetField("onButtonAction", BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public).SetValue(null, null);
+			typeof(cuiTextControl).GetField("onAllAnchorPick", BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public).SetValue(null, null);
+		}
+
+		#endregion
+
+		[Fact]
+		public void CaseSignsInPicksCourseAndTrackOpensTheCaseSavesQuitsAndContinuesFromTheSave()
+		{
+			CyviNia app = BuildCaseScene();
+			Host.RunFrames(30);
+			Assert.Equal("Osmosis Case Study", Text("ApplicationName"));
+			Assert.Null(Shown("Debug Skip"));
+
+			// two course sections in the sign-in reply: the player asks where the work goes
+			SignIn("student2", "student2");
+			Assert.True(StepUntil(() => Shown("SelectionView") != null), "no course selection\n" + Tree(Top()) + Log());
+			Assert.Equal("Select your Class", Text("Title"));
+			Assert.NotNull(Shown("Demo SectionButton"));
+			Assert.Equal("student2", Text("UserName"));
+			Assert.Equal("Nurse", Text("CaseRole"));
+			ClickShown("Evening SectionButton");
+			ClickShown("SubmitButton");
+
+			// two track groups in the project: the player asks for the track; its rubric goes to the assignment
+			Choose("TrackSelectionView", "AdvancedButton");
+			Assert.True(StepUntil(() => Shown("CaseIntro") != null), "the case did not open\n" + Tree(Top()) + Log());
+			Assert.Null(Shown("TrackSelectionView"));
+			Assert.Equal("A patient arrives with a low blood sodium level.", ((cuiTextControl)Shown("CaseIntro").getWindowByName("PageBody")).Value);
+			Assert.True(StepUntil(() => ReceivedFor("attempts", "student2").Length > 0), "no assignment attempt");
+			JsonElement attempt = ReceivedFor("attempts", "student2")[0];
+			Assert.Equal("14", attempt.GetProperty("course_section_id").GetString());
+			Assert.Equal("102", attempt.GetProperty("rubric_version_id").GetString());
+
+			// the user's folder holds the saved modules
+			string user = Path.Combine(Host.PersistentDataPath, "osmosis_case", "student2");
+			foreach (string f in new string[] { "project.xml", "sessionInfo.xml", "dtUserData.xml", "BookEditor/Resources/Configs/case.xml" })
+				Assert.True(File.Exists(Path.Combine(user, f)), f + " not saved");
+
+			// the page's block unlocks History and saves; the status button then sends the save to the server
+			WaitForIntroBlock();
+			Assert.True(StepUntil(() => Text("StatusButton") == "Send save"), "status: " + Text("StatusButton"));
+			ClickShown("HistoryEntryButton");
+			Assert.True(StepUntil(() => Shown("CaseHistory") != null), "History did not open");
+			Assert.Contains("<CurrentPageID>intro</CurrentPageID>", File.ReadAllText(Path.Combine(user, "BookEditor/Resources/Configs/case.xml")));
+
+			// the summary page sends its answer as a metric of the assignment attempt
+			ClickShown("SummaryEntryButton");
+			Assert.True(StepUntil(() => Shown("CaseSummary") != null), "Summary did not open\n" + Tree(Top()));
+			TypeInto(Shown("TextField1"), "Too much plain water.");
+			Host.PressKey(KeyCode.Return);
+			Host.RunFrames(2);
+			ClickShown("SubmitButton");
+			Assert.True(StepUntil(() => ReceivedFor("metrics", "student2").Any(m => m.GetProperty("uid").GetString() == "Osmosis.CaseSummary")), "no metric\n" + Log());
+			Assert.True(StepUntil(() => Log().Contains("handleRequestAssignmentID finished")), "no assignment id yet");	// the cloud save needs it
+			ClickShown("StatusButton");
+			Assert.True(StepUntil(() => Text("StatusButton") == "Saved to server"), "status: " + Text("StatusButton") + "\n" + Log());
+			Assert.Single(ReceivedFor("saves", "student2"));
+
+			// exit window, then quit with save: "sending save data", then the player quits
+			ClickShown("ExitButton");
+			Assert.NotNull(Shown("ExitWindow"));
+			ClickShown("QuitButton");
+			Assert.True(StepUntil(() => Host.QuitRequested), "no quit\n" + Tree(Top()) + Log());
+			Assert.Contains("SuccessSendingSave", Log());
+
+			// a new start: the same user continues from the save
+			Restart();
+			BuildCaseScene();
+			Host.RunFrames(30);
+			SignIn("student2", "student2");
+			Assert.True(StepUntil(() => Shown("ContinueCaseView") != null), "no continue view\n" + Tree(Top()) + Log());
+			ClickShown("ContinueButton");
+			Assert.True(StepUntil(() => Shown("CaseIntro") != null), "the case did not continue\n" + Tree(Top()) + Log());
+			Assert.Null(Shown("SelectionView"));
+			Assert.NotEqual(cuiButton.ButtonState.Disabled, State("HistoryEntryButton"));
+			Assert.Equal("student2", Text("UserName"));
+		}
+
+		[Fact]
+		public void WrongPasswordKeepsTheLoginViewWithTheMessage()
+		{
+			BuildCaseScene();
+			Host.RunFrames(30);
+			Assert.True(StepUntil(() => Shown("SubmitButton") != null), "no login view\n" + Log());
+			TypeInto(Shown("User").getAllSubWindowsByType<cuiTextControlDynamic>()[0], "demo");
+			TypeInto(Shown("Pass").getAllSubWindowsByType<cuiTextControlDynamic>()[0], "wrong");
+			Host.PressKey(KeyCode.Return);
+			Assert.True(StepUntil(() => Text("LocalAccountMessage").Contains("Invalid Username/Password Combination.")), "message: " + Text("LocalAccountMessage"));
+			Assert.NotNull(Shown("SimpleLoginView"));
+			Assert.Equal("", Value("Pass"));
+			Assert.Equal("", Text("UserName"));
+			Assert.Null(Shown("CloudSavingView"));
+			Assert.Null(Shown("TrackSelectionView"));
+		}
+
+		[Fact]
+		public void StartOverAfterASaveStartsAFreshCaseInsteadOfContinuing()
+		{
+			// first run: one course section (no course selection), a saved case with History unlocked
+			BuildCaseScene();
+			Host.RunFrames(30);
+			StartCase("student3", null, "StandardButton");
+			WaitForIntroBlock();
+			string sessionInfo = Path.Combine(Host.PersistentDataPath, "osmosis_case", "student3", "sessionInfo.xml");
+			Assert.Contains("<rubric_version_id>101</rubric_version_id>", File.ReadAllText(sessionInfo));
+
+			// second run: the saved work is found; start over takes two steps and leads to a fresh case
+			Restart();
+			BuildCaseScene();
+			Host.RunFrames(30);
+			SignIn("student3", "student3");
+			Assert.True(StepUntil(() => Shown("ContinueCaseView") != null), "no continue view\n" + Tree(Top()) + Log());
+			Assert.Null(Shown("StartOverButton"));
+			ClickShown("StartOverFirstButton");
+			ClickShown("StartOverButton");
+			Choose("TrackSelectionView", "StandardButton");
+			Assert.True(StepUntil(() => Shown("CaseIntro") != null), "the case did not open\n" + Tree(Top()) + Log());
+			Assert.Null(Shown("ContinueCaseView"));
+			Assert.Equal(cuiButton.ButtonState.Disabled, State("HistoryEntryButton"));
+		}
+	}
+}
