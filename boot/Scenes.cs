@@ -10,7 +10,7 @@ namespace Boot
 	// order Unity's script execution order would start them (window manager, CastleSetup, then the app root).
 	public static class Scenes
 	{
-		public static readonly string[] Names = { "book", "login" };
+		public static readonly string[] Names = { "book", "login", "sim", "tools", "recorder", "player", "units" };
 
 		// Builds the scene and runs its first frames (the Start messages). Returns the window manager: the book's
 		// holds many top windows; the login screen swaps the one top window of the single-window manager.
@@ -34,6 +34,16 @@ namespace Boot
 				login.windowMgr = mgr;
 				login.setup = sable;
 			}
+			else if (scene == "sim")
+				SimScene.Build();
+			else if (scene == "tools")
+				ToolScenes.Tools();
+			else if (scene == "recorder")
+				mgr = ToolScenes.Recorder(mgr, sable);
+			else if (scene == "player")
+				mgr = ToolScenes.Player(mgr, sable);
+			else if (scene == "units")
+				ToolScenes.Units();
 			else
 				throw new ArgumentException("unknown scene '" + scene + "' (scenes: " + string.Join(", ", Names) + ")");
 			Host.RunFrames(3);
@@ -44,12 +54,16 @@ namespace Boot
 		public static string Dump(cuiWindowManager_Unity mgr)
 		{
 			StringBuilder sb = new StringBuilder();
+			if (SimScene.Rig != null)
+				return SimScene.Dump();
 			Dump(mgr.getTopWindow(), "", sb);
 			return sb.ToString();
 		}
 
 		static void Dump(cuiWindow w, string indent, StringBuilder sb)
 		{
+			if (w == null) // the tool scenes have no window tree
+				return;
 			if (!w.Show)
 				return;
 			sb.Append(indent + w.GetType().Name + " '" + w.Name + "' " + w.ScreenPos.x + "," + w.ScreenPos.y + " " + w.Size.x + "x" + w.Size.y);

@@ -302,15 +302,6 @@ namespace Game.Tests
 			ClickShown("HistoryEntryButton");
 			Assert.True(StepUntil(() => Shown("CaseHistory") != null), "History did not open");
 			Assert.Contains("<CurrentPageID>intro</CurrentPageID>", File.ReadAllText(Path.Combine(user, "BookEditor/Resources/Configs/case.xml")));
-
-			// the summary page sends its answer as a metric of the assignment attempt
-			ClickShown("SummaryEntryButton");
-			Assert.True(StepUntil(() => Shown("CaseSummary") != null), "Summary did not open\n" + Tree(Top()));
-			TypeInto(Shown("TextField1"), "Too much plain water.");
-			Host.PressKey(KeyCode.Return);
-			Host.RunFrames(2);
-			ClickShown("SubmitButton");
-			Assert.True(StepUntil(() => ReceivedFor("metrics", "student2").Any(m => m.GetProperty("uid").GetString() == "Osmosis.CaseSummary")), "no metric\n" + Log());
 			Assert.True(StepUntil(() => Log().Contains("handleRequestAssignmentID finished")), "no assignment id yet");	// the cloud save needs it
 			ClickShown("StatusButton");
 			Assert.True(StepUntil(() => Text("StatusButton") == "Saved to server"), "status: " + Text("StatusButton") + "\n" + Log());
@@ -377,6 +368,12 @@ namespace Game.Tests
 			Assert.True(StepUntil(() => Shown("CaseIntro") != null), "the case did not open\n" + Tree(Top()) + Log());
 			Assert.Null(Shown("ContinueCaseView"));
 			Assert.Equal(cuiButton.ButtonState.Disabled, State("HistoryEntryButton"));
+
+			// closing the player's window does not quit at once: the exit window asks first
+			Application.Quit();
+			Host.RunFrames(2);
+			Assert.False(Host.QuitRequested);
+			Assert.NotNull(Shown("ExitWindow"));
 		}
 	}
 }

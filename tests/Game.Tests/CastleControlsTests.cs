@@ -4,6 +4,7 @@ using System.Runtime.CompilerServices;
 using System.Threading;
 using Castle;
 using Castle.Units;
+using Castle.Utilities;
 using UnityEngine;
 using Xunit;
 
@@ -424,6 +425,167 @@ namespace Game.Tests
 			Host.Step();
 			cuiMovieTexturedWindow inner = (cuiMovieTexturedWindow)movie.getWindowByName("Coded_Movie");
 			Assert.Equal("Movies/ControlsIntro", inner.ResourcePath);
+		}
+
+		static Material MaterialOf(cuiWindow w)
+		{
+			return ((cuiWindowAnchor_Unity3DOrtho)((cuiAnchoredWindow)w).Anchor).Renderer.sharedMaterial;
+		}
+
+		[Fact]
+		public void ColorAndTexturedWindowsFromALayoutPutTheirColourAndTextureOnTheAnchorsMaterial()
+		{
+			cuiWindow root = Load(StartManager(), "Layouts/ControlsPanels");
+			cuiColorWindow red = (cuiColorWindow)root.getWindowByName("Red");
+			cuiTexturedWindow tile = (cuiTexturedWindow)root.getWindowByName("Tile");
+			Assert.IsType<cuiColorWindow_Unity3D>(red);
+			Assert.IsType<cuiTexturedWindow_Unity3D>(tile);
+
+			Color pixel = ((Texture2D)MaterialOf(red).mainTexture).GetPixel(0, 0);
+			Assert.Equal(1f, pixel.r, 2);
+			Assert.Equal(0f, pixel.g, 2);
+			Assert.Equal("ControlsTile", MaterialOf(tile).mainTexture.name);
+
+			red.setColor("0x0000ff");
+			Host.Step();
+			pixel = ((Texture2D)MaterialOf(red).mainTexture).GetPixel(0, 0);
+			Assert.Equal(0f, pixel.r, 2);
+			Assert.Equal(1f, pixel.b, 2);
+		}
+
+		[Fact]
+		public void TitledPanelBordersAndPipArrayFromALayoutSizeTheirPiecesAndSwapPipGraphics()
+		{
+			cuiWindow root = Load(StartManager(), "Layouts/ControlsPanels");
+			TitledPanel panel = (TitledPanel)root.getWindowByName("Panel");
+			cuiWindow title = panel.getWindowByName("TitleBar"), content = panel.getWindowByName("ContentWindow");
+			Assert.Equal(new Vector2i(400, 76), title.Size);
+			Assert.Equal(new Vector2i(0, 76), content.Pos);
+			Assert.Equal(224, content.Size.y);
+			Assert.IsAssignableFrom<cuiColorWindow>(title.Background);
+
+			Border frame = (Border)root.getWindowByName("Frame");
+			Assert.Equal(new Vector2i(200, 100), frame.Size);
+			Assert.Equal(new Vector2i(200, 10), frame.getWindowByName("Top").Size);
+			Assert.Equal(new Vector2i(0, 90), frame.getWindowByName("Bottom").Pos);
+			Assert.Equal(new Vector2i(190, 9), frame.getWindowByName("Right").Pos);
+			HighlightBorder lit = (HighlightBorder)root.getWindowByName("Highlight");
+			Assert.Equal(new Vector2i(100, 5), lit.getWindowByName("Top").Size);
+
+			PipArray pips = (PipArray)root.getWindowByName("Pips");
+			pips.setPipState(1, PipArray.PipState.Filled);
+			Host.Step();
+			Assert.Equal("0x00ff00", ((cuiGraphicControl)pips.getWindowByName("P1")).ResourcePath);
+			Assert.Equal("0x444444", ((cuiGraphicControl)pips.getWindowByName("P0")).ResourcePath);
+		}
+
+		[Fact]
+		public void DialogAnswersWithTheButtonClickedAndTheSizerCentresItOnItsParent()
+		{
+			cuiWindow root = Load(StartManager(), "Layouts/ControlsPanels");
+			cuiDialog dialog = cuiDialog.makeDialog(root, "Quit?", cuiDialog.DialogType.YES_NO, "Ask");
+			Host.RunFrames(2);
+			List<cuiDialog.DialogResponse> answers = new List<cuiDialog.DialogResponse>();
+			dialog.OnDialogClose = (cuiDialog d, cuiDialog.DialogResponse r) => answers.Add(r);
+
+			// the label, then Yes at (0, 300) and No at (300, 300) in the dialog
+			cuiWindow yes = dialog.SubWindows[1], no = dialog.SubWindows[2];
+			Assert.Equal(new Vector2i(700, 650), no.getScreenPos());
+			Host.Click(Centre(no).x, Centre(no).y);
+			Host.Step();
+			Host.Click(Centre(yes).x, Centre(yes).y);
+			Host.Step();
+			Assert.Equal(new cuiDialog.DialogResponse[] { cuiDialog.DialogResponse.NO, cuiDialog.DialogResponse.YES }, answers.ToArray());
+
+			cuiSizer.centerOnParent(dialog);
+			Assert.Equal(new Vector2i(312, 209), dialog.Pos);
+			cuiSizer.centerHorizontalOnParent(dialog, 0.5f);
+			Assert.Equal(new Vector2i(312, 384), dialog.Pos);
+		}
+
+		[Fact]
+		public void AnimatedTexturedWindowWithLoopWrapsBackToItsFirstFrame()
+		{
+			cuiWindow root = Load(StartManager(), "Layouts/ControlsTables");
+			cuiImageSequenceWindow frames = (cuiImageSequenceWindow)root.getWindowByName("Frames");
+			frames.Loop = true;
+			frames.stop();
+			frames.play();
+			bool sawLast = false, wrapped = false;
+			RunUntil(() =>
+			{
+				if (frames.CurrentFrame == 2)
+					sawLast = true;
+				else if (sawLast && frames.CurrentFrame == 0)
+					wrapped = true;
+				return wrapped;
+			}, 1.5);
+			Assert.True(wrapped);
+			Assert.Equal(cuiAnimatedTexturedWindow.AnimationState.PLAYING, frames.State);
+		}
+
+		[Fact]
+		public void MovieFromALayoutPlaysPausesAndLoopsItsSoundThroughCasSound()
+		{
+			cuiWindow root = Load(StartManager(), "Layouts/ControlsMovies");
+			cuiMovieTexturedWindow clip = (cuiMovieTexturedWindow)root.getWindowByName("Clip");
+			Assert.IsType<cuiMovieTexturedWindow_Theora>(clip);
+			casSound sound = casSoundManager_Unity.getSoundManager().getSound(clip.UID + "_Sound");
+			Assert.NotNull(sound);
+			Assert.Equal("ControlsIntro", sound.Clip.name);
+			Assert.True(sound.Loop);
+
+			clip.play();
+			Host.Step();
+			Assert.Equal(casSound.SoundState.Play, sound.State);
+			clip.pause();
+			Host.Step();
+			Assert.Equal(casSound.SoundState.Pause, sound.State);
+			clip.Loop = false;
+			Assert.False(sound.Loop);
+		}
+
+		[Fact]
+		public void WindowDragNDropMovesAButtonAlongItsFreeAxisAndPutsItBackWhenTheStopIsRefused()
+		{
+			cuiWindow root = Load(StartManager(), "Layouts/ControlsContainers");
+			cuiButton go = (cuiButton)root.getWindowByName("Go");
+			WindowDragNDrop dnd = new WindowDragNDrop(go);
+			dnd.LockY = true;
+			int started = 0, stopped = 0;
+			dnd.onStart += (object s) => started++;
+			dnd.onStop += (object s) => stopped++;
+
+			Drag(Centre(go), Centre(go) + new Vector2i(40, 20), 4);
+			Assert.Equal(1, started);
+			Assert.Equal(1, stopped);
+			Assert.True(go.Pos.x > 100);
+			Assert.Equal(450, go.Pos.y);
+
+			Vector2i before = new Vector2i(go.Pos);
+			dnd.validateStop += (object s) => false;
+			Drag(Centre(go), Centre(go) + new Vector2i(40, 0), 4);
+			Assert.Equal(2, stopped);
+			Assert.Equal(before, go.Pos);
+		}
+
+		[Fact]
+		public void AnimatedGameObjectWindowPlaysAnAnimationOnItsPrefabsAnimation()
+		{
+			cuiWindowManagerMulti_Unity3DOrtho mgr = StartManager();
+			// the prefab as the art gives it: an Animation with a clip
+			GameObject prefab = Resources.Load<GameObject>("Prefabs/ControlsCube");
+			prefab.AddComponent<Animation>().AddClip(new AnimationClip(), "Spin");
+			cuiWindow root = Load(mgr, "Layouts/ControlsMovies");
+			cuiAnimatedGameObjectWindow spinner = (cuiAnimatedGameObjectWindow)root.getWindowByName("Spinner");
+			Animation animation = spinner.UnityGameObject.GetComponent<Animation>();
+			Assert.NotNull(animation);
+			Assert.False(animation.isPlaying);
+
+			spinner.play("Spin");
+			Host.Step();
+			Assert.True(animation.isPlaying);
+			Assert.True(animation["Spin"].enabled);
 		}
 	}
 }

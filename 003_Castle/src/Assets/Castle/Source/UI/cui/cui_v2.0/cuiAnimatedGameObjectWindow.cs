@@ -196,7 +196,7 @@ namespace Castle
 		makeAnimatedGameObjectWindow( cuiWindow parent, string prefabResource, string name = "" )
 		{
 			cuiAnimatedGameObjectWindow anim = null;
-			anim =cuiAnimatedPerspectiveGameObjectWindow.makeAnimatedGameObjectWindow(parent, prefabResource, string.Empty);
+			anim =cuiAnimatedPerspectiveGameObjectWindow.makeAnimatedGameObjectWindow(parent, prefabResource, name); // mend: the name was dropped (a layout window could not be found by name)
 			return anim;
 		}
 	
@@ -204,7 +204,7 @@ namespace Castle
 		makeAnimatedGameObjectWindow( cuiWindow parent, GameObject gameObject, string name = "" )
 		{
 			cuiAnimatedGameObjectWindow anim = null;
-			anim =cuiAnimatedPerspectiveGameObjectWindow.makeAnimatedGameObjectWindow(parent, gameObject, string.Empty);
+			anim =cuiAnimatedPerspectiveGameObjectWindow.makeAnimatedGameObjectWindow(parent, gameObject, name); // mend: the name was dropped
 			return anim;
 		}
 		#endregion

@@ -1,0 +1,150 @@
+using System;
+using System.IO;
+using System.Reflection;
+using System.Threading;
+using Boot;
+using Castle;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	// The tool scenes of the boot (issue 11, issue 4's unit_Simple/unit_Discrete): the input recorder and its player on
+	// the book, the MonoBehaviour utilities and the unit-test behaviours, each scene built as the boot builds it.
+	[Collection("Host")]
+	public class ToolsTests : IDisposable
+	{
+		string data;
+		string dir;
+
+		public ToolsTests()
+		{
+			Host.Reset();
+			Host.SetScreenSize(1024, 768);
+			data = Host.DataPath;
+			dir = Path.Combine(Path.GetTempPath(), "h18_" + Guid.NewGuid().ToString("N"));
+			Host.DataPath = Path.Combine(dir, "Assets");
+			Directory.CreateDirectory(Host.DataPath);
+			// the login view's "Forgot your password?" opens this address; no server is asked before a sign-in
+			string b = "http://127.0.0.1:9";
+			File.WriteAllText(Path.Combine(Host.DataPath, "server.conf"), "<cmConfiguration><Server>SABLEv2</Server><ServerURL>" + b + "</ServerURL>"
+				+ "<AuthenticationURL>" + b + "/api/v1/tokens</AuthenticationURL><AssignmentURL>" + b + "/api/v1/assignments</AssignmentURL>"
+				+ "<MetricURL>" + b + "/api/v1/metrics</MetricURL><ForgotPasswordURL>" + b + "/users/sign_in</ForgotPasswordURL>"
+				+ "<ProxyURL>none</ProxyURL><DataSaveURL>" + b + "/api/v1/metrics</DataSaveURL></cmConfiguration>");
+		}
+
+		public void Dispose()
+		{
+			Host.Reset();
+			Host.DataPath = data;
+			try { Directory.Delete(dir, true); } catch (Exception) { }
+		}
+
+		static bool Logged(string text)
+		{
+			foreach (string line in Host.GetLogLines())
+			{
+				if (line.Contains(text))
+					return true;
+			}
+			return false;
+		}
+
+		const string ForgotPassword = "OpenURL: http://127.0.0.1:9/users/sign_in";
+
+		[Fact]
+		public void AClickRecordedByUnitTestWriterIsReplayedByUnitTestPlayer()
+		{
+			// recorder: Record, a click on the login view's "Forgot your password?", End
+			Scenes.Build("recorder");
+			Host.Click(25, 60);
+			Host.Click(512, 509);
+			Assert.True(Logged(ForgotPassword));
+			Host.Click(25, 110);
+			string[] files = Directory.GetFiles(Path.Combine(dir, "UnitTest"), "*.xml", SearchOption.AllDirectories);
+			Assert.Single(files);
+			Assert.Contains("<cuiMouseEvent>", File.ReadAllText(files[0]));
+
+			// player, in a new session: Run: lists the recording, a click on it replays it through the window manager
+			Host.Reset();
+			Host.SetScreenSize(1024, 768);
+			cuiWindowManager_Unity mgr = Scenes.Build("player");
+			cuiInputCollector original = mgr.InputCollector;
+			Assert.False(Logged(ForgotPassword));
+			Host.Click(25, 60);
+			Host.Click(512, 62);
+			Assert.IsType<cuiInputCollector_InputStream>(mgr.InputCollector);
+			DateTime until = DateTime.Now.AddSeconds(10);
+			while (mgr.InputCollector != original && DateTime.Now < until)
+			{
+				Host.Step();
+				Thread.Sleep(1);
+			}
+			Assert.True(Logged(ForgotPassword));
+			Assert.Same(original, mgr.InputCollector);
+		}
+
+		[Fact]
+		public void TransformCopierMakesTheFollowerCopyTheLeader()
+		{
+			Scenes.Build("tools");
+			Transform leader = GameObject.Find("Leader").transform;
+			Transform follower = GameObject.Find("Follower").transform;
+			Assert.NotNull(follower.GetComponent<TransformCopier>());
+			leader.position = new Vector3(1, 2, 3);
+			leader.rotation = Quaternion.Euler(0, 90, 0);
+			leader.localScale = new Vector3(2, 2, 2);
+			Host.Step();
+			Assert.Equal(new Vector3(1, 2, 3), follower.position);
+			Assert.Equal(leader.rotation, follower.rotation);
+			Assert.Equal(new Vector3(2, 2, 2), follower.localScale);
+		}
+
+		[Fact]
+		public void ColorAnimationChannelPutsTheAnimatedColourOnTheMaterial()
+		{
+			Scenes.Build("tools");
+			GameObject mesh = GameObject.Find("ColouredMesh");
+			ColorAnimationChannel channel = mesh.GetComponent<ColorAnimationChannel>();
+			Assert.Same(mesh.GetComponent<MeshRenderer>().material, channel.material);
+			channel.mainColorVector = new Vector4(1, 0.5f, 0, 1);
+			Host.Step();
+			Assert.Equal(new Color(1, 0.5f, 0, 1), channel.material.color);
+			Assert.Equal(new Color(1, 0.5f, 0, 1), mesh.GetComponent<MeshRenderer>().material.color);
+		}
+
+		[Fact]
+		public void AnimatorEventRelayPassesTheAnimationEventOn()
+		{
+			Scenes.Build("tools");
+			AnimatorEventRelay relay = GameObject.Find("Animated").GetComponent<AnimatorEventRelay>();
+			int fired = 0;
+			relay.OnAnimationEvent += delegate { fired++; };
+			// an AnimationEvent calls its function by name on the scripts of the animated GameObject
+			typeof(AnimatorEventRelay).GetMethod("RelayAnimationEvent", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Invoke(relay, null);
+			Assert.Equal(1, fired);
+		}
+
+		[Fact]
+		public void UnitSimpleRunsAtStartAndUnitDiscretesNextTestButtonRunsTheNextTest()
+		{
+			Scenes.Build("units");
+			Assert.True(Logged("Unit Test: unit_Simple (unit_Simple) begin run."));
+			unit_Discrete discrete = GameObject.Find("unit_Discrete").GetComponent<unit_Discrete>();
+			int first = 0, second = 0;
+			discrete.testList.Add(delegate { first++; });
+			discrete.testList.Add(delegate { second++; });
+			Host.RunFrames(3);
+			Assert.Equal(0, first);
+			Host.Click(50, 50);
+			Host.Step();
+			Assert.Equal(1, first);
+			Assert.Equal(0, second);
+			Assert.Single(discrete.testList);
+			Host.Click(50, 50);
+			Host.Step();
+			Assert.Equal(1, second);
+			Assert.Empty(discrete.testList);
+		}
+	}
+}
