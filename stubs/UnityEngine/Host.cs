@@ -14,6 +14,7 @@ namespace UnityEngine
 		static readonly List<Event> s_PendingEvents = new List<Event>();
 		static readonly List<Event> s_FrameEvents = new List<Event>();
 		static readonly List<Event> s_Typed = new List<Event>();
+		static GameObject s_MouseOver;
 		static readonly List<string> s_ResourceRoots = new List<string>();
 		static double s_FixedAccumulator;
 		static string s_DataPath;
@@ -294,6 +295,7 @@ namespace UnityEngine
 				Time.s_InFixedStep = false;
 			}
 
+			SendMouseMessages();
 			SendToRunning("Update");
 			RunCoroutines(false);
 			SendToRunning("LateUpdate");
@@ -308,6 +310,42 @@ namespace UnityEngine
 			FlushDestroyQueue();
 			Input.EndFrame();
 			s_FrameEvents.Clear();
+		}
+
+		// OnMouseOver each frame to the scripts of the nearest collider under the mouse (seen through Camera.main),
+		// OnMouseExit when the mouse leaves it, as Unity sends them.
+		static void SendMouseMessages()
+		{
+			GameObject hit = null;
+			Camera cam = Camera.main;
+			if (cam != null)
+			{
+				Ray ray = cam.ScreenPointToRay(Input.mousePosition);
+				float nearest = float.MaxValue;
+				foreach (Collider c in Object.FindObjectsOfType<Collider>())
+				{
+					RaycastHit info;
+					if (c.gameObject.activeInHierarchy && c.Raycast(ray, out info, float.MaxValue) && info.distance < nearest)
+					{
+						nearest = info.distance;
+						hit = c.gameObject;
+					}
+				}
+			}
+			if (s_MouseOver != null && s_MouseOver != hit)
+				SendToObject(s_MouseOver, "OnMouseExit");
+			s_MouseOver = hit;
+			if (hit != null)
+				SendToObject(hit, "OnMouseOver");
+		}
+
+		static void SendToObject(GameObject go, string message)
+		{
+			foreach (MonoBehaviour mb in go.GetComponents<MonoBehaviour>())
+			{
+				if (!mb.m_Destroyed && mb.m_OnEnableCalled && mb.m_Started)
+					mb.SendMessageInternal(message);
+			}
 		}
 
 		static void SendToRunning(string message)
@@ -493,6 +531,7 @@ namespace UnityEngine
 			s_DestroyQueue.Clear();
 			s_PendingEvents.Clear();
 			s_Typed.Clear();
+			s_MouseOver = null;
 			s_FrameEvents.Clear();
 			s_FixedAccumulator = 0;
 			s_MouseGUI = new Vector2(0f, 0f);

@@ -198,9 +198,21 @@ namespace Game.Tests
 			Assert.Equal(5, part.modifiedColors.Length);
 		}
 
-		[Fact(Skip = "the Unity stand-in has no collider picking: nothing sends OnMouseOver/OnMouseExit from the mouse position")]
-		public void VesselTooltipShowsTheInteriorOnMouseOver()
+		[Fact]
+		public void VesselTooltipShowsTheInteriorUnderTheMouseAndHidesItWhenTheMouseLeaves()
 		{
+			Camera.main.transform.position = new Vector3(0f, 0f, -10f);
+			GameObject interior = GameObject.Find("Everything/Vessel_InteriorFlipped");
+			Renderer exterior = GameObject.Find("Everything/Vessel_Exterior").GetComponent<Renderer>();
+			exterior.transform.position = new Vector3(0f, 0f, -5f);		// the vessel wall in front of the neurons
+			Host.MouseMove(512, 384);
+			Host.RunFrames(2);
+			Assert.True(interior.activeSelf);
+			Assert.False(exterior.enabled);
+			Host.MouseMove(5, 5);
+			Host.RunFrames(2);
+			Assert.False(interior.activeSelf);
+			Assert.True(exterior.enabled);
 		}
 	}
 }
