@@ -10,14 +10,14 @@ namespace Boot
 	// order Unity's script execution order would start them (window manager, CastleSetup, then the app root).
 	public static class Scenes
 	{
-		public static readonly string[] Names = { "book", "login", "sim", "tools", "recorder", "player", "units" };
+		public static readonly string[] Names = { "book", "case", "login", "sim", "tools", "recorder", "player", "units" };
 
 		// Builds the scene and runs its first frames (the Start messages). Returns the window manager: the book's
 		// holds many top windows; the login screen swaps the one top window of the single-window manager.
 		public static cuiWindowManager_Unity Build(string scene)
 		{
 			GameObject gui = new GameObject("Castle.Instance");
-			cuiWindowManager_Unity mgr = scene == "book" ? gui.AddComponent<cuiWindowManagerMulti_Unity3DOrtho>() : gui.AddComponent<cuiWindowManager_Unity3DOrtho>();
+			cuiWindowManager_Unity mgr = scene == "book" || scene == "case" ? gui.AddComponent<cuiWindowManagerMulti_Unity3DOrtho>() : gui.AddComponent<cuiWindowManager_Unity3DOrtho>();
 			Host.Step();
 			CastleSetup sable = new GameObject("CastleSetup").AddComponent<CastleSetup>();
 			sable.connectAPI = cmConfiguration.ServerType.SABLEv2;
@@ -28,6 +28,8 @@ namespace Boot
 				book.mgr = (cuiWindowManagerMulti_Unity3DOrtho)mgr;
 				book.sable = sable;
 			}
+			else if (scene == "case")
+				CaseScene.Build((cuiWindowManagerMulti_Unity3DOrtho)mgr, sable);
 			else if (scene == "login")
 			{
 				SableAuthStartup login = new GameObject("Login").AddComponent<SableAuthStartup>();

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Reflection;
 using System.Text.Json;
 using System.Runtime.CompilerServices;
+using Boot;
 using Castle.Units;
 using System.Text;
 using System.Threading;
@@ -80,24 +81,13 @@ namespace Game.Tests
 				+ "<ProxyURL>none</ProxyURL><DataSaveURL>" + b + "/api/v1/metrics</DataSaveURL></cmConfiguration>";
 		}
 
-		// The `case` scene as the Unity scene held it, in Unity's order: the window manager, CastleSetup, then CyviNia
-		// with its Inspector fields. Start runs on the first frame; CyviNia counts its start down over 30 frames.
+		// The boot's `case` scene (window manager, CastleSetup, CyviNia with its Inspector fields, in Unity's order).
+		// Start runs on the first frame; CyviNia counts its start down over 30 frames.
 		CyviNia BuildCaseScene()
 		{
-			GameObject gui = new GameObject("Castle.Instance");
-			cuiWindowManagerMulti_Unity3DOrtho mgr = gui.AddComponent<cuiWindowManagerMulti_Unity3DOrtho>();
-			GameObject castle = new GameObject("CastleSetup");
-			CastleSetup setup = castle.AddComponent<CastleSetup>();
-			GameObject app = new GameObject("CyviNia");
-			CyviNia cyvinia = app.AddComponent<CyviNia>();
-			cyvinia.mgr = mgr;
-			cyvinia.sable = setup;
-			cyvinia.RunType = CyleTia.Module.PlayerType.CaseModule;
-			cyvinia.runAuth = true;
-			cyvinia.runAsBuild = true;
-			Host.Step();
-			setups.Add(setup);
-			return cyvinia;
+			Scenes.Build("case");
+			setups.Add(GameObject.Find("CastleSetup").GetComponent<CastleSetup>());
+			return GameObject.Find("CyviNia").GetComponent<CyviNia>();
 		}
 
 		// Steps frames (server replies reach the program in the window manager's Update) until done, for at most 15 s.
@@ -306,6 +296,9 @@ namespace Game.Tests
 			ClickShown("StatusButton");
 			Assert.True(StepUntil(() => Text("StatusButton") == "Saved to server"), "status: " + Text("StatusButton") + "\n" + Log());
 			Assert.Single(ReceivedFor("saves", "student2"));
+			// the status button's click is a metric (its text is the dt text MenuBar.StatusButton): the stand-in has it
+			Assert.True(StepUntil(() => ReceivedFor("metrics", "student2").Any(m => m.GetProperty("uid").GetString() == "MenuBar.StatusButton")), "no metric\n" + sable.Received());
+			Assert.Equal("Send save", ReceivedFor("metrics", "student2").First(m => m.GetProperty("uid").GetString() == "MenuBar.StatusButton").GetProperty("answer").GetString());
 
 			// exit window, then quit with save: "sending save data", then the player quits
 			ClickShown("ExitButton");

@@ -52,7 +52,7 @@ namespace Castle {
 		
 		/* Offset of the thing */
 		bool useRelativeOffset = false;
-		Vector2i offset;
+		Vector2i offset = new Vector2i(0, 0);
 		public Vector2i Offset { get { return this.offset; } set { this.offset = value; this.useRelativeOffset = false; Update(); } }
 		Vector2f relativeOffset;
 		public Vector2f RelativeOffset { get { return this.relativeOffset; } set { this.relativeOffset = value; this.useRelativeOffset = true; Update(); } }

@@ -62,6 +62,7 @@ namespace CyleTia.Case
 			glossaryManualGroup = topWindow.getWindowByName("GlossaryManualRadioGroup");
 			glossaryButton = glossaryManualGroup.getWindowByName("GlossaryTab") as cuiRadioButton;
 			guideButton = glossaryManualGroup.getWindowByName("ManualTab") as cuiRadioButton;
+			periodicTableButton = topWindow.getWindowByName("PeriodicTableTab") as cuiRadioButton;
 			guideButton.ActivationStyle = cuiMouseEvent.MouseState.LEFT_BUTTON;
 			glossaryButton.ActivationStyle = cuiMouseEvent.MouseState.LEFT_BUTTON;
       // off by default

@@ -37,6 +37,7 @@ namespace CyleTia.References
 
             topWindow = reader.getTopWindow();
             termGroup = topWindow.getSubWindowByName("TermGroup") as cuiRadioButtonGroup;
+            entryContainer = topWindow.getWindowByName("LeftScrollingWindow") as Castle.cuiScrollingWindow;
             termGroup.SelectionOption = cuiRadioButtonGroup.SelectionOptions.Single;
         }			
 

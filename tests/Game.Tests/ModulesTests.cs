@@ -1,0 +1,336 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Text;
+using System.Threading;
+using Castle;
+using Castle.Units;
+using CyleTia;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	// The modules the case-study player opens (issue 8): glossary, guide, periodic table, the case pages' links and blocks,
+	// driven through the `case` scene as CaseTests builds it, against the Sable stand-in.
+	[Collection("Host")]
+	public class ModulesTests : IDisposable
+	{
+		class FreshGameObjectPool : cauGameObjectPool
+		{
+			public static void Open()
+			{
+				shutdown = false;
+			}
+		}
+
+		SableServerFixture sable;
+		string dir;
+		double frameStep;
+		List<CastleSetup> setups = new List<CastleSetup>();
+
+		public ModulesTests(SableServerFixture sable)
+		{
+			this.sable = sable;
+			Host.Reset();
+			frameStep = Host.FrameStep;
+			dir = Path.Combine(Path.GetTempPath(), "m8_" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(dir);
+			Host.DataPath = dir;
+			Host.PersistentDataPath = Path.Combine(dir, "persistent");
+			Directory.CreateDirectory(Host.PersistentDataPath);
+			string b = "http://127.0.0.1:" + sable.Port;
+			File.WriteAllText(Path.Combine(dir, "server.conf"), "<cmConfiguration><Server>SABLEv2</Server>"
+				+ "<AuthenticationURL>" + b + "/api/v1/tokens</AuthenticationURL><AssignmentURL>" + b + "/api/v1/assignments</AssignmentURL>"
+				+ "<MetricURL>" + b + "/api/v1/metrics</MetricURL><ForgotPasswordURL>" + b + "/users/sign_in</ForgotPasswordURL>"
+				+ "<ProxyURL>none</ProxyURL><DataSaveURL>" + b + "/api/v1/metrics</DataSaveURL></cmConfiguration>");
+			string repo = Path.GetFullPath(Path.Combine(ThisFolder(), "..", ".."));
+			foreach (string root in new string[] { Path.Combine(repo, "001_Assets"), Path.Combine(repo, "002_Assets"), Path.Combine(repo, "003_Castle") })
+				if (Directory.Exists(root) && !Host.ResourceRoots.Contains(root))
+					Host.ResourceRoots.Add(root);
+		}
+
+		public void Dispose()
+		{
+			foreach (CastleSetup s in setups)
+			{
+				if (s.castleConnection is cmWebConnection_SableAPI_v2)
+					((cmWebConnection_SableAPI_v2)s.castleConnection).close();
+			}
+			Host.Reset();
+			FreshGameObjectPool.Open();
+			typeof(cuiButton).GetField("onButtonAction", BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public).SetValue(null, null);
+			typeof(cuiTextControl).GetField("onAllAnchorPick", BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public).SetValue(null, null);
+			Host.FrameStep = frameStep;
+			try { Directory.Delete(dir, true); } catch (Exception) { }
+		}
+
+		static string ThisFolder([CallerFilePath] string file = "")
+		{
+			return Path.GetDirectoryName(file);
+		}
+
+		// The `case` scene as CaseTests builds it, signed in with one course section and the Standard track: the case is open.
+		CyviNia OpenCase(string user)
+		{
+			GameObject gui = new GameObject("Castle.Instance");
+			cuiWindowManagerMulti_Unity3DOrtho mgr = gui.AddComponent<cuiWindowManagerMulti_Unity3DOrtho>();
+			GameObject castle = new GameObject("CastleSetup");
+			CastleSetup setup = castle.AddComponent<CastleSetup>();
+			GameObject app = new GameObject("CyviNia");
+			CyviNia cyvinia = app.AddComponent<CyviNia>();
+			cyvinia.mgr = mgr;
+			cyvinia.sable = setup;
+			cyvinia.RunType = CyleTia.Module.PlayerType.CaseModule;
+			cyvinia.runAuth = true;
+			cyvinia.runAsBuild = true;
+			Host.Step();
+			setups.Add(setup);
+			Host.RunFrames(30);
+			Assert.True(StepUntil(() => Shown("SubmitButton") != null), "no login view\n" + Log());
+			TypeInto(Shown("User").getAllSubWindowsByType<cuiTextControlDynamic>()[0], user);
+			TypeInto(Shown("Pass").getAllSubWindowsByType<cuiTextControlDynamic>()[0], user);
+			Host.PressKey(KeyCode.Return);
+			Host.RunFrames(2);
+			Assert.True(StepUntil(() => Shown("TrackSelectionView") != null), "no track selection\n" + Tree(Top()) + Log());
+			ClickShown("StandardButton");
+			ClickShown("SubmitButton");
+			Assert.True(StepUntil(() => Shown("SimpleCaseStudyView") != null && Shown("CaseIntro") != null), "the case did not open\n" + Tree(Top()) + Log());
+			return cyvinia;
+		}
+
+		static bool StepUntil(Func<bool> done)
+		{
+			DateTime until = DateTime.Now.AddSeconds(15);
+			while (!done() && DateTime.Now < until)
+			{
+				Host.Step();
+				Thread.Sleep(5);
+			}
+			return done();
+		}
+
+		static cuiWindow Top()
+		{
+			cuiWindowManager_Unity mgr = cuiWindowManager_Unity.get();
+			Assert.True(mgr != null && mgr.getTopWindow() != null, "no window manager\n" + string.Join("\n", Host.GetLogLines()));
+			return mgr.getTopWindow();
+		}
+
+		static cuiWindow Shown(string name)
+		{
+			return Visible(Top()).FirstOrDefault(w => w.Name == name);
+		}
+
+		static IEnumerable<cuiWindow> Visible(cuiWindow w)
+		{
+			if (!w.Show)
+				yield break;
+			yield return w;
+			foreach (cuiWindow c in w.SubWindows.ToArray())
+				foreach (cuiWindow v in Visible(c))
+					yield return v;
+		}
+
+		static void Click(cuiWindow w)
+		{
+			Vector2i c = w.getScreenPos() + w.Size / 2f;
+			Host.Click(c.x, c.y);
+			Host.RunFrames(2);
+		}
+
+		static void ClickShown(string name)
+		{
+			cuiWindow w = null;
+			Assert.True(StepUntil(() => (w = Shown(name)) != null), name + " is not shown\n" + Tree(Top()));
+			Click(w);
+		}
+
+		static void TypeInto(cuiWindow field, string text)
+		{
+			Click(field);
+			Click(field);
+			Host.TypeText(text);
+			Host.RunFrames(2);
+		}
+
+		static string Text(cuiWindow w)
+		{
+			return w is cuiTextControl ? ((cuiTextControl)w).Value : null;
+		}
+
+		static string Tree(cuiWindow w)
+		{
+			StringBuilder sb = new StringBuilder();
+			Tree(w, "", sb);
+			return sb.ToString();
+		}
+
+		static void Tree(cuiWindow w, string indent, StringBuilder sb)
+		{
+			if (!w.Show)
+				return;
+			sb.Append(indent + w.GetType().Name + " " + w.Name + " " + w.ScreenPos + " " + w.Size);
+			if (w is cuiTextControl)
+				sb.Append(" '" + ((cuiTextControl)w).Value + "'");
+			sb.Append("\n");
+			foreach (cuiWindow c in w.SubWindows)
+				Tree(c, indent + "  ", sb);
+		}
+
+		static string Log()
+		{
+			return string.Join("\n", Host.GetLogLines());
+		}
+
+		// The labels of the term buttons the glossary shows, top to bottom.
+		static string[] Terms()
+		{
+			return Visible(Shown("TermGroup")).OfType<cuiRadioButton>().OrderBy(b => b.getScreenPos().y)
+				.Select(b => Text(b.getWindowByName("Label"))).ToArray();
+		}
+
+		static cuiRadioButton TermButton(string term)
+		{
+			return Visible(Shown("TermGroup")).OfType<cuiRadioButton>().First(b => Text(b.getWindowByName("Label")) == term);
+		}
+
+		[Fact]
+		public void GlossaryTabListsTermsAlphabeticallySearchFiltersClearRestoresAndATermShowsItsText()
+		{
+			OpenCase("student3");
+			ClickShown("Dismiss.cuiButton");	// the sync-tutorial pop-up
+			ClickShown("GlossaryTab");
+			Assert.True(StepUntil(() => Shown("SimpleGlossaryView") != null), "no glossary\n" + Tree(Top()) + Log());
+			Assert.Equal(new string[] { "Hypotonic", "Osmosis", "Sodium" }, Terms());
+			// the glossary's first entry opens first
+			Assert.True(StepUntil(() => Shown("GlossaryOsmosis") != null), "first term not shown\n" + Tree(Top()));
+			Assert.Equal("Osmosis", Text(Shown("Guide.BodyText")));
+
+			TypeInto(Shown("TextArea"), "so");	// the player's keyboard hands the text over on Return
+			Host.PressKey(KeyCode.Return);
+			Host.RunFrames(2);
+			Assert.Equal(new string[] { "Sodium" }, Terms());
+			Click(TermButton("Sodium"));
+			Assert.True(StepUntil(() => Shown("GlossarySodium") != null), "Sodium not shown\n" + Tree(Top()));
+			Assert.Null(Shown("GlossaryOsmosis"));
+			Assert.Equal("Sodium: the main solute outside the cells.", Text(Shown("GlossarySodium").getWindowByName("EntryBody")));
+
+			ClickShown("clearSearchButton");
+			Assert.Equal(new string[] { "Hypotonic", "Osmosis", "Sodium" }, Terms());
+			Assert.Equal("", Text(Shown("TextArea")));
+		}
+
+		// The page the guide shows.
+		static string GuidePage()
+		{
+			cuiWindow area = Shown("ManualContentParent");
+			cuiWindow page = area == null ? null : Visible(area).FirstOrDefault(w => w.Name.StartsWith("Guide") && w != area);
+			return page == null ? null : page.Name;
+		}
+
+		[Fact]
+		public void ManualTabOpensTheGuideNextPrevAcrossSectionsGuideLinkAndReturnToTheCase()
+		{
+			OpenCase("student3");
+			ClickShown("Dismiss.cuiButton");	// the sync-tutorial pop-up
+			Assert.True(Shown("ManualTab").getScreenPos().x + Shown("ManualTab").Size.x <= 1024, "the Manual tab is off the screen");
+			ClickShown("ManualTab");
+			Assert.True(StepUntil(() => GuidePage() == "GuideWelcome"), "no guide\n" + Tree(Top()) + Log());
+			Assert.Null(Shown("PreviousPage.cuiButton"));
+			Assert.Null(Shown("CaseIntro"));
+
+			ClickShown("NextPage.cuiButton");
+			Assert.True(StepUntil(() => GuidePage() == "GuideSolutions"), "next: " + GuidePage() + "\n" + Tree(Top()));
+			ClickShown("NextPage.cuiButton");	// the next section
+			Assert.True(StepUntil(() => GuidePage() == "GuideTreatment"), "next section: " + GuidePage() + "\n" + Tree(Top()));
+			Assert.Null(Shown("NextPage.cuiButton"));	// the last page
+			ClickShown("PreviousPage.cuiButton");
+			Assert.True(StepUntil(() => GuidePage() == "GuideSolutions"), "prev: " + GuidePage());
+			ClickShown("PreviousPage.cuiButton");
+			Assert.True(StepUntil(() => GuidePage() == "GuideWelcome"), "prev: " + GuidePage());
+
+			// a guide:// link on the page
+			ClickShown("ToTreatment");
+			Assert.True(StepUntil(() => GuidePage() == "GuideTreatment"), "guide link: " + GuidePage() + "\n" + Log());
+
+			// the last page's block (1 s) ends the guide: the guide's Case button returns to the case
+			Assert.True(StepUntil(() => ((cuiButton)Visible(Shown("GlossaryManualGroup")).First(w => w.Name == "ManualTab")).State != cuiButton.ButtonState.Disabled), "the guide did not end");
+			Click(Visible(Shown("GlossaryManualGroup")).First(w => w.Name == "ManualTab"));
+			Assert.True(StepUntil(() => Shown("SimpleGuideView") == null && Shown("CaseIntro") != null), "not back in the case\n" + Tree(Top()));
+		}
+
+		// Opens the Labs page of the second section through the progress bar.
+		static void OpenLabs()
+		{
+			ClickShown("Dismiss.cuiButton");	// the sync-tutorial pop-up
+			ClickShown("TreatmentSection");
+			ClickShown("LabsEntryButton");
+			Assert.True(StepUntil(() => Shown("CaseLabs") != null), "Labs did not open\n" + Tree(Top()) + Log());
+		}
+
+		[Fact]
+		public void PeriodicTableLinkOnACasePageShowsTheElement()
+		{
+			OpenCase("student3");
+			OpenLabs();
+			Assert.Null(Shown("SimplePeriodicTableView"));
+			ClickShown("SodiumElementLink");
+			Assert.True(StepUntil(() => Shown("PeriodicNa") != null), "no periodic table entry\n" + Tree(Top()) + Log());
+			Assert.NotNull(Shown("SimplePeriodicTableView"));
+			Assert.Equal("Sodium (Na): atomic number 11, the main cation outside the cells.", Text(Shown("PeriodicNa").getWindowByName("EntryBody")));
+			Assert.Equal(cuiButton.ButtonState.Depressed, ((cuiButton)Top().getWindowByName("PeriodicTableTab")).State);
+		}
+
+		[Fact]
+		public void CasePageLinksAndAnEventBlockUnlockTheNextPageWithAPopupAlert()
+		{
+			OpenCase("student3");
+			OpenLabs();
+			Assert.Equal(cuiButton.ButtonState.Disabled, ((cuiButton)Shown("PlanEntryButton")).State);
+
+			// glossary:// from a case page, then the glossary's close button
+			ClickShown("HypotonicTermLink");
+			Assert.True(StepUntil(() => Shown("GlossaryHypotonic") != null), "no glossary entry\n" + Tree(Top()));
+			ClickShown("CloseButton");
+			Assert.True(StepUntil(() => Shown("SimpleGlossaryView") == null), "glossary stayed open");
+
+			// the page's block waits for its Done button, then unlocks the next page
+			ClickShown("DoneButton");
+			Assert.True(StepUntil(() => ((cuiButton)Shown("PlanEntryButton")).State != cuiButton.ButtonState.Disabled), "Plan stayed locked\n" + Log());
+			Assert.True(StepUntil(() => Shown("PopupAlert") != null), "no pop-up alert\n" + Log());
+			Assert.Equal("The care plan is open.", Text(Shown("PopupAlert").getWindowByName("Message")));
+
+			// case://next, then page://history
+			ClickShown("NextPageLink");
+			Assert.True(StepUntil(() => Shown("CasePlan") != null), "case://next did not open Plan\n" + Tree(Top()));
+			ClickShown("LabsEntryButton");
+			Assert.True(StepUntil(() => Shown("CaseLabs") != null), "Labs did not open again");
+			ClickShown("HistoryPageLink");
+			Assert.True(StepUntil(() => Shown("CaseHistory") != null), "page://history did not open History\n" + Tree(Top()));
+		}
+
+		[Fact]
+		public void CaseSummaryPageTakesAnAnswerAndSubmitSendsItAsAMetric()
+		{
+			OpenCase("student3");
+			ClickShown("Dismiss.cuiButton");	// the sync-tutorial pop-up
+			ClickShown("TreatmentSection");
+			ClickShown("SummaryEntryButton");
+			Assert.True(StepUntil(() => Shown("CaseSummary") != null), "Summary did not open\n" + Tree(Top()) + Log());
+			Assert.Null(Shown("SubmitButton"));	// no answer yet
+
+			TypeInto(Shown("TextField1"), "Low sodium, give saline slowly");
+			Host.PressKey(KeyCode.Return);
+			Host.RunFrames(2);
+			Assert.Equal("Low sodium, give saline slowly", Text(Shown("TextField1")));
+			Assert.Null(Shown("PlaceText"));
+			ClickShown("SubmitButton");
+			Assert.Null(Shown("SubmitButton"));	// answers are locked once sent
+			Assert.True(StepUntil(() => sable.Received().Contains("osmosis.summary") && sable.Received().Contains("give saline slowly")), "no summary metric\n" + Log());
+		}
+	}
+}
