@@ -332,5 +332,77 @@ namespace Game.Tests
 			Assert.Null(Shown("SubmitButton"));	// answers are locked once sent
 			Assert.True(StepUntil(() => sable.Received().Contains("osmosis.summary") && sable.Received().Contains("give saline slowly")), "no summary metric\n" + Log());
 		}
+
+		// Opens the Plan page: the Labs page's Done unlocks it.
+		static void OpenPlan()
+		{
+			OpenLabs();
+			ClickShown("DoneButton");
+			Assert.True(StepUntil(() => ((cuiButton)Shown("PlanEntryButton")).State != cuiButton.ButtonState.Disabled), "Plan stayed locked\n" + Log());
+			ClickShown("PlanEntryButton");
+			Assert.True(StepUntil(() => Shown("CasePlan") != null), "Plan did not open\n" + Tree(Top()) + Log());
+		}
+
+		// The Treatment section's entry buttons, top to bottom.
+		static string[] TreatmentEntries()
+		{
+			return Shown("TreatmentEntries").SubWindows.Where(w => w.Show).OrderBy(w => w.getScreenPos().y).Select(w => w.Name).ToArray();
+		}
+
+		static bool Highlighted(string entry)
+		{
+			cuiWindow h = Shown(entry).getWindowByName("highlightWindow");
+			return h != null && h.Show;
+		}
+
+		[Fact]
+		public void PlanPageBlocksHighlightAnEntryAndMoveItToTheTopOfItsSection()
+		{
+			OpenCase("student3");
+			OpenPlan();
+			Assert.False(Highlighted("SummaryEntryButton"));
+			Assert.Equal(new string[] { "LabsEntryButton", "PlanEntryButton", "SummaryEntryButton" }, TreatmentEntries());
+
+			ClickShown("SalineButton");	// ProgressBarMessage: highlight Summary
+			Assert.True(StepUntil(() => Highlighted("SummaryEntryButton")), "Summary not highlighted\n" + Tree(Top()) + Log());
+			ClickShown("VitalsButton");
+			ClickShown("WeightButton");	// PageOrderMessage: Summary first in its section
+			Assert.True(StepUntil(() => TreatmentEntries()[0] == "SummaryEntryButton"), "Summary not moved: " + string.Join(",", TreatmentEntries()) + "\n" + Log());
+			Assert.Equal(new string[] { "SummaryEntryButton", "LabsEntryButton", "PlanEntryButton" }, TreatmentEntries());
+		}
+
+		[Fact]
+		public void BlockUntilEventsWaitsForAllItsEventsWithAndForAnyWithOr()
+		{
+			OpenCase("student3");
+			OpenPlan();
+			// AND: one of the two events is not enough, not even twice
+			ClickShown("WeightButton");
+			ClickShown("WeightButton");
+			for (int i = 0; i < 20; i++) { Host.Step(); Thread.Sleep(5); }
+			Assert.Equal("LabsEntryButton", TreatmentEntries()[0]);
+			ClickShown("VitalsButton");
+			Assert.True(StepUntil(() => TreatmentEntries()[0] == "SummaryEntryButton"), "AND did not fire: " + string.Join(",", TreatmentEntries()));
+			// OR: the second of its events alone is enough
+			Assert.False(Highlighted("SummaryEntryButton"));
+			ClickShown("WaterButton");
+			Assert.True(StepUntil(() => Highlighted("SummaryEntryButton")), "OR did not fire\n" + Log());
+		}
+
+		[Fact]
+		public void PopupAlertDismissHidesItAfterItsShowAnimationEnded()
+		{
+			OpenCase("student3");
+			OpenLabs();
+			ClickShown("DoneButton");
+			Assert.True(StepUntil(() => Shown("PopupAlert") != null), "no pop-up alert\n" + Log());
+			// the show animation (wall-clock driven) ends with the message and the button shown
+			Assert.True(StepUntil(() => Shown("PopupAlert") != null && Shown("PopupAlert").getWindowByName("Dismiss.cuiButton").Show), "the pop-up alert did not open\n" + Tree(Top()));
+			for (int i = 0; i < 30; i++) { Host.Step(); Thread.Sleep(10); }
+			Click(Visible(Shown("PopupAlert")).First(w => w.Name == "Dismiss.cuiButton"));
+			Assert.True(StepUntil(() => Shown("PopupAlert") == null), "the pop-up alert stayed\n" + Tree(Top()) + Log());
+			for (int i = 0; i < 100; i++) { Host.Step(); Thread.Sleep(10); }
+			Assert.True(Shown("PopupAlert") == null, "the pop-up alert came back\n" + Tree(Top()) + Log());
+		}
 	}
 }
