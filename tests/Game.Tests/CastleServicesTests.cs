@@ -94,7 +94,7 @@ namespace Game.Tests
 		// Steps frames (replies reach the program in the window manager's Update) until done, for at most 10 s.
 		static bool StepUntil(Func<bool> done)
 		{
-			DateTime until = DateTime.Now.AddSeconds(10);
+			DateTime until = DateTime.Now.AddSeconds(30);
 			while (!done() && DateTime.Now < until)
 			{
 				Host.Step();

@@ -210,5 +210,78 @@ namespace Game.Tests
 			QuestionAnswerModuleData kept = (QuestionAnswerModuleData)((ModuleModel)cyvinia.casestudy).getModuleDataByUID("sodiumAnswer");
 			Assert.Equal(new string[] { "0" }, kept.Revisions.Last());
 		}
+
+		[Fact]
+		public void WrittenResponseShowsSubmitOnlyForTextSendsItOnceAndLocks()
+		{
+			OpenCase("student3");
+			OpenQuiz("WrittenEntryButton", "QuizWritten");
+			Assert.Null(Shown("SubmitButton"));	// nothing written
+			TypeInto(Shown("TextField"), "   ");
+			Host.PressKey(KeyCode.Return);
+			Host.RunFrames(2);
+			Assert.Null(Shown("SubmitButton"));	// blanks are not an answer
+			TypeInto(Shown("TextField"), "Too fast a rise harms the brain");
+			Host.PressKey(KeyCode.Return);
+			Host.RunFrames(2);
+			ClickShown("SubmitButton");
+			Assert.Null(Shown("SubmitButton"));	// a single submit: locked once sent
+			Assert.True(StepUntil(() => sable.Received().Contains("osmosis.quiz.slowrise") && sable.Received().Contains("harms the brain")), "no written metric\n" + Log());
+		}
+
+		// press on the window, move in steps to the centre of the target, release there
+		static void DragTo(string name, string target)
+		{
+			cuiWindow w = Shown(name), to = Shown(target);
+			Vector2i from = w.getScreenPos() + w.Size / 2f, end = to.getScreenPos() + to.Size / 2f;
+			Host.MouseDown(from.x, from.y);
+			Host.RunFrames(1);
+			for (int i = 1; i <= 4; i++)
+			{
+				Host.MouseMove(from.x + (end.x - from.x) * i / 4, from.y + (end.y - from.y) * i / 4);
+				Host.Step();
+			}
+			Host.MouseUp(end.x, end.y);
+			Host.RunFrames(2);
+		}
+
+		[Fact]
+		public void DragNDropSubmitsOnceEverySlotIsFilledSendsBackWrongCardsAndGradesTheRightMatch()
+		{
+			OpenCase("student3");
+			OpenQuiz("MatchEntryButton", "QuizMatch");
+			Assert.Null(Shown("SubmitButton"));
+			Assert.Null(Shown("CorrectExplanation"));
+			DragTo("WaterCard", "ShrinkSlot");
+			Assert.Null(Shown("SubmitButton"));	// one slot still empty
+			DragTo("SaltCard", "SwellSlot");
+			ClickShown("SubmitButton");
+			Assert.NotNull(Shown("IncorrectExplanation"));
+			Assert.Null(Shown("SubmitButton"));	// both cards went back
+			Assert.False(sable.Received().Contains("osmosis.quiz.match"));
+
+			DragTo("WaterCard", "SwellSlot");
+			DragTo("SaltCard", "ShrinkSlot");
+			ClickShown("SubmitButton");
+			Assert.NotNull(Shown("CorrectExplanation"));
+			Assert.Null(Shown("IncorrectExplanation"));
+			Assert.True(StepUntil(() => sable.Received().Contains("osmosis.quiz.match")), "no match metric\n" + Log());
+		}
+		[Fact]
+		public void MultipleChoiceShowsSubmitOnceEveryQuestionIsAnsweredAndSendsEachAnswer()
+		{
+			OpenCase("student3");
+			OpenQuiz("ChoicesEntryButton", "QuizChoices");
+			Assert.Null(Shown("SubmitButton"));
+			ClickShown("Hypertonic");
+			Assert.Null(Shown("SubmitButton"));	// one question still open
+			ClickShown("IntoCells");
+			ClickShown("SubmitButton");
+			Assert.Null(Shown("SubmitButton"));
+			Assert.Equal(new string[] { "Wrong: low sodium means fewer solutes.", "Right: the cells swell." },
+				Visible(Shown("QuizChoices")).Where(w => w.Name == "Explanation").Select(Text).ToArray());
+			Assert.True(StepUntil(() => sable.Received().Contains("osmosis_tonicity") && sable.Received().Contains("hypertonic")
+				&& sable.Received().Contains("osmosis_shift")), "no choice metrics\n" + Log());
+		}
 	}
 }
