@@ -18,68 +18,13 @@ namespace Game.Tests
 {
 	// The case-study player (issue 7): CyviNia in the scene as Unity held it, against the Sable stand-in.
 	[Collection("Host")]
-	public class CaseTests : IDisposable
+	public class CaseTests : CaseSceneTests
 	{
-		// A quit shuts Castle's GameObject pool down for the rest of the process; a new start begins with it open.
-		class FreshGameObjectPool : cauGameObjectPool
+		public CaseTests(SableServerFixture sable) : base(sable, "c17_")
 		{
-			public static void Open()
-			{
-				shutdown = false;
-			}
-		}
-
-		SableServerFixture sable;
-		string dir;
-		double frameStep;
-		List<CastleSetup> setups = new List<CastleSetup>();
-
-		public CaseTests(SableServerFixture sable)
-		{
-			this.sable = sable;
-			Host.Reset();
-			frameStep = Host.FrameStep;
-			dir = Path.Combine(Path.GetTempPath(), "c17_" + Guid.NewGuid().ToString("N"));
-			Directory.CreateDirectory(dir);
-			Host.DataPath = dir;
-			Host.PersistentDataPath = Path.Combine(dir, "persistent");
-			Directory.CreateDirectory(Host.PersistentDataPath);
-			File.WriteAllText(Path.Combine(dir, "server.conf"), ServerConf(sable.Port));
-			string repo = Path.GetFullPath(Path.Combine(ThisFolder(), "..", ".."));
-			foreach (string root in new string[] { Path.Combine(repo, "001_Assets"), Path.Combine(repo, "002_Assets"), Path.Combine(repo, "003_Castle") })
-				if (Directory.Exists(root) && !Host.ResourceRoots.Contains(root))
-					Host.ResourceRoots.Add(root);
-		}
-
-		public void Dispose()
-		{
-			foreach (CastleSetup s in setups)
-			{
-				if (s.castleConnection is cmWebConnection_SableAPI_v2)
-					((cmWebConnection_SableAPI_v2)s.castleConnection).close();
-			}
-			Host.Reset();
-			FreshGameObjectPool.Open();
-			ForgetStaticListeners();
-			Host.FrameStep = frameStep;
-			try { Directory.Delete(dir, true); } catch (Exception) { }
 		}
 
 		#region scene and helpers
-
-		static string ThisFolder([CallerFilePath] string file = "")
-		{
-			return Path.GetDirectoryName(file);
-		}
-
-		static string ServerConf(int port)
-		{
-			string b = "http://127.0.0.1:" + port;
-			return "<cmConfiguration><Server>SABLEv2</Server>"
-				+ "<AuthenticationURL>" + b + "/api/v1/tokens</AuthenticationURL><AssignmentURL>" + b + "/api/v1/assignments</AssignmentURL>"
-				+ "<MetricURL>" + b + "/api/v1/metrics</MetricURL><ForgotPasswordURL>" + b + "/users/sign_in</ForgotPasswordURL>"
-				+ "<ProxyURL>none</ProxyURL><DataSaveURL>" + b + "/api/v1/metrics</DataSaveURL></cmConfiguration>";
-		}
 
 		// The boot's `case` scene (window manager, CastleSetup, CyviNia with its Inspector fields, in Unity's order).
 		// Start runs on the first frame; CyviNia counts its start down over 30 frames.
@@ -90,86 +35,10 @@ namespace Game.Tests
 			return GameObject.Find("CyviNia").GetComponent<CyviNia>();
 		}
 
-		// Steps frames (server replies reach the program in the window manager's Update) until done, for at most 15 s.
-		static bool StepUntil(Func<bool> done)
-		{
-			DateTime until = DateTime.Now.AddSeconds(15);
-			while (!done() && DateTime.Now < until)
-			{
-				Host.Step();
-				Thread.Sleep(5);
-			}
-			return done();
-		}
-
-		static cuiWindow Top()
-		{
-			cuiWindowManager_Unity mgr = cuiWindowManager_Unity.get();
-			Assert.True(mgr != null && mgr.getTopWindow() != null, "no window manager\n" + string.Join("\n", Host.GetLogLines()));
-			return mgr.getTopWindow();
-		}
-
-		// The visible window with that name, or null.
-		static cuiWindow Shown(string name)
-		{
-			return Visible(Top()).FirstOrDefault(w => w.Name == name);
-		}
-
-		static IEnumerable<cuiWindow> Visible(cuiWindow w)
-		{
-			if (!w.Show)
-				yield break;
-			yield return w;
-			foreach (cuiWindow c in w.SubWindows.ToArray())
-				foreach (cuiWindow v in Visible(c))
-					yield return v;
-		}
-
-		static void Click(cuiWindow w)
-		{
-			Vector2i c = w.getScreenPos() + w.Size / 2f;
-			Host.Click(c.x, c.y);
-			Host.RunFrames(2);
-		}
-
-		static void ClickShown(string name)
-		{
-			cuiWindow w = null;
-			Assert.True(StepUntil(() => (w = Shown(name)) != null), name + " is not shown\n" + Tree(Top()));
-			Click(w);
-		}
-
-		static void TypeInto(cuiWindow field, string text)
-		{
-			Click(field);
-			Click(field);
-			Host.TypeText(text);
-			Host.RunFrames(2);
-		}
-
 		static string Text(string name)
 		{
 			cuiWindow w = Shown(name);
 			return w is cuiTextControl ? ((cuiTextControl)w).Value : null;
-		}
-
-		static string Tree(cuiWindow w)
-		{
-			StringBuilder sb = new StringBuilder();
-			Tree(w, "", sb);
-			return sb.ToString();
-		}
-
-		static void Tree(cuiWindow w, string indent, StringBuilder sb)
-		{
-			if (!w.Show)
-				return;
-			sb.Append(indent + w.GetType().Name + " " + w.Name + " " + w.ScreenPos + " " + w.Size);
-			if (w is cuiTextControl)
-				sb.Append(" '" + ((cuiTextControl)w).Value + "'");
-			sb.Append("\n");
-			foreach (cuiWindow c in w.SubWindows)
-				Tree(c, indent + "  ", sb);
 		}
 
 		void SignIn(string user, string password)
@@ -189,11 +58,6 @@ namespace Game.Tests
 		static cuiButton.ButtonState State(string name)
 		{
 			return ((cuiButton)Shown(name)).State;
-		}
-
-		string Log()
-		{
-			return string.Join("\n", Host.GetLogLines());
 		}
 
 		JsonElement Received(string what)
