@@ -6,7 +6,7 @@ using UnityEngine;
 namespace Boot
 {
 	// dotnet run --project boot -- <scene> [--script FILE]: builds the scene and runs the commands of the script
-	// (or standard input), one a line: frames N | click X Y | key NAME | type TEXT | dump | quit.
+	// (or standard input), one a line: frames N | click X Y | drag X1 Y1 X2 Y2 | key NAME | type TEXT | dump | quit.
 	public static class Program
 	{
 		// Frames stepped after each command, so that replies and animations arrive.
@@ -52,6 +52,19 @@ namespace Boot
 				case "click":
 					string[] xy = arg.Split(' ');
 					Host.Click(float.Parse(xy[0]), float.Parse(xy[1]));
+					break;
+				case "drag":
+					// press, move in four steps, release at the second point
+					string[] d = arg.Split(' ');
+					float x0 = float.Parse(d[0]), y0 = float.Parse(d[1]), x1 = float.Parse(d[2]), y1 = float.Parse(d[3]);
+					Host.MouseDown(x0, y0);
+					Step(1);
+					for (int i = 1; i <= 4; i++)
+					{
+						Host.MouseMove(x0 + (x1 - x0) * i / 4, y0 + (y1 - y0) * i / 4);
+						Step(1);
+					}
+					Host.MouseUp(x1, y1);
 					break;
 				case "key":
 					Host.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), arg));

@@ -10,14 +10,15 @@ namespace Boot
 	// order Unity's script execution order would start them (window manager, CastleSetup, then the app root).
 	public static class Scenes
 	{
-		public static readonly string[] Names = { "book", "case", "login", "sim", "tools", "recorder", "player", "units" };
+		public static readonly string[] Names = { "book", "case", "login", "sim", "tools", "recorder", "player", "units", "music", "metrics", "casetester", "guidetester", "simmodule" };
 
 		// Builds the scene and runs its first frames (the Start messages). Returns the window manager: the book's
 		// holds many top windows; the login screen swaps the one top window of the single-window manager.
 		public static cuiWindowManager_Unity Build(string scene)
 		{
+			SimScene.Install();	// the host loads the scenes that Application.LoadLevelAdditive names
 			GameObject gui = new GameObject("Castle.Instance");
-			cuiWindowManager_Unity mgr = scene == "book" || scene == "case" ? gui.AddComponent<cuiWindowManagerMulti_Unity3DOrtho>() : gui.AddComponent<cuiWindowManager_Unity3DOrtho>();
+			cuiWindowManager_Unity mgr = scene == "book" || scene == "case" || scene == "simmodule" ? gui.AddComponent<cuiWindowManagerMulti_Unity3DOrtho>() : gui.AddComponent<cuiWindowManager_Unity3DOrtho>();
 			Host.Step();
 			CastleSetup sable = new GameObject("CastleSetup").AddComponent<CastleSetup>();
 			sable.connectAPI = cmConfiguration.ServerType.SABLEv2;
@@ -30,6 +31,8 @@ namespace Boot
 			}
 			else if (scene == "case")
 				CaseScene.Build((cuiWindowManagerMulti_Unity3DOrtho)mgr, sable);
+			else if (scene == "simmodule")
+				SimModuleScene.Build((cuiWindowManagerMulti_Unity3DOrtho)mgr, sable);
 			else if (scene == "login")
 			{
 				SableAuthStartup login = new GameObject("Login").AddComponent<SableAuthStartup>();
@@ -46,6 +49,14 @@ namespace Boot
 				mgr = ToolScenes.Player(mgr, sable);
 			else if (scene == "units")
 				ToolScenes.Units();
+			else if (scene == "music")
+				MusicScene.Build();
+			else if (scene == "metrics")
+				mgr = MusicScene.Metrics(mgr, sable);
+			else if (scene == "casetester")
+				TesterScenes.Case(mgr);
+			else if (scene == "guidetester")
+				TesterScenes.Guide(mgr);
 			else
 				throw new ArgumentException("unknown scene '" + scene + "' (scenes: " + string.Join(", ", Names) + ")");
 			Host.RunFrames(3);

@@ -8,14 +8,52 @@ namespace Boot
 	// components (audio, particles, animations, renderers, colliders) and the scripts with the values the Inspector
 	// held. Built under an inactive root and then activated, as Unity loads a scene: Awake/OnEnable run once every
 	// field is set, then Start in the order the components were added. The art is blank.
+	// The same content is the scene "BrainSim" that a sim module names (CyleTia.Sim.SimScene.SceneName): the host's
+	// Host.LevelLoader is LoadLevel, which builds it when Application.LoadLevelAdditive asks for it.
 	public static class SimScene
 	{
-		// The rig's top GameObject (a SimScene's TopGameObject).
+		// The Unity scene's name, and the name of its top GameObject.
+		public const string SceneName = "BrainSim";
+
+		// The rig of `boot sim` (the boot's dump shows it instead of a window tree).
 		public static GameObject Rig;
 
 		public static GameObject Build()
 		{
-			GameObject rig = new GameObject("BrainSim");
+			GameObject rig = BuildScene();
+			// The host's part for `boot sim` alone (the HUD's Administer and pause buttons are in the 002 case pages).
+			GameObject.Find("BrainSim/Treatments").AddComponent<Keys>();
+			Rig = rig;
+			return rig;
+		}
+
+		// The host's part of a fresh player: it loads the scenes that Application.LoadLevelAdditive names, and no sim
+		// module is known yet (the registry is static; tests build many players in one process).
+		public static void Install()
+		{
+			Host.LevelLoader = LoadLevel;
+			CyleTia.Sim.SimManager.Sims.Clear();
+		}
+
+		// Host.LevelLoader: builds the scene of that name, as Unity loads a scene file additively. Loaded from the case
+		// player, the scene mirrors Castle's effect volume and mute onto its sounds (SoundControlExtension).
+		public static void LoadLevel(string name)
+		{
+			if (name == SceneName)
+			{
+				BuildScene();
+				GameObject sounds = GameObject.Find(SceneName + "/BrainSoundManager");
+				sounds.AddComponent<SoundControlExtension>()._neuronSoundManager = sounds.GetComponent<soundManager>();
+				// a sim's play/pause/stop drive the animation controller on the scene's top GameObject
+				GameObject.Find(SceneName).AddComponent<CyleTia.Sim.SimAnimationController>().defaultAnimation = "CameraSway";
+			}
+			else
+				Debug.LogError("Level '" + name + "' (-1) couldn't be loaded because it has not been added to the build settings.");
+		}
+
+		static GameObject BuildScene()
+		{
+			GameObject rig = new GameObject(SceneName);
 			rig.SetActive(false);
 
 			Camera mainCamera = Child(rig, "Main Camera").AddComponent<Camera>();
@@ -142,11 +180,7 @@ namespace Boot
 			epi.BrainSoundManager = sm;
 			epi.mainCamera = mainCamera;
 
-			// The host's part for `boot sim` alone (the HUD's Administer and pause buttons are in the 002 case pages).
-			treatments.AddComponent<Keys>();
-
 			rig.SetActive(true);
-			Rig = rig;
 			return rig;
 		}
 

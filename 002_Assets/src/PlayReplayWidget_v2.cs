@@ -251,7 +251,7 @@ namespace CyleTia.Widgets
                 replayButton = value;
                 if (replayButton != null)
                 {
-                    ReplayButtonPath = TopWindow.getPathToAnyRelative(replayButton);
+                    ReplayButtonPath = TopWindow.Parent.getPathToAnyRelative(replayButton); // mend: find*Button reads the path from TopWindow.Parent
                 }
                 else
                 {
@@ -275,7 +275,7 @@ namespace CyleTia.Widgets
                 nextButton = value;
                 if (nextButton != null)
                 {
-                    NextButtonPath = TopWindow.getPathToAnyRelative(nextButton);
+                    NextButtonPath = TopWindow.Parent.getPathToAnyRelative(nextButton); // mend: find*Button reads the path from TopWindow.Parent
                 }
                 else
                 {
@@ -299,7 +299,7 @@ namespace CyleTia.Widgets
                 prevButton = value;
                 if (prevButton != null)
                 {
-                    PrevButtonPath = TopWindow.getPathToAnyRelative(prevButton);
+                    PrevButtonPath = TopWindow.Parent.getPathToAnyRelative(prevButton); // mend: find*Button reads the path from TopWindow.Parent
                 }
                 else
                 {
@@ -323,7 +323,7 @@ namespace CyleTia.Widgets
                 resetButton = value;
                 if (resetButton != null)
                 {
-                    ResetButtonPath = TopWindow.getPathToAnyRelative(resetButton);
+                    ResetButtonPath = TopWindow.Parent.getPathToAnyRelative(resetButton); // mend: find*Button reads the path from TopWindow.Parent
                 }
                 else
                 {

@@ -164,6 +164,7 @@ namespace CyleTia.Widgets
             {
                 ResetCondition.resolve(ObservableEventPathResolverDel);
             }
+            controller = new PlayerController_v2(this); // mend: nothing listened to the resolved conditions
         }
         #endregion
         #region Utilities

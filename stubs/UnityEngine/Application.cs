@@ -1,4 +1,6 @@
-// A plain stand-in for Unity's Application: paths set by the host, Quit/CancelQuit with OnApplicationQuit, OpenURL, LoadLevel and LoadLevelAdditive only log.
+// A plain stand-in for Unity's Application: paths set by the host, Quit/CancelQuit with OnApplicationQuit, OpenURL logs,
+// LoadLevel only logs. LoadLevelAdditive hands the scene name to the host's part, Host.LevelLoader (the scenes are not
+// files here: the host builds their content in code), at the start of the next frame, as Unity loads a level.
 namespace UnityEngine
 {
 	public static class Application
@@ -42,10 +44,11 @@ namespace UnityEngine
 			s_LoadedLevel = index;
 		}
 
-		// Scenes are built by the host; this only logs the request.
+		// Scenes are built by the host (Host.LevelLoader); without a loader this only logs the request.
 		public static void LoadLevelAdditive(string name)
 		{
 			Debug.Log("LoadLevelAdditive: " + name);
+			Host.s_LevelsToLoad.Add(name);
 		}
 
 		public static void OpenURL(string url)

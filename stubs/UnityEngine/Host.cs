@@ -21,6 +21,8 @@ namespace UnityEngine
 		static string s_PersistentDataPath;
 		static Vector2 s_MouseGUI;
 		internal static bool s_QuitRequested;
+		// Scenes asked for by Application.LoadLevelAdditive, loaded at the start of the next Step().
+		internal static readonly List<string> s_LevelsToLoad = new List<string>();
 		// Where each mouse button last went down (GUI coordinates), for GUI.Button.
 		internal static readonly Vector2[] s_MouseDownGUI = new Vector2[7];
 
@@ -74,6 +76,10 @@ namespace UnityEngine
 		{
 			get { return s_ResourceRoots; }
 		}
+
+		// The host's part of Application.LoadLevelAdditive: builds the content of the scene of that name (Unity would load
+		// the scene file). Called at the start of the Step() after the request; Reset() clears it.
+		public static Action<string> LevelLoader { get; set; }
 
 		// Set when Application.Quit() was called and no script cancelled it.
 		public static bool QuitRequested
@@ -274,6 +280,7 @@ namespace UnityEngine
 			Time.s_DeltaTime = (float)delta;
 			Time.s_Time += delta;
 			ApplyInput();
+			LoadLevels();
 
 			foreach (MonoBehaviour mb in s_Behaviours.ToArray())
 			{
@@ -310,6 +317,17 @@ namespace UnityEngine
 			FlushDestroyQueue();
 			Input.EndFrame();
 			s_FrameEvents.Clear();
+		}
+
+		static void LoadLevels()
+		{
+			string[] levels = s_LevelsToLoad.ToArray();
+			s_LevelsToLoad.Clear();
+			foreach (string level in levels)
+			{
+				if (LevelLoader != null)
+					LevelLoader(level);
+			}
 		}
 
 		// OnMouseOver each frame to the scripts of the nearest collider under the mouse (seen through Camera.main),
@@ -531,6 +549,8 @@ namespace UnityEngine
 			s_DestroyQueue.Clear();
 			s_PendingEvents.Clear();
 			s_Typed.Clear();
+			s_LevelsToLoad.Clear();
+			LevelLoader = null;
 			s_MouseOver = null;
 			s_FrameEvents.Clear();
 			s_FixedAccumulator = 0;

@@ -34,6 +34,12 @@ namespace Game.Tests
 		{
 			this.sable = sable;
 			Host.Reset();
+			// a fresh program: the sound manager, the metric manager and the project read from Resources (plain statics) keep
+			// nothing of an earlier test's scene; the level loader as the boot sets it, no sims of earlier case scenes of this process
+			typeof(Castle.Utilities.casSoundManager_Unity).GetField("inst", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+			typeof(cmManager).GetField("cm", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+			typeof(ProjectController).GetField("resourceProject", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+			Boot.SimScene.Install();
 			frameStep = Host.FrameStep;
 			dir = Path.Combine(Path.GetTempPath(), prefix + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(dir);
@@ -59,6 +65,8 @@ namespace Game.Tests
 					((cmWebConnection_SableAPI_v2)s.castleConnection).close();
 			}
 			Host.Reset();
+			CyleTia.Sim.SimManager.Sims.Clear();
+			CyleTia.Sim.SimController.inst.Clear();
 			FreshGameObjectPool.Open();
 			typeof(cuiButton).GetField("onButtonAction", BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public).SetValue(null, null);
 			typeof(cuiTextControl).GetField("onAllAnchorPick", BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public).SetValue(null, null);
@@ -97,7 +105,18 @@ namespace Game.Tests
 			ClickShown("StandardButton");
 			ClickShown("SubmitButton");
 			Assert.True(StepUntil(() => Shown("SimpleCaseStudyView") != null && Shown("CaseIntro") != null), "the case did not open\n" + Tree(Top()) + Log());
+			// metrics given before the server numbers the attempt wait in the saved packets: answer once it has
+			Assert.True(StepUntil(() => Log().Contains("handleRequestAssignmentID SUCCESS")), "no assignment attempt\n" + Log());
 			return cyvinia;
+		}
+
+		// Opens a page through the progress bar: its section (unless null), then its entry button.
+		protected static void OpenPage(string section, string entry, string page)
+		{
+			if (section != null)
+				ClickShown(section);
+			ClickShown(entry);
+			Assert.True(StepUntil(() => Shown(page) != null), page + " did not open\n" + Tree(Top()) + Log());
 		}
 
 		protected static bool StepUntil(Func<bool> done)

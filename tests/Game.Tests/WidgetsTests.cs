@@ -26,9 +26,7 @@ namespace Game.Tests
 		static void OpenQuiz(string entry, string page)
 		{
 			ClickShown("Dismiss.cuiButton");	// the sync-tutorial pop-up
-			ClickShown("QuizSection");
-			ClickShown(entry);
-			Assert.True(StepUntil(() => Shown(page) != null), page + " did not open\n" + Tree(Top()) + Log());
+			OpenPage("QuizSection", entry, page);
 		}
 
 		[Fact]

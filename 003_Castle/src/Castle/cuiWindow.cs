@@ -60,10 +60,11 @@ namespace Castle {
 		}
 
 		public static cuiWindow makeWindow(cuiWindow parent, string name = "") {
-			if (Defines.UseCastleImpl == Defines.CastleImplementation.UNITY3D) {
-				return cuiWindow_Unity3D.makeWindow_Unity3D(parent, name);
+			cuiWindow window = Defines.UseCastleImpl == Defines.CastleImplementation.UNITY3D ? cuiWindow_Unity3D.makeWindow_Unity3D(parent, name) : new cuiWindow(parent, name);
+			if (parent != null && parent.windowManager != null) {
+				window.WindowManager = parent.windowManager;	// built: it joins its parent's manager at once
 			}
-			return new cuiWindow(parent, name);
+			return window;
 		}
 		#endregion
 

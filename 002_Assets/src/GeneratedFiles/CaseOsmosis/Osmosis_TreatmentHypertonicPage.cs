@@ -8,7 +8,7 @@ using Castle.Serialization;
 using CyleTia;
 
 [System.Xml.Serialization.XmlTypeAttribute("Osmosis_TreatmentHypertonicPage")]
-public class Osmosis_TreatmentHypertonicPage : global::CyleTia.Page
+public class Osmosis_TreatmentHypertonicPage : global::CyleTia.Case.Page
 {
     
     public global::Castle.Generics.ObjectPath PrioritizedTreatmentDataPath = new global::Castle.Generics.ObjectPath();

@@ -162,7 +162,7 @@ namespace CyleTia
 
 			if (widget.Hide_BlockForSec > 0f)
 			{
-				timer = new SimpleMainThreadTimer(widget.Hide_BlockForSec, widget.Hide);
+				timer = new SimpleMainThreadTimer(widget.Hide_BlockForSec, delegate() { widget.Hide(); widget.Done.fire(widget); });
 				timer.start();
 			}
 			else if (widget.Hide_BlockForSec == 0f)

@@ -13,7 +13,7 @@ using Castle.CyleTia.Data.Comparison;
 namespace CyleTia.Widgets
 {
     [XmlTypeAttribute("CyleTia.Widgets.PopUpWidget")]
-    public class PopUpWidget : Widget, iPopupWidget, LayoutModel, iLayoutContainedObject
+    public class PopUpWidget : Widget, iPopupWidget, LayoutModel, iLayoutContainedObject, WidgetWithViews
     {
         [XmlIgnoreAttribute]
         public PopUpController Controller;

@@ -105,6 +105,7 @@ namespace CyleTia.Widgets
 			this.widget = widget;
 
 			this.widget.TopWindow.onWindowShowTrue += OnShow;
+			if(this.widget.TopWindow.WindowShow) OnShow(this.widget.TopWindow); // mend: a widget shown at start was never wired
 
 			if(this.widget.AnimatedController != null)
 			{
@@ -130,6 +131,7 @@ namespace CyleTia.Widgets
 			if(widget.PlayButton != null)
 			{
 				widget.PlayButton.Show = true;
+				widget.PlayButton.onReleaseDelegate -= play; // mend: each show added the handler again (one click played N times)
 				widget.PlayButton.onReleaseDelegate += play; 
 			}
 			

@@ -16,7 +16,7 @@ namespace CyleTia
     using System.Linq;
 
 	[XmlType("CyleTia.QuestionAnswerWidget")]
-	public class QuestionAnswerWidget : Widget, GeneratedLayout, Castle.Layouts.LayoutModel
+	public class QuestionAnswerWidget : Widget, GeneratedLayout, WidgetWithViews, Castle.Layouts.LayoutModel
     {
 		// variables
 		public QuestionAnswerData data = new QuestionAnswerData();

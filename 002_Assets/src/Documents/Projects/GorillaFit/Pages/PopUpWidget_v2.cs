@@ -120,6 +120,7 @@ namespace CyleTia.Widgets
 			}
 			
 			isShowing = false;
+			shown = true;
 
 			if( animator != null )
 			{

@@ -117,6 +117,7 @@ namespace CyleTia.Guide
             miniLegend.setGraphic(cuiButton.ButtonState.OnHover, cuiColorWindow.makeColorWindow(miniLegend, "00000090", "hover"));
             miniLegend.getGraphic(cuiButton.ButtonState.OnHover).sizeRelativeToParent(1f, 1f);
             miniLegend.RelativeSize = new Vector2f(1f, 1f);
+            miniLegend.ExtendWindowToFitText = WindowDimension.HEIGHT; // keep the size relative to the mini window, not to the (empty) text
             miniLegend.onReleaseDelegate += ShowFullLegendFromProgressBar;
         }
 
@@ -180,6 +181,7 @@ namespace CyleTia.Guide
             //clicking on the minified legend will show the full legend
             cuiButton popoutMiniLegendButton = cuiButton.makeButton(popoutMiniLegend);
             popoutMiniLegendButton.RelativeSize = new Vector2f(1f, 1f);
+            popoutMiniLegendButton.ExtendWindowToFitText = WindowDimension.HEIGHT; // keep the size relative to its window, not to the (empty) text
             popoutMiniLegendButton.onReleaseDelegate += ShowFullLegendFromPopOutMiniLegend;
         }
 

@@ -22,8 +22,8 @@ namespace Castle
 		private bool				useScreenRelativePadding= false;
 		private RelativeOptions		sizeOptions				= RelativeOptions.NONE;
 		private RelativeOptions		posOptions				= RelativeOptions.NONE;
-		private Vector2f			size;
-		private Vector2f			pos;
+		private Vector2f			size = new Vector2f(0, 0);	// Vector2f is a class here: unset is (0,0), as Unity's struct was
+		private Vector2f			pos = new Vector2f(0, 0);
 
 		public enum RelativeOptions
 		{

@@ -389,7 +389,7 @@ namespace Castle
 					{
 						float length= this.currentAnimationState.length - this.PlayDelayMS;
 						
-						if(this.currentAnimationState.speed > 0)
+						if(this.currentAnimationState.speed >= 0) // mend: a paused state (speed 0) read as played backwards
 							return (currentAnimationState.time - this.PlayDelayMS) /length;
 						else
 							return	(length - (currentAnimationState.time - this.PlayDelayMS)) / length;
