@@ -163,7 +163,6 @@ namespace Game.Tests
 			finally
 			{
 				Directory.SetCurrentDirectory(cwd);
-				Host.LevelLoader = null;
 			}
 		}
 
@@ -192,7 +191,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void GuidePageTesterOpensItsPageAndSavesTheGuide()
+		public void GuidePageTesterOpensItsPageSavesTheGuideAndLoadsItBack()
 		{
 			Tester("guidetester");
 			Assert.True(StepUntil(() => Shown("GuideTreatment") != null), "the tester did not open the guide page\n" + Tree(Top()) + Log());
@@ -202,6 +201,10 @@ namespace Game.Tests
 			Assert.True(File.Exists(saved), "no saved guide\n" + Log());
 			CyleTia.Guide.Guide guide = cauSerializer.deserializeFromFile<CyleTia.Guide.Guide>(saved);
 			Assert.Equal(new string[] { "Welcome", "Solutions", "Treatment" }, guide.Sections.SelectMany(s => s.Pages).Select(p => p.Name).Take(3).ToArray());
+			File.WriteAllText(saved, File.ReadAllText(saved).Replace("GuidePages/GuideTreatment.xml", "GuidePages/GuideWelcome.xml"));
+			ClickGUI(350, 12);	// Load Guide: the page of the file
+			Assert.True(StepUntil(() => Shown("GuideWelcome") != null), "the loaded guide was not shown\n" + Tree(Top()) + Log());
+			Assert.Null(Shown("GuideTreatment"));
 		}
 	}
 }
