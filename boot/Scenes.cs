@@ -32,7 +32,7 @@ namespace Boot
 			else if (scene == "case")
 				CaseScene.Build((cuiWindowManagerMulti_Unity3DOrtho)mgr, sable);
 			else if (scene == "simmodule")
-				SimModuleScene.Build((cuiWindowManagerMulti_Unity3DOrtho)mgr, sable);
+				CaseScene.Build((cuiWindowManagerMulti_Unity3DOrtho)mgr, sable, CyleTia.Module.PlayerType.SimModule);
 			else if (scene == "login")
 			{
 				SableAuthStartup login = new GameObject("Login").AddComponent<SableAuthStartup>();
