@@ -1,12 +1,11 @@
 using System;
-using Castle;
 using UnityEngine;
 
 namespace Boot
 {
 	// The music scene: the MusicManager with the Inspector's fields (its music source, two effect sources, the songs'
-	// Resources folder, the menu and HUD effect clips) and the DebugMetricLogger; and the metrics scene: the case scene
-	// with the DebugMetricLogger, which writes every metric the case sends to <dataPath>/../Temp/<game>_DEBUG.session.
+	// Resources folder, the menu and HUD effect clips) and the DebugMetricLogger, which writes every metric sent while
+	// it is in the scene to <dataPath>/../Temp/<game>_DEBUG.session (the metrics scene adds it to the case scene).
 	public static class MusicScene
 	{
 		public static void Build()
@@ -23,18 +22,6 @@ namespace Boot
 			manager.menuFX = new AudioClip[] { Resources.Load<AudioClip>("Sounds/Menu/Menu0"), Resources.Load<AudioClip>("Sounds/Menu/Menu1"), Resources.Load<AudioClip>("Sounds/Menu/Menu2") };
 			new GameObject("DebugMetricLogger").AddComponent<DebugMetricLogger>();
 			new GameObject("MusicKeys").AddComponent<MusicKeys>();
-		}
-
-		// The case scene needs the multi-window manager, which takes the place of the single-window one Scenes.Build added.
-		public static cuiWindowManager_Unity Metrics(cuiWindowManager_Unity single, CastleSetup sable)
-		{
-			GameObject gui = single.gameObject;
-			UnityEngine.Object.DestroyImmediate(single);
-			cuiWindowManagerMulti_Unity3DOrtho mgr = gui.AddComponent<cuiWindowManagerMulti_Unity3DOrtho>();
-			Host.Step();
-			CaseScene.Build(mgr, sable);
-			new GameObject("DebugMetricLogger").AddComponent<DebugMetricLogger>();
-			return mgr;
 		}
 	}
 }

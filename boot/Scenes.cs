@@ -18,7 +18,7 @@ namespace Boot
 		{
 			SimScene.Install();	// the host loads the scenes that Application.LoadLevelAdditive names
 			GameObject gui = new GameObject("Castle.Instance");
-			cuiWindowManager_Unity mgr = scene == "book" || scene == "case" || scene == "simmodule" ? gui.AddComponent<cuiWindowManagerMulti_Unity3DOrtho>() : gui.AddComponent<cuiWindowManager_Unity3DOrtho>();
+			cuiWindowManager_Unity mgr = scene == "book" || scene == "case" || scene == "simmodule" || scene == "metrics" ? gui.AddComponent<cuiWindowManagerMulti_Unity3DOrtho>() : gui.AddComponent<cuiWindowManager_Unity3DOrtho>();
 			Host.Step();
 			CastleSetup sable = new GameObject("CastleSetup").AddComponent<CastleSetup>();
 			sable.connectAPI = cmConfiguration.ServerType.SABLEv2;
@@ -52,7 +52,10 @@ namespace Boot
 			else if (scene == "music")
 				MusicScene.Build();
 			else if (scene == "metrics")
-				mgr = MusicScene.Metrics(mgr, sable);
+			{
+				CaseScene.Build((cuiWindowManagerMulti_Unity3DOrtho)mgr, sable);
+				new GameObject("DebugMetricLogger").AddComponent<DebugMetricLogger>();
+			}
 			else if (scene == "casetester")
 				TesterScenes.Case(mgr);
 			else if (scene == "guidetester")

@@ -184,7 +184,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void GlobalGlossaryPanelListsItsEntriesAndAClickOrAKeywordShowsTheDefinition()
+		public void GlobalGlossaryPanelListsItsEntriesAndASecondClickOrAKeywordShowsTheDefinition()
 		{
 			GameObject gui = new GameObject("Castle.Instance");
 			cuiWindowManagerMulti_Unity3DOrtho mgr = gui.AddComponent<cuiWindowManagerMulti_Unity3DOrtho>();
@@ -203,10 +203,13 @@ namespace Game.Tests
 			Assert.Equal(new string[] { "Osmosis", "Sodium" }, terms.Select(b => Text(b.getWindowByName("TermText"))).ToArray());
 			Assert.True(terms[0].getScreenPos().y + terms[0].Size.y <= terms[1].getScreenPos().y, "the terms overlap");
 
+			Click(terms[1]);	// a click selects the term (the radio button sends its release on the second click), a second opens it
+			Assert.NotEqual("Sodium", Text(Shown("DefinitionTitle")));
 			Click(terms[1]);
 			Assert.Equal("Sodium", Text(Shown("DefinitionTitle")));
 			Assert.Equal(new string[] { "The main solute outside the cells." }, Visible(Shown("DefinitionTextFrame")).OfType<cuiLabel>().Select(l => Text(l)).ToArray());
 			Assert.Equal("sodium", panel.CurrentTerm);
+			Click(terms[0]);
 			Click(terms[0]);
 			Assert.Equal("Osmosis", Text(Shown("DefinitionTitle")));
 			Assert.Equal(new string[] { "Water moving across a membrane." }, Visible(Shown("DefinitionTextFrame")).OfType<cuiLabel>().Select(l => Text(l)).ToArray());

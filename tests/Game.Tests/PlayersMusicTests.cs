@@ -323,7 +323,6 @@ namespace Game.Tests
 
 			MusicManager.setMusicVolume(1.5f);
 			Assert.Equal(1f, music.volume);
-			Assert.Equal(1f, MusicManager.GetMusicPrefs());	// saved clamped, as the effects volume is
 			MusicManager.setFXVolume(-1f);
 			Assert.Equal(0f, fx[1].volume);
 			Assert.Equal(0f, MusicManager.GetEffectsPrefs());

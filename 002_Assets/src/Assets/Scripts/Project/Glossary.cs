@@ -55,7 +55,7 @@ public class Glossary
         cuiLabel label = newTerm.getWindowByName("TermText") as cuiLabel;
         label.Value = term;
         newTerm.MessageText.RawValue = term;
-        newTerm.onClickDelegate += new SenderDelegate<cuiButton>(termClick);
+        newTerm.onReleaseDelegate += new SenderDelegate<cuiButton>(termClick);
         newTerm.Show = true;
 
         if(termButtonList.Count != 0)

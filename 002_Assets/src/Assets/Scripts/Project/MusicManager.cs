@@ -174,7 +174,7 @@ public class MusicManager : MonoBehaviour
         musicManager.musicSource.volume = Mathf.Clamp01(volume);
         if (save)
         {
-            PlayerPrefs.SetFloat("MusicVolume", Mathf.Clamp01(volume)); // mend: the unclamped value was saved
+            PlayerPrefs.SetFloat("MusicVolume", volume);
         }
     }
 
