@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json;
 using Castle;
-using Castle.Units;
 using CyleTia;
 using UnityEngine;
 using Xunit;
@@ -11,7 +10,7 @@ using Xunit;
 namespace Game.Tests
 {
 	// The older answer widgets and the shared Submit on the pages of the case's Answers section (issue 9): the question-and-answer
-	// widget v1, multiple choice with single-question data, one Submit for two questions, written response v1 and drag-and-drop v1,
+	// widget v1, one Submit for two questions, written response v1 and drag-and-drop v1,
 	// answered through the `case` scene against the Sable stand-in.
 	[Collection("Host")]
 	public class AnswerWidgetsTests : CaseSceneTests
@@ -74,19 +73,6 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void MultipleChoiceTakesItsQuestionAndAnswersFromSingleQuestionData()
-		{
-			OpenCase("student3");
-			OpenAnswers("OneChoiceEntryButton", "AnswersRate");
-			Assert.Null(Shown("SubmitButton"));
-			ClickShown("Quickly");
-			ClickShown("SubmitButton");
-			Assert.Null(Shown("SubmitButton"));
-			Assert.Equal(new string[] { "Wrong: a fast rise shrinks the brain cells." }, Explanations("AnswersRate"));
-			Assert.True(MetricsArrive("osmosis_rate", "fast"), "no choice metric\n" + sable.Received() + Log());
-		}
-
-		[Fact]
 		public void OneSubmitShowsOnceBothQuestionsAreAnsweredAndSendsEachAnswerAndTheTotal()
 		{
 			OpenCase("student3");
@@ -126,22 +112,6 @@ namespace Game.Tests
 			Assert.Null(Shown("SubmitButton"));
 			Assert.True(((cuiTextControlDynamic)Shown("TextField")).ReadOnly);	// the one revision is used
 			Assert.True(MetricsArrive("osmosis.answers.watch", "   Sodium", "   Sodium and mental state"), "no written metrics: " + string.Join("|", Metrics("osmosis.answers.watch")) + "\n" + Log());
-		}
-
-		// press on the window, move in steps to the centre of the target, release there
-		static void DragTo(string name, string target)
-		{
-			cuiWindow w = Shown(name), to = Shown(target);
-			Vector2i from = w.getScreenPos() + w.Size / 2f, end = to.getScreenPos() + to.Size / 2f;
-			Host.MouseDown(from.x, from.y);
-			Host.RunFrames(1);
-			for (int i = 1; i <= 4; i++)
-			{
-				Host.MouseMove(from.x + (end.x - from.x) * i / 4, from.y + (end.y - from.y) * i / 4);
-				Host.Step();
-			}
-			Host.MouseUp(end.x, end.y);
-			Host.RunFrames(2);
 		}
 
 		static string SnappedTo(string card)

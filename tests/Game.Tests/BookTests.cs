@@ -1,12 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Runtime.CompilerServices;
 using System.Threading;
 using Boot;
 using Castle;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.TestScene;
 
 namespace Game.Tests
 {
@@ -15,16 +15,6 @@ namespace Game.Tests
 	[Collection("Host")]
 	public class BookTests : IDisposable
 	{
-		// The game-object pool refuses to work after OnApplicationQuit (in Unity the player has ended then): the next
-		// scene in this process starts from a fresh pool.
-		class FreshPool : cauGameObjectPool
-		{
-			public static void Forget()
-			{
-				shutdown = false;
-			}
-		}
-
 		SableServerFixture sable;
 		string dir;
 		cuiWindowManager_Unity mgr;
@@ -39,11 +29,7 @@ namespace Game.Tests
 			Host.DataPath = dir;
 			Host.PersistentDataPath = Path.Combine(dir, "persistent");
 			Directory.CreateDirectory(Host.PersistentDataPath);
-			string b = sable.BaseURL;
-			File.WriteAllText(Path.Combine(dir, "server.conf"), "<cmConfiguration><Server>SABLEv2</Server><ServerURL>" + b + "</ServerURL>"
-				+ "<AuthenticationURL>" + b + "/api/v1/tokens</AuthenticationURL><AssignmentURL>" + b + "/api/v1/assignments</AssignmentURL>"
-				+ "<MetricURL>" + b + "/api/v1/metrics</MetricURL><ForgotPasswordURL>" + b + "/users/sign_in</ForgotPasswordURL>"
-				+ "<ProxyURL>none</ProxyURL><DataSaveURL>" + b + "/api/v1/metrics</DataSaveURL></cmConfiguration>");
+			File.WriteAllText(Path.Combine(dir, "server.conf"), ServerConf("SABLEv2", sable.Port));
 			mgr = Scenes.Build("book");
 		}
 
@@ -52,26 +38,8 @@ namespace Game.Tests
 			if (CastleSetup.inst != null && CastleSetup.inst.castleConnection is cmWebConnection_SableAPI_v2)
 				((cmWebConnection_SableAPI_v2)CastleSetup.inst.castleConnection).close();
 			Host.Reset();
-			FreshPool.Forget();
+			OpenPool();
 			try { Directory.Delete(dir, true); } catch (Exception) { }
-		}
-
-		// The repository: the boot's script, and the three parts whose Resources folders hold the data.
-		static string RepositoryFolder([CallerFilePath] string file = "")
-		{
-			return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(file), "..", ".."));
-		}
-
-		// When the tests are built outside the repository the stand-in does not find the parts' Resources folders by itself;
-		// they must be known before any test loads a resource (Castle keeps some, e.g. its materials, in statics).
-		[ModuleInitializer]
-		internal static void FindTheParts()
-		{
-			foreach (string part in new string[] { "001_Assets", "002_Assets", "003_Castle" })
-			{
-				if (!Host.ResourceRoots.Contains(Path.Combine(RepositoryFolder(), part)))
-					Host.ResourceRoots.Add(Path.Combine(RepositoryFolder(), part));
-			}
 		}
 
 		bool Shown(string window)

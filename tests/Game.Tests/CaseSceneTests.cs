@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.CompilerServices;
 using System.Text;
 using System.Threading;
 using Castle;
@@ -11,20 +10,13 @@ using Castle.Units;
 using CyleTia;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.TestScene;
 
 namespace Game.Tests
 {
 	// The signed-in `case` scene that the module and widget tests share: built as the boot builds it, against the Sable stand-in.
 	public abstract class CaseSceneTests : IDisposable
 	{
-		protected class FreshGameObjectPool : cauGameObjectPool
-		{
-			public static void Open()
-			{
-				shutdown = false;
-			}
-		}
-
 		protected SableServerFixture sable;
 		protected string dir;
 		double frameStep;
@@ -46,15 +38,7 @@ namespace Game.Tests
 			Host.DataPath = dir;
 			Host.PersistentDataPath = Path.Combine(dir, "persistent");
 			Directory.CreateDirectory(Host.PersistentDataPath);
-			string b = "http://127.0.0.1:" + sable.Port;
-			File.WriteAllText(Path.Combine(dir, "server.conf"), "<cmConfiguration><Server>SABLEv2</Server>"
-				+ "<AuthenticationURL>" + b + "/api/v1/tokens</AuthenticationURL><AssignmentURL>" + b + "/api/v1/assignments</AssignmentURL>"
-				+ "<MetricURL>" + b + "/api/v1/metrics</MetricURL><ForgotPasswordURL>" + b + "/users/sign_in</ForgotPasswordURL>"
-				+ "<ProxyURL>none</ProxyURL><DataSaveURL>" + b + "/api/v1/metrics</DataSaveURL></cmConfiguration>");
-			string repo = Path.GetFullPath(Path.Combine(ThisFolder(), "..", ".."));
-			foreach (string root in new string[] { Path.Combine(repo, "001_Assets"), Path.Combine(repo, "002_Assets"), Path.Combine(repo, "003_Castle") })
-				if (Directory.Exists(root) && !Host.ResourceRoots.Contains(root))
-					Host.ResourceRoots.Add(root);
+			File.WriteAllText(Path.Combine(dir, "server.conf"), ServerConf("SABLEv2", sable.Port));
 		}
 
 		public void Dispose()
@@ -67,16 +51,11 @@ namespace Game.Tests
 			Host.Reset();
 			CyleTia.Sim.SimManager.Sims.Clear();
 			CyleTia.Sim.SimController.inst.Clear();
-			FreshGameObjectPool.Open();
+			OpenPool();
 			typeof(cuiButton).GetField("onButtonAction", BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public).SetValue(null, null);
 			typeof(cuiTextControl).GetField("onAllAnchorPick", BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public).SetValue(null, null);
 			Host.FrameStep = frameStep;
 			try { Directory.Delete(dir, true); } catch (Exception) { }
-		}
-
-		protected static string ThisFolder([CallerFilePath] string file = "")
-		{
-			return Path.GetDirectoryName(file);
 		}
 
 		// The `case` scene as CaseTests builds it, signed in with one course section and the Standard track: the case is open.
@@ -164,6 +143,22 @@ namespace Game.Tests
 			cuiWindow w = null;
 			Assert.True(StepUntil(() => (w = Shown(name)) != null), name + " is not shown\n" + Tree(Top()));
 			Click(w);
+		}
+
+		// press on the window, move in steps to the centre of the target, release there
+		protected static void DragTo(string name, string target)
+		{
+			cuiWindow w = Shown(name), to = Shown(target);
+			Vector2i from = w.getScreenPos() + w.Size / 2f, end = to.getScreenPos() + to.Size / 2f;
+			Host.MouseDown(from.x, from.y);
+			Host.RunFrames(1);
+			for (int i = 1; i <= 4; i++)
+			{
+				Host.MouseMove(from.x + (end.x - from.x) * i / 4, from.y + (end.y - from.y) * i / 4);
+				Host.Step();
+			}
+			Host.MouseUp(end.x, end.y);
+			Host.RunFrames(2);
 		}
 
 		protected static void TypeInto(cuiWindow field, string text)

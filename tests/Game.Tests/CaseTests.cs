@@ -13,6 +13,7 @@ using Castle;
 using CyleTia;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.TestScene;
 
 namespace Game.Tests
 {
@@ -104,7 +105,7 @@ namespace Game.Tests
 			}
 			setups.Clear();
 			Host.Reset();
-			FreshGameObjectPool.Open();
+			OpenPool();
 			ForgetStaticListeners();
 		}
 

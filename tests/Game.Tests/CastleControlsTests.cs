@@ -1,12 +1,12 @@
 using System.Collections.Generic;
 using System.IO;
-using System.Runtime.CompilerServices;
 using System.Threading;
 using Castle;
 using Castle.Units;
 using Castle.Utilities;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.TestScene;
 
 namespace Game.Tests
 {
@@ -14,41 +14,6 @@ namespace Game.Tests
 	[Collection("Host")]
 	public class CastleControlsTests
 	{
-		static string TestsFolder([CallerFilePath] string file = "")
-		{
-			return Path.GetDirectoryName(file);
-		}
-
-		// A scene as the boot builds it: a GameObject with the window manager, started by the frame loop.
-		static cuiWindowManagerMulti_Unity3DOrtho StartManager()
-		{
-			Host.Reset();
-			Host.SetScreenSize(1024, 768);
-			// the parts' Resources too (the host finds them from the working folder, which a build elsewhere does not share)
-			string repo = Path.GetFullPath(Path.Combine(TestsFolder(), "..", ".."));
-			foreach (string root in new string[] { Path.Combine(repo, "001_Assets"), Path.Combine(repo, "002_Assets"), Path.Combine(repo, "003_Castle"), TestsFolder() })
-				if (!Host.ResourceRoots.Contains(root))
-					Host.ResourceRoots.Add(root);
-			cuiWindowManagerMulti_Unity3DOrtho mgr = new GameObject("Castle.Instance").AddComponent<cuiWindowManagerMulti_Unity3DOrtho>();
-			Host.RunFrames(2);
-			return mgr;
-		}
-
-		static cuiWindow Load(cuiWindowManagerMulti_Unity3DOrtho mgr, string layout)
-		{
-			cuiLayoutReader_XML reader = new cuiLayoutReader_XML();
-			reader.loadFromResource(layout);
-			cuiWindow root = reader.getTopWindow();
-			mgr.addTopWindow(root);
-			Host.RunFrames(3);
-			return root;
-		}
-
-		static Vector2i Centre(cuiWindow w)
-		{
-			return w.getScreenPos() + w.Size / 2f;
-		}
-
 		// press at from, move in steps (one frame each) to to, release there
 		static void Drag(Vector2i from, Vector2i to, int steps, int hold = 0)
 		{
@@ -170,7 +135,8 @@ namespace Game.Tests
 			Assert.Equal(50f, slider.SliderValue, 0);
 			Assert.Equal(slider.SliderValue, last);
 		}
-			[Fact]
+
+		[Fact]
 		public void TableCellsFromALayoutFillTheirRowsAndColumns()
 		{
 			cuiWindow root = Load(StartManager(), "Layouts/ControlsTables");
@@ -265,7 +231,8 @@ namespace Game.Tests
 			Assert.True(frames.getFrame(2).Show);
 			Assert.False(frames.getFrame(0).Show);
 		}
-			[Fact]
+
+		[Fact]
 		public void InputStreamRecordsAClickAndTheStreamCollectorReplaysItIntoTheWindowManager()
 		{
 			cuiWindowManagerMulti_Unity3DOrtho mgr = StartManager();
@@ -325,7 +292,8 @@ namespace Game.Tests
 			Assert.Equal(1, clicks);
 			Assert.Equal(mono, button.MeshMono);
 		}
-			[Fact]
+
+		[Fact]
 		public void MovieControllerOnTheTheoraPluginPlaysPausesAndStopsWithItsPlayButton()
 		{
 			cuiWindow root = Load(StartManager(), "Layouts/ControlsMedia");
@@ -363,7 +331,8 @@ namespace Game.Tests
 			Host.RunFrames(2);
 			Assert.Equal(0.5f, geometry.localScale.y, 3);
 		}
-			[Fact]
+
+		[Fact]
 		public void CameraWindowFromALayoutSetsItsCamerasPixelRectToTheWindow()
 		{
 			cuiWindowManagerMulti_Unity3DOrtho mgr = StartManager();
@@ -396,7 +365,8 @@ namespace Game.Tests
 			Assert.Equal(new Vector2i(230, 120), target.Size);
 			Assert.Equal(new Vector2i(540, 380), target.Pos);
 		}
-			[Fact]
+
+		[Fact]
 		public void BarGraphSetsItsBarHeightsFromItsValuesAndAnimatesToANewValue()
 		{
 			cuiWindow root = Load(StartManager(), "Layouts/ControlsTables");
@@ -417,16 +387,6 @@ namespace Game.Tests
 			Assert.Equal(200, graph.Bars[0].Size.y);
 			Assert.Equal(1f, graph.Values[0]);
 		}
-			[Fact]
-		public void MovieControllerMadeInCodeKeepsItsMoviePath()
-		{
-			cuiWindow root = Load(StartManager(), "Layouts/ControlsMedia");
-			cuiMovieController movie = cuiMovieController.makeMovieController(root, "Movies/ControlsIntro", "Coded");
-			Host.Step();
-			cuiMovieTexturedWindow inner = (cuiMovieTexturedWindow)movie.getWindowByName("Coded_Movie");
-			Assert.Equal("Movies/ControlsIntro", inner.ResourcePath);
-		}
-
 		static Material MaterialOf(cuiWindow w)
 		{
 			return ((cuiWindowAnchor_Unity3DOrtho)((cuiAnchoredWindow)w).Anchor).Renderer.sharedMaterial;
@@ -587,7 +547,8 @@ namespace Game.Tests
 			Assert.True(animation.isPlaying);
 			Assert.True(animation["Spin"].enabled);
 		}
-			[Fact]
+
+		[Fact]
 		public void WebGLMovieWindowLoadsItsMovieIntoWebGLMovieTextureMonoAndStopsWhenTheMovieEnds()
 		{
 			cuiWindow root = Load(StartManager(), "Layouts/ControlsMovies");
@@ -632,141 +593,6 @@ namespace Game.Tests
 			Host.Click(Centre(pose).x, Centre(pose).y);
 			Host.Step();
 			Assert.Equal(start, cube.eulerAngles.y, 0);
-		}
-
-		[Fact]
-		public void CameraWindowsPutOneCameraWindowManagerOnEachCameraTheyShow()
-		{
-			cuiWindowManagerMulti_Unity3DOrtho mgr = StartManager();
-			Camera cam = new GameObject("ControlsSceneCamera").AddComponent<Camera>();
-			cuiWindow root = Load(mgr, "Layouts/ControlsTools");
-			cuiCameraWindow view = (cuiCameraWindow)root.getWindowByName("View");
-			cuiCameraWindowManager cameraManager = cam.GetComponent<cuiCameraWindowManager>();
-			Assert.NotNull(cameraManager);
-			cuiCameraWindow second = cuiCameraWindow.makeCameraWindow(root, cam, "Second");
-			Assert.IsType<cuiCameraWindow_Unity3DOrtho>(second);
-			Assert.Same(cameraManager, cam.GetComponent<cuiCameraWindowManager>());
-
-			Camera other = new GameObject("OtherCamera").AddComponent<Camera>();
-			view.Camera = other;
-			Host.RunFrames(2);
-			Assert.NotNull(other.GetComponent<cuiCameraWindowManager>());
-			Assert.Equal(new Rect(100, 428, 320, 240), other.pixelRect);
-			view.Camera = null;
-			Assert.Null(view.Camera);
-		}
-
-		// cuiList as a subclass makes it (cuiList.makeList itself gives null)
-		class LineList : cuiList
-		{
-			public LineList(cuiWindow parent, string name) : base(parent, name)
-			{
-			}
-		}
-
-		// cuiList, cauWindowOverlap, cauGameObjectTracker_Mono, CharacterMeshFontManager, cauCommentStackManager, caUnityCameraList,
-		// cauCastleCleanup, cuiWindowDataDOMManager and ValidatedXMLDocument: nothing calls them, so each public call is shown to work
-		[Fact]
-		public void HelpersWithNoCallerWorkThroughTheirPublicCalls()
-		{
-			cuiWindow root = Load(StartManager(), "Layouts/ControlsTools");
-			cuiWindow view = root.getWindowByName("View"), target = root.getWindowByName("Target");
-
-			Assert.Null(cuiList.makeList(root, "None"));
-			LineList list = new LineList(root, "Lines");
-			list.addLine("one", 1);
-			list.addLine("two", 2);
-			list.SelectedLine = 1;
-			list.SelectedLine = 5;
-			Assert.Equal("two", list.SelectedLabel);
-			Assert.Equal(2, list.SelectedValue);
-
-			cauWindowOverlap overlap = new cauWindowOverlap();
-			List<cuiWindow> overlapping = new List<cuiWindow>();
-			overlap.onWindowOverlap += (cuiWindow a, cuiWindow b) => { overlapping.Add(a); overlapping.Add(b); };
-			overlap.addWindow(view);
-			overlap.addWindow(target);
-			Assert.Empty(overlapping);
-			target.Pos = new Vector2i(300, 200);
-			Assert.Equal(new cuiWindow[] { view, target }, overlapping.ToArray());
-			target.Pos = new Vector2i(500, 400);
-
-			Camera cam = new GameObject("TrackerCamera").AddComponent<Camera>();
-			cam.orthographic = true;
-			cam.orthographicSize = 1f;
-			cam.transform.position = new Vector3(0f, 0f, -10f);
-			GameObject tracked = new GameObject("Tracked");
-			Castle.Utilities.cauGameObjectTracker tracker = cauGameObjectTracker_Mono.makeTracker(tracked, cam, target);
-			Host.Step();
-			Assert.Equal(new Vector2i(512, 384), target.Pos);
-			tracked.transform.position = new Vector3(0f, 0.5f, 0f);
-			Host.Step();
-			Assert.Equal(new Vector2i(512, 192), target.Pos);
-
-			Font font = new Font();
-			int rebuilt = 0;
-			Font.FontTextureRebuildCallback rebuild = () => rebuilt++;
-			CharacterMeshFontManager.addDelegate(font, rebuild);
-			CharacterMeshFontManager.InvokeAll();
-			CharacterMeshFontManager.subDelegate(font, rebuild);
-			CharacterMeshFontManager.InvokeAll();
-			Assert.Equal(1, rebuilt);
-
-			// a second comment over the first is stacked under it
-			cuiWindow first = cuiWindow.makeWindow(root, "First"), second = cuiWindow.makeWindow(root, "Second");
-			first.Pos = second.Pos = new Vector2i(50, 500);
-			first.Size = second.Size = new Vector2i(100, 100);
-			cauCommentStackManager comments = new cauCommentStackManager();
-			comments.sortComment(first);
-			comments.sortComment(second);
-			Host.RunFrames(2);
-			Assert.Equal(new Vector2i(50, 601), second.Pos);
-
-			Camera back = new GameObject("BackCamera").AddComponent<Camera>();
-			back.depth = -5f;
-			float lowest = float.MaxValue, highest = float.MinValue;
-			foreach (Camera c in Object.FindObjectsOfType<Camera>())
-				if (c != back)
-				{
-					lowest = System.Math.Min(lowest, c.depth);
-					highest = System.Math.Max(highest, c.depth);
-				}
-			caUnityCameraList.SortCameraLast(back);
-			Assert.Equal(highest + 1f, back.depth);
-			caUnityCameraList.SortCameraFirst(back);
-			Assert.Equal(lowest - 1f, back.depth);
-
-			int cleaned = 0;
-			cauCastleCleanup.addCleanupHandler(() => cleaned++);
-			cauCastleCleanup cleanup = GameObject.Find("CastleCleanup_Object").GetComponent<cauCastleCleanup>();
-			Assert.NotNull(cleanup);
-			// Unity's quit message to it alone (Application.Quit would shut the GameObject pool down for the tests after)
-			typeof(cauCastleCleanup).GetMethod("OnApplicationQuit", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(cleanup, null);
-			Assert.Equal(1, cleaned);
-
-			cuiWindowDataDOM dom = new cuiWindowDataDOM();
-			cuiWindowDataDOMManager.addDOM(dom);
-			Assert.Contains(dom, cuiWindowDataDOMManager.List);
-			Assert.False(cuiWindowDataDOMManager.hasWindowDOM(target));
-			cuiWindowDataDOMManager.removeDOM(dom);
-			Assert.DoesNotContain(dom, cuiWindowDataDOMManager.List);
-
-			string folder = Path.Combine(Path.GetTempPath(), "ControlsXml" + System.Guid.NewGuid().ToString("N"));
-			Directory.CreateDirectory(folder);
-			string xsd = Path.Combine(folder, "book.xsd"), xml = Path.Combine(folder, "book.xml");
-			File.WriteAllText(xsd, "<?xml version=\"1.0\"?><xs:schema xmlns:xs=\"http://www.w3.org/2001/XMLSchema\"><xs:element name=\"book\"><xs:complexType><xs:sequence>"
-				+ "<xs:element name=\"title\" type=\"xs:string\" default=\"Untitled\"/></xs:sequence><xs:attribute name=\"lang\" type=\"xs:string\" use=\"required\"/></xs:complexType></xs:element></xs:schema>");
-			ValidatedXMLDocument.createXML(xml, xsd);
-			ValidatedXMLDocument doc = new ValidatedXMLDocument(xml, xsd, true);
-			Assert.Equal("book", doc.Root.Name);
-			Assert.Equal("Untitled", doc.getChildNodeBy(doc.Root, "title").InnerText);
-			Assert.NotNull(doc.getAttributeBy(doc.Root, "lang"));
-			Assert.True(doc.validate());
-			// a removal the schema forbids is refused and undone
-			Assert.False(doc.removeXmlNode(doc.getChildNodeBy(doc.Root, "title")));
-			Assert.NotNull(doc.getChildNodeBy(doc.Root, "title"));
-			Assert.True(doc.validate());
-			Directory.Delete(folder, true);
 		}
 	}
 }

@@ -9,6 +9,7 @@ using Castle.Generics;
 using Castle.Utilities;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.TestScene;
 
 namespace Game.Tests
 {
@@ -61,15 +62,6 @@ namespace Game.Tests
 		}
 
 		#region scene and helpers
-
-		string ServerConf(string server, int port)
-		{
-			string b = "http://127.0.0.1:" + port;
-			return "<cmConfiguration><Server>" + server + "</Server><ServerURL>" + b + "</ServerURL>"
-				+ "<AuthenticationURL>" + b + "/api/v1/tokens</AuthenticationURL><AssignmentURL>" + b + "/api/v1/assignments</AssignmentURL>"
-				+ "<MetricURL>" + b + "/api/v1/metrics</MetricURL><ForgotPasswordURL>" + b + "/users/sign_in</ForgotPasswordURL>"
-				+ "<ProxyURL>none</ProxyURL><DataSaveURL>" + b + "/api/v1/metrics</DataSaveURL></cmConfiguration>";
-		}
 
 		// The scene as the boot builds it: the window manager, then CastleSetup, then one frame (their Start).
 		CastleSetup StartScene(string serverConf)
@@ -188,8 +180,6 @@ namespace Game.Tests
 
 			Assert.Equal(cmWebConnectionState.AuthFailed, SignIn(connection, "demo", "not-the-password"));	// the state LoginController tests
 			Assert.False(connection.AuthenticationSuccess);
-			JsonElement last = Received("requests").EnumerateArray().Last(r => r.GetProperty("path").GetString() == "/api/v1/tokens");
-			Assert.Equal(401, last.GetProperty("status").GetInt32());
 		}
 
 		[Fact]

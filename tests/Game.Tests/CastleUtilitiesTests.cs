@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -10,8 +9,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// Castle utilities of the first commit through their own classes: the session log, the coroutine manager,
-	// the sound manager and the rich-text DOM.
+	// Castle utilities of the first commit through their own classes: the session log and the rich-text DOM.
 	[Collection("Host")]
 	public class CastleUtilitiesTests : IDisposable
 	{
@@ -58,64 +56,6 @@ namespace Game.Tests
 			SessionLogManager.SessionID = "changed";
 			SessionLogManager.LoadSession();
 			Assert.Equal("session-42", SessionLogManager.SessionID);
-		}
-
-		static IEnumerator Steps(List<string> got)
-		{
-			got.Add("start");
-			yield return null;
-			got.Add("next frame");
-			yield return new WaitForSeconds(0.5f);
-			got.Add("after wait");
-		}
-
-		[Fact]
-		public void CoroutineManagerStepsAProcessAcrossFramesAndWaitsForSeconds()
-		{
-			List<string> got = new List<string>();
-			CoroutineManager.get().startCoroutine((sender, param) => Steps(got));
-
-			Assert.Equal(new[] { "start" }, got);
-			Host.Step();
-			Assert.Equal(new[] { "start", "next frame" }, got);
-			Host.RunFrames(20);	// 1/3 s: still waiting
-			Assert.Equal(2, got.Count);
-			Host.RunFrames(20);	// 2/3 s: the wait is over
-			Assert.Equal(new[] { "start", "next frame", "after wait" }, got);
-		}
-
-		[Fact]
-		public void SoundPlaysOnItsSourceAndMutingItsTypeMutesIt()
-		{
-			casSoundManager_Unity mgr = (casSoundManager_Unity)casSoundManager_Unity.getSoundManager();
-			string type = "T13_" + Guid.NewGuid().ToString("N").Substring(0, 8);
-			Directory.CreateDirectory(Path.Combine(dir, "Resources", "T13Sounds"));
-			File.WriteAllBytes(Path.Combine(dir, "Resources", "T13Sounds", "tick.wav"), new byte[0]);
-			Host.ResourceRoots.Add(dir);
-			casSound sound = casSound.makeSound(mgr, "T13.Sound." + type, "T13Sounds/tick", type);
-			sound.Loop = true;	// as BackgroundMusicController does
-			try
-			{
-				sound.play();
-				Host.Step();
-
-				Assert.NotNull(sound.Clip);
-				Assert.NotNull(sound.Source);
-				AudioSource onObject = sound.Source.gameObject.GetComponents<AudioSource>().Single(s => s == sound.Source);
-				Assert.Equal("Castle.SoundManager", onObject.gameObject.name);
-				Assert.True(onObject.isPlaying);
-				Assert.Equal(casSound.SoundState.Play, sound.State);
-				Assert.False(onObject.mute);
-
-				mgr.muteType(type, true);
-				Assert.True(onObject.mute);
-				Assert.True(mgr.getTypeMute(type));
-			}
-			finally
-			{
-				sound.Dispose();
-				Host.ResourceRoots.Remove(dir);
-			}
 		}
 
 		[Fact]

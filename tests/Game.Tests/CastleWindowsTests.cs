@@ -1,11 +1,11 @@
 using System.Collections.Generic;
 using System.IO;
-using System.Runtime.CompilerServices;
 using System.Text;
 using Castle;
 using Castle.Units;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.TestScene;
 
 namespace Game.Tests
 {
@@ -13,39 +13,6 @@ namespace Game.Tests
 	[Collection("Host")]
 	public class CastleWindowsTests
 	{
-		// The folder that holds this file: its Resources/Layouts hold the test layouts.
-		static string TestsFolder([CallerFilePath] string file = "")
-		{
-			return Path.GetDirectoryName(file);
-		}
-
-		// A scene as the boot builds it: a GameObject with the window manager, started by the frame loop.
-		static cuiWindowManagerMulti_Unity3DOrtho StartManager()
-		{
-			Host.Reset();
-			Host.SetScreenSize(1024, 768);
-			if (!Host.ResourceRoots.Contains(TestsFolder()))
-				Host.ResourceRoots.Add(TestsFolder());
-			cuiWindowManagerMulti_Unity3DOrtho mgr = new GameObject("Castle.Instance").AddComponent<cuiWindowManagerMulti_Unity3DOrtho>();
-			Host.RunFrames(2);
-			return mgr;
-		}
-
-		static cuiWindow LoadForm(cuiWindowManagerMulti_Unity3DOrtho mgr)
-		{
-			cuiLayoutReader_XML reader = new cuiLayoutReader_XML();
-			reader.loadFromResource("Layouts/WindowsForm");
-			cuiWindow root = reader.getTopWindow();
-			mgr.addTopWindow(root);
-			Host.RunFrames(3);
-			return root;
-		}
-
-		static Vector2i Centre(cuiWindow w)
-		{
-			return w.getScreenPos() + w.Size / 2f;
-		}
-
 		// type, name, position, size and text of a window and its children, one line each
 		static string Tree(cuiWindow w)
 		{
@@ -83,7 +50,7 @@ namespace Game.Tests
 		[Fact]
 		public void LayoutFromResourcesBuildsTheWindowTreeWithAnIncludeReplacedAndAdded()
 		{
-			cuiWindow root = LoadForm(StartManager());
+			cuiWindow root = Load(StartManager(), "Layouts/WindowsForm");
 
 			Assert.IsType<cuiButton_Unity3D>(root.getWindowByName("Ok"));
 			Assert.IsType<cuiRadioButton_Unity3D>(root.getWindowByName("B"));
@@ -101,7 +68,7 @@ namespace Game.Tests
 		public void ClickOnALayoutButtonFiresItsDelegatesAndTheRadioGroupSelectsOne()
 		{
 			cuiWindowManagerMulti_Unity3DOrtho mgr = StartManager();
-			cuiWindow root = LoadForm(mgr);
+			cuiWindow root = Load(mgr, "Layouts/WindowsForm");
 			cuiButton ok = (cuiButton)root.getWindowByName("Ok");
 			int clicks = 0;
 			string action = null;
@@ -134,7 +101,7 @@ namespace Game.Tests
 		[Fact]
 		public void TypingIntoAFocusedTextFieldChangesItsValueAndFiresOnValueChange()
 		{
-			cuiWindow root = LoadForm(StartManager());
+			cuiWindow root = Load(StartManager(), "Layouts/WindowsForm");
 			cuiTextControlDynamic user = (cuiTextControlDynamic)root.getWindowByName("User");
 			string changed = null;
 			user.onValueChange += (string v) => changed = v;
@@ -156,7 +123,7 @@ namespace Game.Tests
 		public void WriterXmlReadBackGivesTheSameTree()
 		{
 			cuiWindowManagerMulti_Unity3DOrtho mgr = StartManager();
-			cuiWindow root = LoadForm(mgr);
+			cuiWindow root = Load(mgr, "Layouts/WindowsForm");
 			cuiLayoutWriter_XML writer = new cuiLayoutWriter_XML();
 			writer.write(new List<cuiWindow> { root });
 			cuiLayoutReader_XML back = new cuiLayoutReader_XML();
@@ -173,7 +140,7 @@ namespace Game.Tests
 		public void AnchorStylerCentresAWindowAndTheViewportFlipsUnityInputIntoCastleSpace()
 		{
 			cuiWindowManagerMulti_Unity3DOrtho mgr = StartManager();
-			cuiWindow root = LoadForm(mgr);
+			cuiWindow root = Load(mgr, "Layouts/WindowsForm");
 
 			Assert.Equal(new Vector2i(462, 334), root.getWindowByName("Centered").ScreenPos);
 			Assert.Equal(new Vector2i(100, 68), mgr.Viewport.transformUnityInputToCastleSpace(new Vector2i(100, 700)));
@@ -182,7 +149,7 @@ namespace Game.Tests
 		[Fact]
 		public void HidingAParentHidesItsChildrenAndTheyTakeNoClicks()
 		{
-			cuiWindow root = LoadForm(StartManager());
+			cuiWindow root = Load(StartManager(), "Layouts/WindowsForm");
 			cuiWindow group = root.getWindowByName("Group");
 			cuiRadioButton a = (cuiRadioButton)root.getWindowByName("A");
 			group.Show = false;
@@ -200,7 +167,7 @@ namespace Game.Tests
 		[Fact]
 		public void OnlyTheTopmostOfTwoOverlappingButtonsGetsTheClick()
 		{
-			cuiWindow root = LoadForm(StartManager());
+			cuiWindow root = Load(StartManager(), "Layouts/WindowsForm");
 			cuiButton under = cuiButton.makeButton(null, "", "Under");
 			under.Pos = new Vector2i(700, 400);
 			under.Size = new Vector2i(100, 40);

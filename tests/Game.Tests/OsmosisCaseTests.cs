@@ -38,22 +38,6 @@ namespace Game.Tests
 			Click(In(parent, name));
 		}
 
-		// press on the window, move in steps to the centre of the target, release there
-		static void DragTo(string name, string target)
-		{
-			cuiWindow w = Shown(name), to = Shown(target);
-			Vector2i from = w.getScreenPos() + w.Size / 2f, end = to.getScreenPos() + to.Size / 2f;
-			Host.MouseDown(from.x, from.y);
-			Host.RunFrames(1);
-			for (int i = 1; i <= 4; i++)
-			{
-				Host.MouseMove(from.x + (end.x - from.x) * i / 4, from.y + (end.y - from.y) * i / 4);
-				Host.Step();
-			}
-			Host.MouseUp(end.x, end.y);
-			Host.RunFrames(2);
-		}
-
 		static Osmosis_PrioritizedTreatmentsData Priorities(CyviNia cyvinia)
 		{
 			return (Osmosis_PrioritizedTreatmentsData)((ModuleModel)cyvinia.casestudy).getModuleDataByUID("prioritizedTreatments");

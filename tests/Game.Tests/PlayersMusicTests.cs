@@ -11,6 +11,7 @@ using CyleTia;
 using CyleTia.Widgets;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.TestScene;
 
 namespace Game.Tests
 {
@@ -223,7 +224,7 @@ namespace Game.Tests
 		public void QuestionAnswerGenerateBuildsItsWindowsAndTextsFromTheStyleSheet()
 		{
 			// the editor's data folder (Unity's Assets), where the widget's style sheet path starts
-			Host.DataPath = Path.GetFullPath(Path.Combine(ThisFolder(), "..", "..", "002_Assets", "src"));
+			Host.DataPath = Path.GetFullPath(Path.Combine(TestsFolder(), "..", "..", "002_Assets", "src"));
 			new GameObject("Castle.Instance").AddComponent<cuiWindowManagerMulti_Unity3DOrtho>();
 			Host.RunFrames(2);
 			QuestionAnswerWidget_v2 widget = new QuestionAnswerWidget_v2();

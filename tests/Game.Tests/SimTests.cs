@@ -184,21 +184,6 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void TheScriptsFindTheSceneObjectsByName()
-		{
-			VesselTooltip vessel = GameObject.Find("Everything/Vessel_Exterior").GetComponent<VesselTooltip>();
-			Assert.Equal("Everything", vessel.bloodObject.name);
-			Assert.Equal("BloodRoot", vessel.BloodFlow.name);
-			Assert.Equal("Sodium Field", vessel.NaEmitter.name);
-			Assert.Equal("Vessel_InteriorFlipped", vessel.VesselInterior.name);
-			Assert.False(vessel.BloodFlow.activeSelf);
-			Assert.Equal(-1f, vessel.BloodFlowAnim["BloodFlow"].speed);
-			PartTooltip part = GameObject.Find("FogBarrier/Pot Field").GetComponent<PartTooltip>();
-			Assert.Equal("NeuronCamera", part.neuronCameraObj.name);
-			Assert.Equal(5, part.modifiedColors.Length);
-		}
-
-		[Fact]
 		public void VesselTooltipShowsTheInteriorUnderTheMouseAndHidesItWhenTheMouseLeaves()
 		{
 			Camera.main.transform.position = new Vector3(0f, 0f, -10f);

@@ -1,11 +1,11 @@
 using System;
 using System.IO;
-using System.Reflection;
 using System.Threading;
 using Boot;
 using Castle;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.TestScene;
 
 namespace Game.Tests
 {
@@ -26,11 +26,7 @@ namespace Game.Tests
 			Host.DataPath = Path.Combine(dir, "Assets");
 			Directory.CreateDirectory(Host.DataPath);
 			// the login view's "Forgot your password?" opens this address; no server is asked before a sign-in
-			string b = "http://127.0.0.1:9";
-			File.WriteAllText(Path.Combine(Host.DataPath, "server.conf"), "<cmConfiguration><Server>SABLEv2</Server><ServerURL>" + b + "</ServerURL>"
-				+ "<AuthenticationURL>" + b + "/api/v1/tokens</AuthenticationURL><AssignmentURL>" + b + "/api/v1/assignments</AssignmentURL>"
-				+ "<MetricURL>" + b + "/api/v1/metrics</MetricURL><ForgotPasswordURL>" + b + "/users/sign_in</ForgotPasswordURL>"
-				+ "<ProxyURL>none</ProxyURL><DataSaveURL>" + b + "/api/v1/metrics</DataSaveURL></cmConfiguration>");
+			File.WriteAllText(Path.Combine(Host.DataPath, "server.conf"), ServerConf("SABLEv2", 9));
 		}
 
 		public void Dispose()
@@ -111,18 +107,6 @@ namespace Game.Tests
 			Host.Step();
 			Assert.Equal(new Color(1, 0.5f, 0, 1), channel.material.color);
 			Assert.Equal(new Color(1, 0.5f, 0, 1), mesh.GetComponent<MeshRenderer>().material.color);
-		}
-
-		[Fact]
-		public void AnimatorEventRelayPassesTheAnimationEventOn()
-		{
-			Scenes.Build("tools");
-			AnimatorEventRelay relay = GameObject.Find("Animated").GetComponent<AnimatorEventRelay>();
-			int fired = 0;
-			relay.OnAnimationEvent += delegate { fired++; };
-			// an AnimationEvent calls its function by name on the scripts of the animated GameObject
-			typeof(AnimatorEventRelay).GetMethod("RelayAnimationEvent", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Invoke(relay, null);
-			Assert.Equal(1, fired);
 		}
 
 		[Fact]

@@ -3,11 +3,9 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.CompilerServices;
 using System.Text;
 using System.Threading;
 using Castle;
-using Castle.Units;
 using CyleTia;
 using UnityEngine;
 using Xunit;
@@ -64,22 +62,6 @@ namespace Game.Tests
 			Assert.True(StepUntil(() => sable.Received().Contains("osmosis.quiz.slowrise") && sable.Received().Contains("harms the brain")), "no written metric\n" + Log());
 		}
 
-		// press on the window, move in steps to the centre of the target, release there
-		static void DragTo(string name, string target)
-		{
-			cuiWindow w = Shown(name), to = Shown(target);
-			Vector2i from = w.getScreenPos() + w.Size / 2f, end = to.getScreenPos() + to.Size / 2f;
-			Host.MouseDown(from.x, from.y);
-			Host.RunFrames(1);
-			for (int i = 1; i <= 4; i++)
-			{
-				Host.MouseMove(from.x + (end.x - from.x) * i / 4, from.y + (end.y - from.y) * i / 4);
-				Host.Step();
-			}
-			Host.MouseUp(end.x, end.y);
-			Host.RunFrames(2);
-		}
-
 		[Fact]
 		public void DragNDropSubmitsOnceEverySlotIsFilledSendsBackWrongCardsAndGradesTheRightMatch()
 		{
@@ -102,6 +84,7 @@ namespace Game.Tests
 			Assert.Null(Shown("IncorrectExplanation"));
 			Assert.True(StepUntil(() => sable.Received().Contains("osmosis.quiz.match")), "no match metric\n" + Log());
 		}
+
 		[Fact]
 		public void MultipleChoiceShowsSubmitOnceEveryQuestionIsAnsweredAndSendsEachAnswer()
 		{
