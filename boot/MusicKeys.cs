@@ -4,7 +4,8 @@ namespace Boot
 {
 	// Not part of the program: the keys the music scene offers in place of the game that called MusicManager (nothing in
 	// the repository does). M menu music, E the case playlist, F a page-click effect, L/K start/stop a looping effect,
-	// UpArrow/DownArrow music volume +/-0.25, X mute; each key logs the music state.
+	// UpArrow/DownArrow music volume +/-0.25, X mute, Q quit (Application.Quit, which saves PlayerPrefs as Unity does at
+	// quit); each key logs the music state.
 	public class MusicKeys : MonoBehaviour
 	{
 		bool muted;
@@ -27,6 +28,8 @@ namespace Boot
 				MusicManager.setMusicVolume(MusicManager.getMusicVolume() - 0.25f);
 			else if (Input.GetKeyDown(KeyCode.X))
 				MusicManager.Mute(muted = !muted);
+			else if (Input.GetKeyDown(KeyCode.Q))
+				Application.Quit();
 			else
 				return;
 			AudioSource music = GameObject.Find("MusicSource").GetComponent<AudioSource>();

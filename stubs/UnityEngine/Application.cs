@@ -63,13 +63,16 @@ namespace UnityEngine
 			System.IO.File.WriteAllBytes(filename, System.Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNkYPhfDwAChwGA60e6kgAAAABJRU5ErkJggg=="));
 		}
 
-		// Unity sends OnApplicationQuit to every script; one of them may call CancelQuit to stay.
+		// Unity sends OnApplicationQuit to every script; one of them may call CancelQuit to stay. Quitting saves PlayerPrefs.
 		public static void Quit()
 		{
 			s_QuitCancelled = false;
 			Host.SendToAll("OnApplicationQuit");
 			if (!s_QuitCancelled)
+			{
+				PlayerPrefs.Save();
 				Host.s_QuitRequested = true;
+			}
 		}
 
 		public static void CancelQuit()

@@ -1,10 +1,13 @@
-// A plain stand-in for Unity's AudioSource: keeps its values; playing lasts the clip's length (Time.time) unless it loops. Nothing is heard.
+// A plain stand-in for Unity's AudioSource: keeps its values; playing lasts the clip's length (Time.time, scaled by pitch)
+// unless it loops; Pause holds the clip's time and Play goes on from it, Stop rewinds. Nothing is heard.
 namespace UnityEngine
 {
 	public sealed class AudioSource : Behaviour
 	{
 		private bool m_Playing;
-		private float m_StartTime;
+		private bool m_Paused;
+		private float m_Time;	// the clip's time at m_Stamp
+		private float m_Stamp;
 		private float m_Pitch = 1f;
 		private float m_Volume = 1f;
 
@@ -22,25 +25,37 @@ namespace UnityEngine
 					return false;
 				if (loop)
 					return true;
-				float speed = m_Pitch > 0f ? m_Pitch : 1f;
-				return (Time.time - m_StartTime) * speed < clip.length;
+				return ClipTime() < clip.length;
 			}
+		}
+
+		private float ClipTime()
+		{
+			return m_Time + (Time.time - m_Stamp) * (m_Pitch > 0f ? m_Pitch : 1f);
 		}
 
 		public void Play()
 		{
+			if (!m_Paused)
+				m_Time = 0f;
+			m_Stamp = Time.time;
 			m_Playing = true;
-			m_StartTime = Time.time;
+			m_Paused = false;
 		}
 
 		public void Pause()
 		{
+			if (!isPlaying)	// a clip that ended is stopped
+				return;
+			m_Time = ClipTime();
 			m_Playing = false;
+			m_Paused = true;
 		}
 
 		public void Stop()
 		{
 			m_Playing = false;
+			m_Paused = false;
 		}
 
 		public void PlayOneShot(AudioClip clip)

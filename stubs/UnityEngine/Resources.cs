@@ -1,6 +1,7 @@
 // A plain stand-in for Unity's Resources: loads real files from every folder named "Resources" under Host.ResourceRoots.
 // The key is the path after the last "Resources/" without the extension; text files load as TextAsset, other assets
-// (missing art: any file or a ".placeholder" of that name) as a blank instance of the asked type, named after the file.
+// (missing art: any file or a ".placeholder" of that name) as a blank instance of the asked type, named after the file;
+// a sound the length of its WAV file.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -177,6 +178,8 @@ namespace UnityEngine
 				asset = new TextAsset(File.ReadAllText(file));
 			else if (type == typeof(GameObject))
 				asset = GameObject.CreateAsset(name);
+			else if (type == typeof(AudioClip))
+				asset = AudioClip.FromFile(file);
 			else if (type == typeof(Material))
 				asset = new Material(new Shader()); // a material asset always has a shader in Unity
 			else if (type == typeof(Texture2D))
