@@ -17,6 +17,7 @@ namespace Boot
 		public static cuiWindowManager_Unity Build(string scene)
 		{
 			SimScene.Install();	// the host loads the scenes that Application.LoadLevelAdditive names
+			Host.PrefabBuilder = Prefabs.Build;	// and adds what the (blank) prefab files held
 			GameObject gui = new GameObject("Castle.Instance");
 			cuiWindowManager_Unity mgr = scene == "book" || scene == "case" || scene == "simmodule" || scene == "metrics" ? gui.AddComponent<cuiWindowManagerMulti_Unity3DOrtho>() : gui.AddComponent<cuiWindowManager_Unity3DOrtho>();
 			Host.Step();
@@ -85,6 +86,8 @@ namespace Boot
 			sb.Append(indent + w.GetType().Name + " '" + w.Name + "' " + w.ScreenPos.x + "," + w.ScreenPos.y + " " + w.Size.x + "x" + w.Size.y);
 			if (w is cuiColorWindow && !string.IsNullOrEmpty(((cuiColorWindow)w).ResourcePath))
 				sb.Append(" colour " + ((cuiColorWindow)w).ResourcePath);
+			if (w is cuiAnimatedGameObjectWindow)	// a player's stage: its animation's state and progress
+				sb.Append(" " + ((cuiAnimatedGameObjectWindow)w).State + " " + ((cuiAnimatedGameObjectWindow)w).Progress.ToString("0.00"));
 			if (w is cuiTextControl && !string.IsNullOrEmpty(((cuiTextControl)w).Value))
 				sb.Append(" \"" + ((cuiTextControl)w).Value.Replace("\n", "\\n") + "\"");
 			sb.Append("\n");

@@ -81,6 +81,18 @@ namespace UnityEngine
 		// the scene file). Called at the start of the Step() after the request; Reset() clears it.
 		public static Action<string> LevelLoader { get; set; }
 
+		// The host's part of a prefab that Resources.Load reads (the art is not in the repository: a .prefab file is blank):
+		// called with the resource key and the blank GameObject, it adds what the prefab held. Reset() clears it.
+		public static Action<string, GameObject> PrefabBuilder { get; set; }
+
+		// An animation clip of that length in seconds (the art's curves are not in the repository), for PrefabBuilder.
+		public static AnimationClip NewAnimationClip(float length)
+		{
+			AnimationClip clip = new AnimationClip();
+			clip.m_Length = length;
+			return clip;
+		}
+
 		// Set when Application.Quit() was called and no script cancelled it.
 		public static bool QuitRequested
 		{
@@ -551,6 +563,7 @@ namespace UnityEngine
 			s_Typed.Clear();
 			s_LevelsToLoad.Clear();
 			LevelLoader = null;
+			PrefabBuilder = null;
 			s_MouseOver = null;
 			s_FrameEvents.Clear();
 			s_FixedAccumulator = 0;

@@ -1,7 +1,7 @@
 // A plain stand-in for Unity's Resources: loads real files from every folder named "Resources" under Host.ResourceRoots.
 // The key is the path after the last "Resources/" without the extension; text files load as TextAsset, other assets
 // (missing art: any file or a ".placeholder" of that name) as a blank instance of the asked type, named after the file;
-// a sound the length of its WAV file.
+// a prefab gets what Host.PrefabBuilder adds, a sound the length of its WAV file.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -32,12 +32,12 @@ namespace UnityEngine
 			if (!Index().TryGetValue(key, out files))
 			{
 				int last = key.LastIndexOf("Resources/", StringComparison.OrdinalIgnoreCase);
-				if (last < 0 || !Index().TryGetValue(key.Substring(last + "Resources/".Length), out files))
+				if (last < 0 || !Index().TryGetValue(key = key.Substring(last + "Resources/".Length), out files))
 					return null;
 			}
 			foreach (string file in files)
 			{
-				Object asset = LoadFile(file, systemTypeInstance);
+				Object asset = LoadFile(key, file, systemTypeInstance);
 				if (asset != null)
 					return asset;
 			}
@@ -55,7 +55,7 @@ namespace UnityEngine
 					continue;
 				foreach (string file in entry.Value)
 				{
-					Object asset = LoadFile(file, systemTypeInstance);
+					Object asset = LoadFile(entry.Key, file, systemTypeInstance);
 					if (asset != null)
 					{
 						result.Add(asset);
@@ -164,7 +164,7 @@ namespace UnityEngine
 			return null;
 		}
 
-		static Object LoadFile(string file, Type asked)
+		static Object LoadFile(string key, string file, Type asked)
 		{
 			Type type = AssetType(file, asked);
 			if (type == null)
@@ -177,7 +177,11 @@ namespace UnityEngine
 			if (type == typeof(TextAsset))
 				asset = new TextAsset(File.ReadAllText(file));
 			else if (type == typeof(GameObject))
+			{
 				asset = GameObject.CreateAsset(name);
+				if (Host.PrefabBuilder != null)
+					Host.PrefabBuilder(key, (GameObject)asset);
+			}
 			else if (type == typeof(AudioClip))
 				asset = AudioClip.FromFile(file);
 			else if (type == typeof(Material))

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Threading;
 using Castle;
 using Castle.Generics;
@@ -21,6 +20,7 @@ namespace Game.Tests
 	{
 		public PlayersMusicTests(SableServerFixture sable) : base(sable, "w9c_")
 		{
+			Host.PrefabBuilder = Boot.Prefabs.Build;	// as the boot's scenes set it (Boot.Scenes.Build)
 		}
 
 		// Opens a page of the Players section through the progress bar.
@@ -35,19 +35,6 @@ namespace Game.Tests
 			iUnitModel unit;
 			Assert.True(((ModuleModel)cyvinia.casestudy).tryGetUnit(page, out unit), "no page " + page);
 			return Assert.IsType<T>(unit.getWidgetByUID(uid));
-		}
-
-		// The stage prefab as the art gives it: an Animation with clips of the given length (the placeholder has none).
-		static void GiveStageClips(float seconds, params string[] clips)
-		{
-			GameObject prefab = Resources.Load<GameObject>("Prefabs/Players/Stage");
-			Animation animation = prefab.AddComponent<Animation>();
-			foreach (string name in clips)
-			{
-				AnimationClip clip = new AnimationClip();
-				typeof(AnimationClip).GetField("m_Length", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(clip, seconds);
-				animation.AddClip(clip, name);
-			}
 		}
 
 		// Windows animate by the clock and Unity's animations by Time.time: steps frames of about their length for that long.
@@ -111,7 +98,6 @@ namespace Game.Tests
 		[Fact]
 		public void KeyFramesFireAsTheAnimationPassesThemFreezeItForTheirDurationAndResetOnStop()
 		{
-			GiveStageClips(2f, "Spin");
 			CyviNia cyvinia = OpenCase("student3");
 			OpenPlayers("KeyFrameDemoEntryButton", "KeyFrameControls");
 			PlayerWidget_v1_Popup player = PageWidget<PlayerWidget_v1_Popup>(cyvinia, "p9c_keyframes", "osmosisKeyFrames");
@@ -145,7 +131,6 @@ namespace Game.Tests
 		[Fact]
 		public void PlayerV2ConditionsPlayPauseStopAndStepThroughItsClips()
 		{
-			GiveStageClips(1f, "Spin", "Wobble");
 			CyviNia cyvinia = OpenCase("student3");
 			OpenPlayers("StepsDemoEntryButton", "StepControls");
 			PlayerWidget_v2 player = PageWidget<PlayerWidget_v2>(cyvinia, "p9c_steps", "osmosisSteps");
@@ -181,7 +166,6 @@ namespace Game.Tests
 		[Fact]
 		public void PlayReplayV2PlaysEachClipShowsResetAtItsEndAndResetStartsOverFromTheFirst()
 		{
-			GiveStageClips(0.5f, "Spin", "Wobble");
 			CyviNia cyvinia = OpenCase("student3");
 			OpenPlayers("ClipsDemoEntryButton", "ClipsControls");
 			PlayReplayWidget_v2 player = PageWidget<PlayReplayWidget_v2>(cyvinia, "p9c_clips", "osmosisClips");
@@ -291,33 +275,24 @@ namespace Game.Tests
 			setups.Add(GameObject.Find("CastleSetup").GetComponent<CastleSetup>());
 		}
 
-		static void GiveClipLength(string path, float seconds)
-		{
-			AudioClip clip = Resources.Load<AudioClip>(path);
-			typeof(AudioClip).GetField("m_Length", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(clip, seconds);
-		}
-
 		[Fact]
-		public void MusicManagerPlaysItsPlaylistAndMenuSongAndKeepsVolumesInPlayerPrefs()
+		public void MusicManagerPlaysItsPlaylistAndMenuSongAndKeepsVolumesInPlayerPrefsBetweenStarts()
 		{
-			GiveClipLength("Music/CaseMusic", 1f);	// the songs as the art gives them
-			GiveClipLength("Music/AmbientMenuSong", 1f);
-			PlayerPrefs.SetFloat("MusicVolume", 0.4f);	// a volume saved by an earlier run
 			BuildMusicScene();
 			AudioSource music = GameObject.Find("MusicSource").GetComponent<AudioSource>();
 			AudioSource[] fx = GameObject.Find("MusicManager").GetComponent<MusicManager>().fxSource;
-			Assert.Equal(0.4f, music.volume);
-			Assert.Equal(0.75f, fx[0].volume);	// no saved effects volume: the default, saved
+			Assert.Equal(0.75f, music.volume);	// no saved volumes: the defaults, saved
+			Assert.Equal(0.75f, fx[0].volume);
 			Assert.Equal(0.75f, MusicManager.GetEffectsPrefs());
 
 			MusicManager.startExplorePlaylist();
 			Assert.Equal("CaseMusic", music.clip.name);
 			Assert.True(music.isPlaying);
-			RunSeconds(1.5);	// the song ended: the playlist plays it again
+			Host.RunFrames(130);	// the song (two seconds) ended: the playlist plays it again
 			Assert.True(music.isPlaying);
 			MusicManager.playMenuMusic();
 			Assert.Equal("AmbientMenuSong", music.clip.name);
-			RunSeconds(1.5);
+			Host.RunFrames(130);
 			Assert.True(music.isPlaying);	// the menu song repeats
 			Assert.Equal("AmbientMenuSong", music.clip.name);
 
@@ -330,6 +305,13 @@ namespace Game.Tests
 			Assert.True(music.mute);
 			MusicManager.playContinuousFX(MusicManager.HUDFX.autoPilot);
 			Assert.True(fx[0].loop);
+
+			MusicManager.setMusicVolume(0.4f);
+			Application.Quit();	// saves PlayerPrefs
+			Host.Reset();	// a second start reads the volumes the first left
+			BuildMusicScene();
+			Assert.Equal(0.4f, GameObject.Find("MusicSource").GetComponent<AudioSource>().volume);
+			Assert.Equal(0f, GameObject.Find("MusicManager").GetComponent<MusicManager>().fxSource[0].volume);
 		}
 
 		[Fact]
