@@ -27,11 +27,12 @@ namespace Game.Tests
 			this.sable = sable;
 			Host.Reset();
 			// a fresh program: the sound manager, the metric manager and the project read from Resources (plain statics) keep
-			// nothing of an earlier test's scene; the level loader as the boot sets it, no sims of earlier case scenes of this process
+			// nothing of an earlier test's scene; the level loader and the prefab builder as the boot sets them, no sims of earlier case scenes of this process
 			typeof(Castle.Utilities.casSoundManager_Unity).GetField("inst", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 			typeof(cmManager).GetField("cm", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 			typeof(ProjectController).GetField("resourceProject", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 			Boot.SimScene.Install();
+			Host.PrefabBuilder = Boot.Prefabs.Build;
 			frameStep = Host.FrameStep;
 			dir = Path.Combine(Path.GetTempPath(), prefix + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(dir);

@@ -21,7 +21,6 @@ namespace Game.Tests
 	{
 		public PlayersMusicTests(SableServerFixture sable) : base(sable, "w9c_")
 		{
-			Host.PrefabBuilder = Boot.Prefabs.Build;	// as the boot's scenes set it (Boot.Scenes.Build)
 		}
 
 		// Opens a page of the Players section through the progress bar.
