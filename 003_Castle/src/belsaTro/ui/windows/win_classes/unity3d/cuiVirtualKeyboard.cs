@@ -6,7 +6,7 @@ namespace Castle
     /// <summary>
     /// The keyboard that text fields and text areas of the UNITY3D implementation take their text from.
     /// On the desktop it is the keyboard itself: while open it collects the key input that the window manager
-    /// of the sender receives (typed characters, backspace) into Text, and closes on Return.
+    /// of the sender receives (typed characters, backspace) into Text and into the sender's value at once, and closes on Return.
     /// Closing fires onKeyboardCloseEvent; the listeners read Text.
     /// </summary>
     public static class cuiVirtualKeyboard
@@ -28,6 +28,7 @@ namespace Castle
 
         private static string text = string.Empty;
         private static cuiWindowManager keyboardInput = null;
+        private static cuiTextControl field = null;
 
         public static string Text
         {
@@ -44,6 +45,7 @@ namespace Castle
             if (open && sender != null)
             {
                 text = value;
+                field = sender as cuiTextControl;
                 keyboardInput = sender.WindowManager;
                 if (keyboardInput == null)
                 {
@@ -79,6 +81,10 @@ namespace Castle
                         text += typed[i];
                     }
                 }
+            }
+            if (field != null)
+            {
+                field.Value = text;
             }
         }
 
