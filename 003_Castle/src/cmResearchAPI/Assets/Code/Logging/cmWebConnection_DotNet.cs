@@ -144,6 +144,7 @@ namespace Castle
                     Debug.LogWarning( "cmWebConnect.authenticate failed for unknown reason" );
                 }
 
+                authenticationStatus = authenticationSuccess ? cmWebConnectionState.AUTH_SUCCESS : failedToConnect ? cmWebConnectionState.CANNOT_FIND_SERVER : cmWebConnectionState.AUTH_FAILED;
                 Debug.LogWarning( "cmWebConnect.authenticate DONE" );
 
             }

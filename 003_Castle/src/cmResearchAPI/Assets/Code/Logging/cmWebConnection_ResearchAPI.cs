@@ -39,7 +39,7 @@ namespace Castle
             public string URL                                 { get { return url; }                                      }
             public bool AuthenticationDone                    { get { return inst.AuthenticationDone; }                  }
             public bool AuthenticationSuccess                 { get { return inst.AuthenticationSuccess; }               }
-            public cmWebConnectionState AuthenticationStatus  { get { return AuthenticationDone ? authenticationStatus : cmWebConnectionState.ATTEMPT_AUTH; } }
+            public cmWebConnectionState AuthenticationStatus  { get { return inst.AuthenticationStatus; }                }
             public string AuthenticationMessage               { get { return authenticationMessage; } }
             public bool FailedToConnect                       { get { return inst.FailedToConnect; }                     }
             public string URLServer                           { get { return inst.URLServer; }                           }
