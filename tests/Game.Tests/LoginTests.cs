@@ -5,6 +5,7 @@ using Boot;
 using Castle;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.TestScene;
 
 namespace Game.Tests
 {
@@ -43,9 +44,7 @@ namespace Game.Tests
 			EndScene();
 			Host.DataPath = dir;
 			Host.PersistentDataPath = dir;
-			string b = sable.BaseURL;
-			File.WriteAllText(Path.Combine(dir, "server.conf"), "<cmConfiguration><Server>" + server + "</Server><ServerURL>" + b + "</ServerURL>"
-				+ "<AuthenticationURL>" + b + "/api/v1/tokens</AuthenticationURL><ProxyURL>" + proxy + "</ProxyURL></cmConfiguration>");
+			File.WriteAllText(Path.Combine(dir, "server.conf"), ServerConf(server, sable.Port).Replace("<ProxyURL>none<", "<ProxyURL>" + proxy + "<"));
 			cuiWindowManager_Unity mgr = Scenes.Build("login");
 			foreach (string line in new string[] { "click 600 328", "type demo", "click 600 456", "type " + password, submit })
 				Program.Run(mgr, line, TextWriter.Null);
