@@ -55,8 +55,6 @@ namespace Game.Tests
 			PopUpWidget_v2 hint = WidgetOf<PopUpWidget_v2>(cyvinia, "hints", "hintPopup");
 			Assert.False(IsShown("HintPopup"));
 			Assert.False(IsShown("NotePopup"));
-			// the alarm's show event names a window the page does not have: it is logged and the pop-up never shows
-			Assert.Contains(Host.GetLogLines(), l => l.Contains("Cannot resolve path window://CaseDisplays:AlarmButton"));
 
 			ClickShown("HintButton");
 			Assert.True(StepUntil(() => IsShown("HintPopup")), "the hint did not show\n" + Tree(Top()));
@@ -86,17 +84,21 @@ namespace Game.Tests
 			ClickShown("HintButton");
 			Host.RunFrames(20);
 			Assert.False(IsShown("NotePopup"));
+
+			ClickShown("AlarmButton");	// the alarm: the warning's layout, shown and hidden by its own conditions
+			Assert.True(StepUntil(() => IsShown("WarningPopup")), "the alarm did not show");
+			Click(Window("WarningPopup:CloseButton"));
+			Assert.True(StepUntil(() => !IsShown("WarningPopup")), "the alarm did not hide");
 		}
 
 		[Fact]
-		public void PopUpV1ShowsWhenAllItsEventsFiredHidesOnAnyAndShowsAtOnceWhenAPathIsMissing()
+		public void PopUpV1ShowsWhenAllItsEventsFiredHidesOnAnyAndDismissesAfterItsDelay()
 		{
 			CyviNia cyvinia = OpenDisplays("NotesEntryButton");
 			PopUpWidget legend = WidgetOf<PopUpWidget>(cyvinia, "notes", "legendPopup");
 			PopUpWidget warning = WidgetOf<PopUpWidget>(cyvinia, "notes", "warningPopup");
-			// the warning's show event names a window the page does not have: it logs and shows at once
-			Assert.Contains(Host.GetLogLines(), l => l.Contains("warningPopup widget cannot find popup event") && l.Contains("AlarmButton"));
-			Assert.True(StepUntil(() => IsShown("WarningPopup") && Window("WarningPopup").Size == new Vector2i(340, 140)), "the warning did not show");
+			Host.RunFrames(20);
+			Assert.False(IsShown("WarningPopup"));	// it waits for the alarm
 
 			ClickShown("SourceButton");
 			Host.RunFrames(20);
@@ -118,7 +120,10 @@ namespace Game.Tests
 			Host.RunFrames(20);
 			Assert.False(IsShown("LegendPopup"));
 
-			// the warning's dismiss waits Hide_BlockForSec, then hides and is done
+			// the alarm shows the warning; its dismiss waits Hide_BlockForSec, then hides and is done
+			ClickShown("AlarmButton");
+			Assert.True(StepUntil(() => IsShown("WarningPopup:CloseButton")), "the warning did not show");
+			Assert.Equal(new Vector2i(340, 140), Window("WarningPopup").Size);
 			bool warningDone = false;
 			warning.Done.onFire += delegate(ObservableEventBase e) { warningDone = true; };
 			Click(Window("WarningPopup:CloseButton"));
@@ -133,7 +138,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void TablesRevealCellsAndLabelsFromTheirDataOnTimeAndTakeTheColourSchemes()
+		public void TablesShowTheirValuesRevealCellsOnTimeAndTakeTheColourSchemes()
 		{
 			CyviNia cyvinia = OpenDisplays("TablesEntryButton");
 			TableWidget_v2 sodium = WidgetOf<TableWidget_v2>(cyvinia, "tables", "sodiumTable");
@@ -141,26 +146,25 @@ namespace Game.Tests
 			Assert.Equal(new string[] { "TableGrey", "RiverBlue", "RiverCyan", "PurpleWell", "OrangeGround", "LeafGreen" }, sodium.Colors);	// Configs/ColorScheme.xml
 			Assert.Contains("LeafGreen", lab.Colors);	// v1: its own colours
 
-			// v1: shown at once, the value label hidden by its data until the column is shown
+			// v1: shown at once with its values
 			Assert.True(IsShown("LabTable"));
-			Assert.True(LabelShown(lab.table, 1, 0));
-			Assert.False(LabelShown(lab.table, 1, 1));
-			lab.showContentColumns(1, true);
+			Assert.Equal("118 mmol/L", Text(lab.table.CellArray[1, 1].getWindowByName("Label").getWindowByName("Value")));
 			Assert.True(LabelShown(lab.table, 1, 1));
 
-			// v2: a pop-up that shows on its condition; the labels of the value columns are hidden by its data
+			// v2: a pop-up that shows on its condition, every label shown by its data
 			Assert.False(IsShown("SodiumTable"));
 			ClickShown("TableButton");
 			Assert.True(StepUntil(() => IsShown("SodiumTable")), "the table did not show");
-			Assert.True(LabelShown(sodium.table, 1, 0) && LabelShown(sodium.table, 0, 1) && LabelShown(sodium.table, 0, 2));
-			Assert.False(LabelShown(sodium.table, 1, 1) || LabelShown(sodium.table, 1, 2) || LabelShown(sodium.table, 2, 1));
+			Assert.Equal("513", Text(sodium.table.CellArray[1, 1].getWindowByName("Label").getWindowByName("Value")));
+			Assert.True(LabelShown(sodium.table, 1, 0) && LabelShown(sodium.table, 1, 1) && LabelShown(sodium.table, 2, 2));
 
 			// timed reveal: one row of the column after another, the header left alone
+			sodium.showContentColumns(1, false);
+			Assert.False(LabelShown(sodium.table, 1, 1) || LabelShown(sodium.table, 1, 2));
 			sodium.delayedShowContentColumns(1, true, 0.5f);
 			Assert.True(StepUntil(() => LabelShown(sodium.table, 1, 1)), "the first row was not revealed");
 			Assert.False(LabelShown(sodium.table, 1, 2));
 			Assert.True(StepUntil(() => LabelShown(sodium.table, 1, 2)), "the second row was not revealed");
-			Assert.False(LabelShown(sodium.table, 2, 1));
 			Assert.True(LabelShown(sodium.table, 1, 0));
 
 			// backgrounds: the whole column, header included
