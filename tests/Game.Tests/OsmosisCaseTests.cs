@@ -193,16 +193,20 @@ namespace Game.Tests
 			CyviNia cyvinia = OpenCase("student3");
 			ToPredictions();
 			Predict(cyvinia, "NoChange", "Decrease", "NoChange", "IntoVessel", "ee36e06e");
+			Assert.True(Locked(cyvinia, "fae3e207"));	// the results wait for the treatment
+			ClickShown("AdministerButton");
+			Assert.False(Locked(cyvinia, "fae3e207"));
 			OpenPage("ResultsSection", "PostTreatmentEntryButton", "fae3e207");
 			Assert.Equal("Isotonic Saline", Text(Shown("CurrentTreatment")));
-			Assert.Equal(new string[] { "125", "15", "4" }, new string[] { "BloodSodiumValue", "MatrixPressureValue", "NeuronRateValue" }.Select(n => Text(Shown(n))).ToArray());
+			// the sim's end values for the isotonic saline (up, down, down from 113.5, 27, 4.5)
+			Assert.Equal(new string[] { "119", "24", "4.1" }, new string[] { "BloodSodiumValue", "MatrixPressureValue", "NeuronRateValue" }.Select(n => Text(Shown(n))).ToArray());
 			Assert.Equal("No Change", Text(Shown("BloodSodiumPrediction")));
-			Assert.NotNull(Shown("BloodSodiumCheck"));
-			Assert.Null(Shown("BloodSodiumX"));
+			Assert.Null(Shown("BloodSodiumCheck"));
+			Assert.NotNull(Shown("BloodSodiumX"));
 			Assert.Equal("Decrease", Text(Shown("MatrixPressurePrediction")));
-			Assert.Null(Shown("MatrixPressureCheck"));
-			Assert.NotNull(Shown("MatrixPressureX"));
-			Assert.NotNull(Shown("NeuronRateCheck"));
+			Assert.NotNull(Shown("MatrixPressureCheck"));
+			Assert.Null(Shown("MatrixPressureX"));
+			Assert.NotNull(Shown("NeuronRateX"));
 			// the stage buttons set the speed of the neuron view's animation in the brain scene
 			Assert.True(StepUntil(() => GameObject.Find("NeuronCamera") != null), "no brain scene\n" + Log());
 			AnimationState sway = GameObject.Find("NeuronCamera").GetComponent<Animation>()["CameraSway"];
@@ -213,9 +217,9 @@ namespace Game.Tests
 
 			OpenPage(null, "WaterFlowEntryButton", "b6887059");
 			Assert.Equal("Into Vessel", Text(Shown("FlowLabel")));
-			Assert.NotNull(Shown("FlowX"));
-			Assert.Null(Shown("FlowCheck"));
-			Assert.Equal("Out of Vessel", Text(Shown("CorrectAnswer")));
+			Assert.NotNull(Shown("FlowCheck"));
+			Assert.Null(Shown("FlowX"));
+			Assert.Equal("Into Vessel", Text(Shown("CorrectAnswer")));
 			Assert.Equal("Isotonic Saline", Text(Shown("TreatmentName")));
 			Assert.Equal(new object[] { "Isotonic Saline" }, Priorities(cyvinia).CompletedTreatments.ToArray());
 			Assert.Null(Shown("After"));	// only the hypertonic saline has an after stage
@@ -352,7 +356,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void NeuronsSliderSetsTheFramerateClampedBelowAndJumpingAbove()
+		public void NeuronsFramesPlayAndTheSliderSetsTheFramerateClampedBelowAndJumpingAbove()
 		{
 			OpenCase("student3");
 			ClickShown("Dismiss.cuiButton");
@@ -360,6 +364,7 @@ namespace Game.Tests
 			cuiSlider slider = (cuiSlider)Shown("FiringSlider");
 			cuiImageSequenceWindow frames = (cuiImageSequenceWindow)Shown("NeuronFrames");
 			Assert.Equal(50f, slider.SliderValue, 0);	// where the page puts it
+			Assert.True(StepUntil(() => frames.CurrentFrame != 0), "the frames do not play");	// its layout plays it, looping
 			Vector2i knob = slider.Button.getScreenPos() + slider.Button.Size / 2f;
 			DragBy(knob, 195);	// to 99
 			Assert.Equal(150f, frames.Framerate);

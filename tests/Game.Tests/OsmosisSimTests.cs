@@ -123,8 +123,7 @@ namespace Game.Tests
 			HypotonicTreatment hypo = Treatments().GetComponent<HypotonicTreatment>();
 			Assert.Equal(HYPOTONIC_STATE.UPDATE, hypo.state);
 
-			ClickShown("IsotonicEntryButton");
-			Assert.True(StepUntil(() => Shown("TreatmentIsotonic") != null), "Isotonic did not open\n" + Log());
+			OpenPage("TreatmentsSection", "IsotonicEntryButton", "TreatmentIsotonic");	// Administer unlocked the results and opened their section
 			Host.RunFrames(2);
 			Assert.Equal(new object[] { "Hypotonic Saline", "Isotonic Saline" }, data.TestedTreatments.ToArray());
 			Assert.Equal(HYPOTONIC_STATE.NULL, hypo.state);	// leaving its page stopped the hypotonic run
@@ -135,8 +134,7 @@ namespace Game.Tests
 			Assert.Equal(((int)iso.get_bloodNa()).ToString(), Text(Shown("BloodNaValue")));
 			Assert.Equal(iso.get_matrixPres(), Slider("MatrixPressureSlider"));
 
-			ClickShown("HypotonicEntryButton");	// back again: not recorded twice, the scene not loaded twice
-			Assert.True(StepUntil(() => Shown("TreatmentHypotonic") != null), "Hypotonic did not open\n" + Tree(Top()));
+			OpenPage("TreatmentsSection", "HypotonicEntryButton", "TreatmentHypotonic");	// back again: not recorded twice, the scene not loaded twice
 			Host.RunFrames(2);
 			Assert.Equal(new object[] { "Hypotonic Saline", "Isotonic Saline" }, data.TestedTreatments.ToArray());
 			Assert.Single(GameObject.FindObjectsOfType<treatmentShared>());
