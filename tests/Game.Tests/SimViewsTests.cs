@@ -84,6 +84,9 @@ namespace Game.Tests
 			SimViewWidget player = (SimViewWidget)((UnitModel)unit).getWidgetByUID("treatmentSimView_player");
 			Assert.Same(player.TopWindow, SimController.simView.TopWindow.Parent);
 			Assert.True(player.TopWindow.Parent.SubWindows.IndexOf(player.TopWindow) < page, "the sim player is not behind its page");
+			cuiWindow simView = SimController.simView.TopWindow;	// it fills the page
+			Assert.Equal(Shown("CaseSimView").getScreenPos(), simView.getScreenPos());
+			Assert.Equal(Shown("CaseSimView").Size, simView.Size);
 			cuiCameraWindow ux = (cuiCameraWindow)widget.Sim.SimUXs[0].TopWindow;
 			Assert.Same(SimController.simView.TopWindow, ux.Parent);
 			Assert.True(StepUntil(() => ux.Camera != null), "no camera in the sim's interface\n" + Log());
