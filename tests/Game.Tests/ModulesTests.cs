@@ -65,7 +65,7 @@ namespace Game.Tests
 		static string GuidePage()
 		{
 			cuiWindow area = Shown("ManualContentParent");
-			cuiWindow page = area == null ? null : Visible(area).FirstOrDefault(w => w.Name.StartsWith("Guide") && w != area);
+			cuiWindow page = area == null ? null : Visible(area).FirstOrDefault(w => w.Parent != null && w.Parent.Name.StartsWith("PageGroup."));
 			return page == null ? null : page.Name;
 		}
 
@@ -84,7 +84,6 @@ namespace Game.Tests
 			Assert.True(StepUntil(() => GuidePage() == "GuideSolutions"), "next: " + GuidePage() + "\n" + Tree(Top()));
 			ClickShown("NextPage.cuiButton");	// the next section
 			Assert.True(StepUntil(() => GuidePage() == "GuideTreatment"), "next section: " + GuidePage() + "\n" + Tree(Top()));
-			Assert.Null(Shown("NextPage.cuiButton"));	// the last page
 			ClickShown("PreviousPage.cuiButton");
 			Assert.True(StepUntil(() => GuidePage() == "GuideSolutions"), "prev: " + GuidePage());
 			ClickShown("PreviousPage.cuiButton");
@@ -94,7 +93,14 @@ namespace Game.Tests
 			ClickShown("ToTreatment");
 			Assert.True(StepUntil(() => GuidePage() == "GuideTreatment"), "guide link: " + GuidePage() + "\n" + Log());
 
-			// the last page's block (1 s) ends the guide: the guide's Case button returns to the case
+			// on through the Osmosis section to the last page, whose block (1 s) ends the guide: the guide's Case button
+			// returns to the case
+			foreach (string page in new string[] { "0cf6e0d7", "66dd0e76", "135c74ab" })
+			{
+				ClickShown("NextPage.cuiButton");
+				Assert.True(StepUntil(() => GuidePage() == page), "next: " + GuidePage() + "\n" + Tree(Top()));
+			}
+			Assert.Null(Shown("NextPage.cuiButton"));	// the last page
 			Assert.True(StepUntil(() => ((cuiButton)Visible(Shown("GlossaryManualGroup")).First(w => w.Name == "ManualTab")).State != cuiButton.ButtonState.Disabled), "the guide did not end");
 			Click(Visible(Shown("GlossaryManualGroup")).First(w => w.Name == "ManualTab"));
 			Assert.True(StepUntil(() => Shown("SimpleGuideView") == null && Shown("CaseIntro") != null), "not back in the case\n" + Tree(Top()));

@@ -268,28 +268,23 @@ namespace Game.Tests
 			Assert.NotNull(Shown("CorrectExplanation"));
 		}
 
-		// The Osmosis guide's experiment page in the place of the case's Manual guide, as CyviNia joins a guide to the case,
-		// opened with the Manual tab.
-		static void OpenGuide(CyviNia cyvinia, string path)
+		// The Osmosis guide's experiment page, in the guide the case opens with the Manual tab: the first page's link to
+		// Treatment, then Next (the Experiments section).
+		static void OpenGuide()
 		{
-			CyleTia.Module m = new CyleTia.Module(CyleTia.Module.ModuleType.GuideModule, "OsmosisGuide");
-			m.PathToModelXML = path;
-			iGuide guide = m.deserializeModel(Castle.Utilities.cauSerializer.DeserializeMode.Resource) as iGuide;
-			Assert.NotNull(guide);
-			cyvinia.guideController.Dispose();
-			GuideController controller = new GuideController(guide, cyvinia.mgr);
-			controller.load();
-			cyvinia.guideController = controller;
-			cyvinia.casestudyController.GuideController = controller;
 			ClickShown("ManualTab");
+			Assert.True(StepUntil(() => Shown("ToTreatment") != null), "no guide\n" + Tree(Top()) + Log());
+			ClickShown("ToTreatment");
+			Assert.True(StepUntil(() => Shown("GuideTreatment") != null), "no treatment page\n" + Tree(Top()) + Log());
+			ClickShown("NextPage.cuiButton");
 		}
 
 		[Fact]
 		public void ExperimentGuidePageGradesBothBeakersOffersAResetAndSendsTheAttemptsWhenSolved()
 		{
-			CyviNia cyvinia = OpenCase("student3");
+			OpenCase("student3");
 			ClickShown("Dismiss.cuiButton");
-			OpenGuide(cyvinia, "Project/Guide_Osmosis/Resources/Configs/osmosis_guide.xml");
+			OpenGuide();
 			Assert.True(StepUntil(() => Shown("0cf6e0d7") != null), "no experiment page\n" + Tree(Top()) + Log());
 			Assert.Null(Shown("SubmitButton"));
 			ClickIn("OsmosisExperimentLeft", "Into");
@@ -312,9 +307,9 @@ namespace Game.Tests
 		[Fact]
 		public void RedBloodCellsGuidePageHoldsTheExplanationBackAfterARightAnswer()
 		{
-			CyviNia cyvinia = OpenCase("student3");
+			OpenCase("student3");
 			ClickShown("Dismiss.cuiButton");
-			OpenGuide(cyvinia, "Project/Guide_Osmosis/Resources/Configs/osmosis_guide.xml");
+			OpenGuide();
 			Assert.True(StepUntil(() => Shown("0cf6e0d7") != null), "no guide\n" + Tree(Top()) + Log());
 			ClickShown("NextPage.cuiButton");
 			Assert.True(StepUntil(() => Shown("66dd0e76") != null), "no red blood cells page\n" + Tree(Top()));
@@ -334,9 +329,9 @@ namespace Game.Tests
 		[Fact]
 		public void WaterCountGuidePageCountsDownFromSeventyToThirtyInTenSeconds()
 		{
-			CyviNia cyvinia = OpenCase("student3");
+			OpenCase("student3");
 			ClickShown("Dismiss.cuiButton");
-			OpenGuide(cyvinia, "Project/Guide_Osmosis/Resources/Configs/osmosis_guide.xml");
+			OpenGuide();
 			Assert.True(StepUntil(() => Shown("0cf6e0d7") != null), "no guide\n" + Tree(Top()) + Log());
 			ClickShown("NextPage.cuiButton");
 			Assert.True(StepUntil(() => Shown("66dd0e76") != null), "no second page\n" + Tree(Top()));
