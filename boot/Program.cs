@@ -1,12 +1,14 @@
 using System;
 using System.IO;
 using Castle;
+using CyleTia;
 using UnityEngine;
 
 namespace Boot
 {
-	// dotnet run --project boot -- <scene> [--script FILE]: builds the scene and runs the commands of the script
-	// (or standard input), one a line: frames N | click X Y | drag X1 Y1 X2 Y2 | key NAME | type TEXT | dump | quit.
+	// dotnet run --project boot -- <scene> [--script FILE] [--guide FILE] [--case FILE]: builds the scene and runs the
+	// commands of the script (or standard input), one a line: frames N | click X Y | move X Y | drag X1 Y1 X2 Y2 | key NAME |
+	// type TEXT | dump | quit. --guide / --case name the model file that the guide / case module loads instead of project.xml's.
 	public static class Program
 	{
 		// Frames stepped after each command, so that replies and animations arrive.
@@ -16,12 +18,17 @@ namespace Boot
 		{
 			if (args.Length == 0 || Array.IndexOf(Scenes.Names, args[0]) < 0)
 			{
-				Console.Error.WriteLine("usage: boot <" + string.Join("|", Scenes.Names) + "> [--script FILE]");
+				Console.Error.WriteLine("usage: boot <" + string.Join("|", Scenes.Names) + "> [--script FILE] [--guide FILE] [--case FILE]");
 				return 2;
 			}
 			TextReader input = Console.In;
-			if (args.Length > 2 && args[1] == "--script")
-				input = new StreamReader(args[2]);
+			for (int i = 1; i + 1 < args.Length; i += 2)
+			{
+				if (args[i] == "--script")
+					input = new StreamReader(args[i + 1]);
+				else
+					LoadInstead(args[i] == "--guide" ? Module.ModuleType.GuideModule : Module.ModuleType.CaseModule, args[i + 1]);
+			}
 
 			Host.SetScreenSize(1024, 768);
 			Host.DataPath = Path.Combine(AppContext.BaseDirectory, "Data");
@@ -33,6 +40,17 @@ namespace Boot
 					break;
 			}
 			return 0;
+		}
+
+		// The project's module of that type (project.xml's guide or case) loads the model file given instead, as a module of
+		// the file's version: a name ending in _v2 or _v3 (guide_v2.xml, SummariesCase_v3.xml) gives the _v2 or _v3 type that
+		// follows the type in Module.ModuleType, as ProjectController.loadProject reads a user's guide_v2.xml or case_v2.xml.
+		public static void LoadInstead(Module.ModuleType type, string file)
+		{
+			Module module = ProjectController.ResourceProject.getModuleByType(type);
+			string name = Path.GetFileNameWithoutExtension(file);
+			module.Type = name.EndsWith("_v2") ? type + 1 : name.EndsWith("_v3") ? type + 2 : type;
+			module.PathToModelXML = file;
 		}
 
 		// Runs one command and the frames after it; false on quit.
@@ -52,6 +70,11 @@ namespace Boot
 				case "click":
 					string[] xy = arg.Split(' ');
 					Host.Click(float.Parse(xy[0]), float.Parse(xy[1]));
+					break;
+				case "move":
+					// the mouse moves without a press (OnMouseOver / OnMouseExit of the colliders under it)
+					string[] m = arg.Split(' ');
+					Host.MouseMove(float.Parse(m[0]), float.Parse(m[1]));
 					break;
 				case "drag":
 					// press, move in four steps, release at the second point

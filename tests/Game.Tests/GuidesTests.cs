@@ -13,8 +13,8 @@ using Xunit;
 namespace Game.Tests
 {
 	// The other guides and glossaries (issue 8, issue 9's legend): the guide with a legend (GuideWithLegendView, LegendWidget),
-	// the tracked guides Guide_v2 / Guide_v3 loaded by module type, the guide layouts chosen by the aspect setting, the
-	// deprecated glossary models and the global Glossary panel.
+	// the tracked guides Guide_v2 / Guide_v3 loaded by module type (opened in the case as the boot's --guide opens them), the
+	// guide layouts chosen by the aspect setting, the deprecated glossary models and the global Glossary panel.
 	[Collection("Host")]
 	public class GuidesTests : CaseSceneTests
 	{
@@ -27,17 +27,6 @@ namespace Game.Tests
 			Module m = new Module(type, "TestGuide");
 			m.PathToModelXML = path;
 			return m.deserializeModel(cauSerializer.DeserializeMode.Resource) as iGuide;
-		}
-
-		// Puts the guide in the place of the case's Manual guide as CyviNia joins a guide to the case, then opens it with the Manual tab.
-		static void OpenInTheCase(CyviNia cyvinia, iGuide guide)
-		{
-			cyvinia.guideController.Dispose();
-			GuideController controller = new GuideController(guide, cyvinia.mgr);
-			controller.load();
-			cyvinia.guideController = controller;
-			cyvinia.casestudyController.GuideController = controller;
-			ClickShown("ManualTab");
 		}
 
 		// The page the guide shows.
@@ -62,13 +51,10 @@ namespace Game.Tests
 		[Fact]
 		public void AGuideWithALegendOpensInTheLegendViewWhosePagesUnlockSegmentsAndFiltersWithFullAndPopOutLegends()
 		{
-			CyviNia cyvinia = OpenCase("student3");
+			Boot.Program.LoadInstead(Module.ModuleType.GuideModule, "BookEditor/Resources/Configs/guide_v2.xml");	// boot case --guide <the same>
+			OpenCase("student3");
 			ClickShown("Dismiss.cuiButton");	// the sync-tutorial pop-up
-			Assert.Equal(typeof(SimpleGuideView), GuideController.guideView.GetType());	// the Manual guide has no legend
-
-			iGuide guide = LoadGuide(Module.ModuleType.GuideModule_v2, "BookEditor/Resources/Configs/guide_v2.xml");
-			Assert.NotNull(guide.legend);
-			OpenInTheCase(cyvinia, guide);
+			ClickShown("ManualTab");
 			Assert.True(StepUntil(() => GuidePage() == "LegendWater"), "no legend guide\n" + Tree(Top()) + Log());
 			Assert.IsType<GuideWithLegendView>(GuideController.guideView);
 			// the mini legend sits in the corner the Native layout leaves beside its progress bar
@@ -116,6 +102,7 @@ namespace Game.Tests
 		[Fact]
 		public void TrackedGuidesLoadByModuleTypeTheV3PagesFromTheirFilesAndTheLayoutFollowsTheAspectSetting()
 		{
+			Boot.Program.LoadInstead(Module.ModuleType.GuideModule, "BookEditor/Resources/Configs/guide_v3.xml");	// boot case --guide <the same>
 			CyviNia cyvinia = OpenCase("student3");
 			ClickShown("Dismiss.cuiButton");	// the sync-tutorial pop-up
 
@@ -126,17 +113,17 @@ namespace Game.Tests
 			// a module type that does not match the file's model gives no model
 			Assert.Null(LoadGuide(Module.ModuleType.GuideModule_v2, "BookEditor/Resources/Configs/guide_v3.xml"));
 
-			iGuide v3 = LoadGuide(Module.ModuleType.GuideModule_v3, "BookEditor/Resources/Configs/guide_v3.xml");
+			iGuide v3 = cyvinia.guide;
 			Assert.IsType<Guide_v3>(v3);
 			Assert.Equal(new string[] { "Intro", "Steps" }, v3.iPages.Select(p => p.Name).ToArray());
 			Assert.Equal("BookEditor/Resources/Layouts/GuidePages/Guide3Steps.xml", v3.iPages[1].LayoutPath);	// read from GuideV3/Steps.xml
 			Assert.Null(v3.legend);
 
 			// the v3 guide prefers 16:9: opened from the case it shows its file pages in the 16:9 layout
-			OpenInTheCase(cyvinia, v3);
+			ClickShown("ManualTab");
 			Assert.True(StepUntil(() => GuidePage() == "Guide3Intro"), "no v3 guide\n" + Tree(Top()) + Log());
 			Assert.Equal(typeof(SimpleGuideView), GuideController.guideView.GetType());
-			Assert.Equal(new Vector2i(1024, 576), Shown("PageBackgroundWindow").Size);
+			Assert.Equal(new Vector2i(1024, 576), Shown("SimpleGuideView").getWindowByName("PageBackgroundWindow").Size);	// over the case, which stays shown
 			ClickShown("NextPage.cuiButton");
 			Assert.True(StepUntil(() => GuidePage() == "Guide3Steps"), "next: " + GuidePage());
 
