@@ -66,13 +66,17 @@ namespace Boot
 			return mgr;
 		}
 
-		// The visible window tree from the window manager's top window: type, name, screen position, size, text.
+		// The visible window tree from the window manager's top window: type, name, screen position, size, text (the tools
+		// scene: its tools' state); then, while a sim scene is loaded (the `sim` scene's rig, or the one a sim widget loads in
+		// the case), the sim's state.
 		public static string Dump(cuiWindowManager_Unity mgr)
 		{
 			StringBuilder sb = new StringBuilder();
-			if (SimScene.Rig != null)
-				return SimScene.Dump();
-			Dump(mgr.getTopWindow(), "", sb);
+			if (SimScene.Rig == null)
+				Dump(mgr.getTopWindow(), "", sb);
+			sb.Append(ToolScenes.Dump());
+			if (GameObject.Find(SimScene.SceneName) != null)
+				sb.Append(SimScene.Dump());
 			return sb.ToString();
 		}
 

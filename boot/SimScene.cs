@@ -67,6 +67,10 @@ namespace Boot
 			everythingAnim.playAutomatically = false;
 			GameObject exterior = Child(everything, "Vessel_Exterior");
 			Renderer(exterior);
+			// the vessel's mesh (blank art: its extent) a unit in front of the scene's cameras: the Main Camera shows it across
+			// the middle of the screen (x 253-771, y 310-458), where its collider (the mesh's bounds) is under the mouse
+			exterior.AddComponent<MeshFilter>().sharedMesh = new Mesh { vertices = new Vector3[] { new Vector3(-0.35f, -0.1f, -0.1f), new Vector3(0.35f, 0.1f, 0.1f) } };
+			exterior.transform.position = new Vector3(0f, 0f, 1f);
 			exterior.AddComponent<Collider>();
 			GameObject interior = Child(everything, "Vessel_InteriorFlipped");
 			Renderer(interior);
@@ -94,6 +98,7 @@ namespace Boot
 			GameObject fogBarrier = Child(rig, "FogBarrier");
 			PartTooltip sodium = Field(fogBarrier, "Sodium Field");
 			PartTooltip pot = Field(fogBarrier, "Pot Field");
+			fogBarrier.transform.position = new Vector3(0f, 0f, 2f);	// the fields around the neurons, behind the vessel
 
 			GameObject sounds = Child(rig, "BrainSoundManager");
 			sounds.AddComponent<AudioSource>();
@@ -247,6 +252,15 @@ namespace Boot
 					+ " neuronRate " + s.get_neuronRate().ToString("0.##") + "\n");
 			}
 			sb.Append("seizure " + (GameObject.Find("Everything").GetComponent<Animation>().isPlaying ? "on" : "off") + ", sound " + (GameObject.Find("SeizureSound").GetComponent<AudioSource>().isPlaying ? "playing" : "off") + "\n");
+			// what a sim widget's play / pause / stop drive in a loaded scene: the scene's animation (the camera's sway)
+			CyleTia.Sim.SimAnimationController scene = GameObject.Find(SceneName).GetComponent<CyleTia.Sim.SimAnimationController>();
+			AnimationState sway = GameObject.Find("NeuronCamera").GetComponent<Animation>()["CameraSway"];
+			if (scene != null)
+				sb.Append("animation " + scene.State + ", CameraSway " + (sway.enabled ? "speed " + sway.speed : "off") + "\n");
+			// the vessel tooltip (under the mouse): it shows the vessel's inside and its blood flow in place of its wall
+			VesselTooltip vessel = GameObject.Find("Vessel_Exterior").GetComponent<VesselTooltip>();
+			sb.Append("vessel tooltip " + (vessel.rollover ? "on" : "off") + ": wall " + (vessel.VesselExterior.GetComponent<Renderer>().enabled ? "shown" : "hidden")
+				+ ", interior " + (vessel.VesselInterior.activeSelf ? "shown" : "hidden") + ", blood flow " + (vessel.BloodFlow.activeSelf ? "on" : "off") + "\n");
 			return sb.ToString();
 		}
 

@@ -1,3 +1,4 @@
+using System.Reflection;
 using Castle;
 using CyleTia.Book;
 using UnityEngine;
@@ -11,15 +12,17 @@ namespace Boot
 	{
 		// AnimatedTexture on a sprite sheet, AnimatorEventRelay on an animated object, TransformCopier following a leader,
 		// ColorAnimationChannel on a coloured mesh, the ScreenshotButton (F6 or always shown) and the empty HUD_Tester.
+		// The sprite plays its sheet at start (4 x 4 cells, 16 frames at 20 a second: the Inspector's defaults); Clips plays
+		// the leader's keys and the two animation clips of the scene.
 		public static void Tools()
 		{
 			GameObject sprite = new GameObject("AnimatedSprite");
 			sprite.AddComponent<MeshRenderer>().sharedMaterial = new Material((Shader)null);
-			sprite.AddComponent<AnimatedTexture>();
+			sprite.AddComponent<AnimatedTexture>().autoPlay = true;
 
 			GameObject animated = new GameObject("Animated");
 			animated.AddComponent<Animation>();
-			animated.AddComponent<AnimatorEventRelay>();
+			AnimatorEventRelay relay = animated.AddComponent<AnimatorEventRelay>();
 
 			GameObject leader = new GameObject("Leader");
 			GameObject follower = new GameObject("Follower");
@@ -28,12 +31,61 @@ namespace Boot
 			GameObject coloured = new GameObject("ColouredMesh");
 			coloured.AddComponent<MeshFilter>();
 			coloured.AddComponent<MeshRenderer>().sharedMaterial = new Material((Shader)null);
-			coloured.AddComponent<ColorAnimationChannel>();
+			ColorAnimationChannel channel = coloured.AddComponent<ColorAnimationChannel>();
+
+			Clips clips = new GameObject("Clips").AddComponent<Clips>();
+			clips.leader = leader.transform;
+			clips.channel = channel;
+			clips.relay = relay;
 
 			HUD_Tester hud = new GameObject("HUD").AddComponent<HUD_Tester>();
 			ScreenshotButton shot = new GameObject("Screenshot").AddComponent<ScreenshotButton>();
 			shot.AlwaysShowButton = false;
 			shot.DisableBeforeScreenShot = new MonoBehaviour[] { hud };
+		}
+
+		// What the tools show: the sprite's texture offset (and frame), the leader and its follower, the mesh's colour, the
+		// animation events the relay passed on. Empty in the other scenes.
+		public static string Dump()
+		{
+			GameObject sprite = GameObject.Find("AnimatedSprite");
+			if (sprite == null)
+				return "";
+			Vector2 offset = sprite.GetComponent<Renderer>().sharedMaterial.GetTextureOffset("_MainTex");
+			return "AnimatedSprite offset " + offset.x + "," + offset.y + " (frame " + sprite.GetComponent<AnimatedTexture>().myIndex + ")\n"
+				+ "Leader " + GameObject.Find("Leader").transform.position + ", Follower " + GameObject.Find("Follower").transform.position + "\n"
+				+ "ColouredMesh " + GameObject.Find("ColouredMesh").GetComponent<Renderer>().material.color + "\n"
+				+ "Animated: its AnimatorEventRelay passed on " + GameObject.Find("Clips").GetComponent<Clips>().passedOn + " animation events\n";
+		}
+
+		// The host's part and what the stand-in's Animation cannot play (it has no curves nor events): the arrow keys move the
+		// leader a unit; the coloured mesh's 2 s clip animates its colour channel from red to blue and back; the animated
+		// object's 1 s clip calls RelayAnimationEvent at its end, and the relay passes it on to the count the dump shows.
+		class Clips : MonoBehaviour
+		{
+			public Transform leader;
+			public ColorAnimationChannel channel;
+			public AnimatorEventRelay relay;
+			public int passedOn;
+			int loops;
+
+			void Start()
+			{
+				relay.OnAnimationEvent += delegate { passedOn++; };
+			}
+
+			void Update()
+			{
+				leader.position += new Vector3((Input.GetKeyDown(KeyCode.RightArrow) ? 1 : 0) - (Input.GetKeyDown(KeyCode.LeftArrow) ? 1 : 0),
+					(Input.GetKeyDown(KeyCode.UpArrow) ? 1 : 0) - (Input.GetKeyDown(KeyCode.DownArrow) ? 1 : 0), 0);
+				Color colour = Color.Lerp(new Color(1, 0, 0, 1), new Color(0, 0, 1, 1), 1 - Mathf.Abs(Time.time % 2 - 1));
+				channel.mainColorVector = new Vector4(colour.r, colour.g, colour.b, colour.a);
+				if ((int)Time.time > loops)
+				{
+					loops = (int)Time.time;
+					typeof(AnimatorEventRelay).GetMethod("RelayAnimationEvent", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(relay, null);
+				}
+			}
 		}
 
 		// The recorder and the player work on the book's pages: they need the multi-window manager the book uses, which

@@ -83,6 +83,12 @@ namespace UnityEngine
 			m_TextureOffsets[propertyName] = offset;
 		}
 
+		public Vector2 GetTextureOffset(string propertyName)
+		{
+			Vector2 offset;
+			return m_TextureOffsets.TryGetValue(propertyName, out offset) ? offset : new Vector2(0f, 0f);
+		}
+
 		public void SetTextureScale(string propertyName, Vector2 scale)
 		{
 			m_TextureScales[propertyName] = scale;

@@ -201,15 +201,14 @@ namespace Game.Tests
 		[Fact]
 		public void VesselTooltipShowsTheInteriorUnderTheMouseAndHidesItWhenTheMouseLeaves()
 		{
-			Camera.main.transform.position = new Vector3(0f, 0f, -10f);
 			GameObject interior = GameObject.Find("Everything/Vessel_InteriorFlipped");
 			Renderer exterior = GameObject.Find("Everything/Vessel_Exterior").GetComponent<Renderer>();
-			exterior.transform.position = new Vector3(0f, 0f, -5f);		// the vessel wall in front of the neurons
-			Host.MouseMove(512, 384);
+			Host.MouseMove(300, 440);	// the vessel, across the middle of the screen
 			Host.RunFrames(2);
 			Assert.True(interior.activeSelf);
 			Assert.False(exterior.enabled);
-			Host.MouseMove(5, 5);
+			Assert.Contains("vessel tooltip on: wall hidden, interior shown, blood flow on", Scenes.Dump(cuiWindowManager_Unity.get()));
+			Host.MouseMove(300, 480);
 			Host.RunFrames(2);
 			Assert.False(interior.activeSelf);
 			Assert.True(exterior.enabled);

@@ -103,6 +103,7 @@ namespace Game.Tests
 			ClickShown("PlayButton");
 			Assert.Equal(cuiAnimatedTexturedWindow.AnimationState.PLAYING, widget.State);
 			Assert.True(sway.enabled);
+			Assert.Contains("animation PLAYING, CameraSway speed 1", Boot.Scenes.Dump(cuiWindowManager_Unity.get()));	// the boot's dump
 			widget.pause(string.Empty);
 			Assert.Equal(cuiAnimatedTexturedWindow.AnimationState.PAUSED, scene.State);
 			Assert.Equal(0f, sway.speed);

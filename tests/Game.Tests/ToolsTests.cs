@@ -85,19 +85,24 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AnimatedTextureShowsTheFramesOfItsSheetInTurn()
+		{
+			Scenes.Build("tools");
+			Material sheet = GameObject.Find("AnimatedSprite").GetComponent<Renderer>().sharedMaterial;
+			Host.RunFrames(20);	// 20 frames a second: the 7th frame of the 4 x 4 sheet, its 2nd row
+			Assert.Equal(new Vector2(0.75f, 0.5f), sheet.GetTextureOffset("_MainTex"));
+			Assert.Contains("AnimatedSprite offset 0.75,0.5 (frame 7)", Scenes.Dump(cuiWindowManager_Unity.get()));
+		}
+
+		[Fact]
 		public void TransformCopierMakesTheFollowerCopyTheLeader()
 		{
 			Scenes.Build("tools");
-			Transform leader = GameObject.Find("Leader").transform;
 			Transform follower = GameObject.Find("Follower").transform;
-			Assert.NotNull(follower.GetComponent<TransformCopier>());
-			leader.position = new Vector3(1, 2, 3);
-			leader.rotation = Quaternion.Euler(0, 90, 0);
-			leader.localScale = new Vector3(2, 2, 2);
-			Host.Step();
-			Assert.Equal(new Vector3(1, 2, 3), follower.position);
-			Assert.Equal(leader.rotation, follower.rotation);
-			Assert.Equal(new Vector3(2, 2, 2), follower.localScale);
+			Host.PressKey(KeyCode.RightArrow);	// the scene's keys move the leader
+			Host.PressKey(KeyCode.UpArrow);
+			Assert.Equal(new Vector3(1, 1, 0), GameObject.Find("Leader").transform.position);
+			Assert.Equal(new Vector3(1, 1, 0), follower.position);
 		}
 
 		[Fact]
@@ -107,10 +112,10 @@ namespace Game.Tests
 			GameObject mesh = GameObject.Find("ColouredMesh");
 			ColorAnimationChannel channel = mesh.GetComponent<ColorAnimationChannel>();
 			Assert.Same(mesh.GetComponent<MeshRenderer>().material, channel.material);
-			channel.mainColorVector = new Vector4(1, 0.5f, 0, 1);
-			Host.Step();
-			Assert.Equal(new Color(1, 0.5f, 0, 1), channel.material.color);
-			Assert.Equal(new Color(1, 0.5f, 0, 1), mesh.GetComponent<MeshRenderer>().material.color);
+			Host.RunFrames(25);	// half a second into the scene's colour clip: halfway from red to blue
+			Color halfway = channel.material.color;	// the channel's colour of the frame before
+			Assert.InRange(halfway.b, 0.45f, 0.55f);
+			Assert.Equal(1f, halfway.r + halfway.b, 3);
 		}
 
 		[Fact]
