@@ -193,13 +193,17 @@ namespace Game.Tests
 			Assert.True(StepUntil(() => Shown("SubmitButton") != null), "no login view\n" + Log());
 			TypeInto(Shown("User").getAllSubWindowsByType<cuiTextControlDynamic>()[0], "demo");
 			TypeInto(Shown("Pass").getAllSubWindowsByType<cuiTextControlDynamic>()[0], "wrong");
-			Host.PressKey(KeyCode.Return);
+			ClickShown("SubmitButton");	// the keyboard stays open: the cleared password must stay cleared
 			Assert.True(StepUntil(() => Text("LocalAccountMessage").Contains("Invalid Username/Password Combination.")), "message: " + Text("LocalAccountMessage"));
 			Assert.NotNull(Shown("SimpleLoginView"));
 			Assert.Equal("", Value("Pass"));
 			Assert.Equal("", Text("UserName"));
 			Assert.Null(Shown("CloudSavingView"));
 			Assert.Null(Shown("TrackSelectionView"));
+			// the right password typed after the refusal signs in at the second try
+			TypeInto(Shown("Pass").getAllSubWindowsByType<cuiTextControlDynamic>()[0], "demo");
+			ClickShown("SubmitButton");
+			Assert.True(StepUntil(() => Text("UserName") == "demo"), "not signed in\n" + Tree(Top()));
 		}
 
 		[Fact]

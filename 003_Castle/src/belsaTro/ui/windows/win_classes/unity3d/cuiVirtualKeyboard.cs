@@ -60,6 +60,7 @@ namespace Castle
 
         private static void receiveKeyInput(cuiKeyEvent keyEvent)
         {
+            string before = text = field != null ? field.Value : text;
             if (keyEvent.isKey(Defines.Keycode.ENTER, cuiKeyEvent.KeyState.PRESS))
             {
                 close();
@@ -82,7 +83,7 @@ namespace Castle
                     }
                 }
             }
-            if (field != null)
+            if (field != null && text != before)
             {
                 field.Value = text;
             }
@@ -92,6 +93,7 @@ namespace Castle
         {
             keyboardInput.OnKeyEvent -= receiveKeyInput;
             keyboardInput = null;
+            field = null;
             if (onKeyboardCloseEvent != null)
             {
                 onKeyboardCloseEvent();
