@@ -18,8 +18,8 @@ namespace Boot
 			string[] fx = Enum.GetNames(typeof(MusicManager.HUDFX));
 			manager.hudFX = new AudioClip[fx.Length];
 			for (int i = 0; i < fx.Length; i++)
-				manager.hudFX[i] = Resources.Load<AudioClip>("Sounds/HUD/" + fx[i]);
-			manager.menuFX = new AudioClip[] { Resources.Load<AudioClip>("Sounds/Menu/Menu0"), Resources.Load<AudioClip>("Sounds/Menu/Menu1"), Resources.Load<AudioClip>("Sounds/Menu/Menu2") };
+				manager.hudFX[i] = AudioClip.Create(fx[i], 22050, 1, 44100, false);	// blank half-second clips: the art is not in the repository
+			manager.menuFX = new AudioClip[] { AudioClip.Create("Menu0", 22050, 1, 44100, false), AudioClip.Create("Menu1", 22050, 1, 44100, false), AudioClip.Create("Menu2", 22050, 1, 44100, false) };
 			new GameObject("DebugMetricLogger").AddComponent<DebugMetricLogger>();
 			new GameObject("MusicKeys").AddComponent<MusicKeys>();
 		}

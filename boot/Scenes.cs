@@ -75,6 +75,9 @@ namespace Boot
 			StringBuilder sb = new StringBuilder();
 			if (SimScene.Rig == null)
 				Dump(mgr.getTopWindow(), "", sb);
+			foreach (AudioSource s in UnityEngine.Object.FindObjectsOfType<AudioSource>())	// each sound source that holds a clip: playing, paused (held) or stopped
+				if (s.clip != null)
+					sb.Append("AudioSource " + s.clip.name + (s.isPlaying ? " playing" : s.time > 0f ? " paused" : " stopped") + "\n");
 			sb.Append(ToolScenes.Dump());
 			if (GameObject.Find(SimScene.SceneName) != null)
 				sb.Append(SimScene.Dump());

@@ -12,6 +12,15 @@ namespace UnityEngine
 
 		public float length { get { return m_Length; } }
 
+		// A clip of lengthSamples samples a channel at frequency a second (no samples are kept).
+		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
+		{
+			AudioClip clip = new AudioClip();
+			clip.name = name;
+			clip.m_Length = lengthSamples / (float)frequency;
+			return clip;
+		}
+
 		// A PCM WAV file: the size of its "data" chunk over the byte rate of its "fmt " chunk (bytes 28-31).
 		internal static AudioClip FromFile(string file)
 		{

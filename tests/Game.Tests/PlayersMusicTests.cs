@@ -118,6 +118,7 @@ namespace Game.Tests
 			Assert.Equal(cuiAnimatedTexturedWindow.AnimationState.PAUSED, stage.State);
 			Assert.False(cue.Fired);
 			Assert.True(StepUntil(() => stage.State == cuiAnimatedTexturedWindow.AnimationState.PLAYING), "the hold did not end");	// after its second
+			Assert.True(stage.Progress >= 0.25f);	// it goes on from where it held
 			Assert.True(StepUntil(() => cue.Fired), "the cue frame did not fire");
 			Assert.Equal(cuiAnimatedTexturedWindow.AnimationState.PLAYING, stage.State);	// a plain frame does not freeze
 			Assert.Equal(new string[] { "hold", "hold end", "cue" }, heard);
@@ -158,6 +159,7 @@ namespace Game.Tests
 			Assert.Equal(0, player.CurrentAnimation);	// the first clip
 			ClickShown("NextButton");
 			ClickShown("ResetButton");
+			Assert.False(animation.isPlaying);	// the clip that played (Wobble) stopped
 			Assert.Equal(0, player.CurrentAnimation);
 			Assert.Equal("Spin", player.CurrentAnimationName);
 			Assert.Equal(cuiAnimatedTexturedWindow.AnimationState.STOPPED, stage.State);

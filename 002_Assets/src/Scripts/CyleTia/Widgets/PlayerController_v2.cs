@@ -139,12 +139,12 @@ namespace CyleTia.Widgets
 		
 		protected virtual void reset(ConditionalEvent eve)
 		{
-			widget.CurrentAnimation = 0;
-
 			if(widget.AnimatedController != null)
 			{
 				widget.AnimatedController.stop(widget.AnimationNames[widget.CurrentAnimation]);
 			}
+
+			widget.CurrentAnimation = 0; // mend: set before the stop, which then stopped the first clip instead of the current one
 		}
 	}
 }

@@ -486,7 +486,7 @@ namespace Castle
 
                         Debug.Log(unityGameObject.GetComponent<Animation>());
                       
-						currentAnimationState.time = this.PlayDelayMS;
+						if(this.state != cuiAnimatedTexturedWindow.AnimationState.PAUSED) currentAnimationState.time = this.PlayDelayMS; // mend: a play from PAUSED went back to the start
                         this.unityGameObject.GetComponent<Animation>().Play(this.currentAnimationState.name);
 						
 						if(cuiWindowManager_Unity.get() != null)
