@@ -97,6 +97,7 @@ namespace Game.Tests
 			Click(Shown("legend mini window"));
 			Assert.Equal(new string[] { "0:chemical", "1:chemical", "2:biological" }, Filters("legend display"));
 			Assert.NotNull(Shown("BioToggle"));
+			Assert.True(StepUntil(() => GuideController.guideView.CurrentGuide.Completed), "the last page did not end the guide");	// its 1 s end block
 		}
 
 		[Fact]
@@ -126,6 +127,9 @@ namespace Game.Tests
 			Assert.Equal(new Vector2i(1024, 576), Shown("SimpleGuideView").getWindowByName("PageBackgroundWindow").Size);	// over the case, which stays shown
 			ClickShown("NextPage.cuiButton");
 			Assert.True(StepUntil(() => GuidePage() == "Guide3Steps"), "next: " + GuidePage());
+			Assert.True(StepUntil(() => v3.Completed), "the last page did not end the guide");	// its 1 s end block
+			ClickShown("ManualTab");	// the case's Manual tab then returns to the case
+			Assert.True(StepUntil(() => Shown("SimpleGuideView") == null), "the guide stayed open\n" + Log());
 
 			// each aspect setting takes its layout from the project's guide-view configuration
 			Dictionary<SimpleGuideView.SupportedAspectRatio, Vector2i> backgrounds = new Dictionary<SimpleGuideView.SupportedAspectRatio, Vector2i>();

@@ -16,7 +16,7 @@ namespace Game.Tests
 	// The Osmosis case pages (issue 10): diagnosis, lab quiz, ranking of the salines, predictions graded per treatment,
 	// post-treatment results, the analysis quiz, the event sequence, the neurons page and the Osmosis guide's code pages (experiment,
 	// red blood cells, water count), driven through the `case` scene against the Sable stand-in.
-	// Administer opens the treatment pages of the Treatments section, which record the tested treatment.
+	// Administer unlocks and opens the treatment pages of the Treatments section, which record the tested treatment.
 	[Collection("Host")]
 	public class OsmosisCaseTests : CaseSceneTests
 	{
@@ -51,8 +51,8 @@ namespace Game.Tests
 		}
 
 		// Diagnosis (Hyponatremia), both lab questions right, the cards kept in their first order (Isotonic, Hypotonic,
-		// Hypertonic), confirmed: the Predictions page opens for the first saline of the ranking.
-		static void ToPredictions()
+		// Hypertonic) or dragged to the ranking given, confirmed: the Predictions page opens for the first saline of the ranking.
+		internal static void ToPredictions(params string[] ranking)
 		{
 			ClickShown("Dismiss.cuiButton");	// the sync-tutorial pop-up
 			OpenPage("OsmosisSection", "DiagnosisEntryButton", "8e0ae52d");
@@ -64,12 +64,14 @@ namespace Game.Tests
 			ClickIn("QuizSwelling", "Swelling");
 			ClickIn("QuizSwelling", "SubmitButton");
 			OpenPage(null, "RankingEntryButton", "435474dd");
+			for (int i = 0; i < ranking.Length; i++)
+				DragTo(ranking[i] + "Card", "Slot0" + (i + 1));
 			ClickShown("ConfirmButton");
 			OpenPage(null, "PredictionsEntryButton", "a807a343");
 		}
 
-		// The four predictions (the radio buttons' names), then Administer: the case goes to the treatment page.
-		static void Predict(CyviNia cyvinia, string bloodSodium, string matrixPressure, string neuronRate, string waterFlow, string treatmentPage)
+		// The four predictions (the radio buttons' names), then Administer: the case unlocks the treatment page and goes to it.
+		internal static void Predict(CyviNia cyvinia, string bloodSodium, string matrixPressure, string neuronRate, string waterFlow, string treatmentPage)
 		{
 			ClickIn("PredictBloodSodium", bloodSodium);
 			ClickIn("PredictMatrixPressure", matrixPressure);
@@ -138,20 +140,24 @@ namespace Game.Tests
 			CyviNia cyvinia = OpenCase("student3");
 			ToPredictions();
 			Osmosis_PrioritizedTreatmentsData data = Priorities(cyvinia);
+			int totals = sable.Received().Split("Treatment.Prediction.TotalPrediction").Length;	// other tests' hypertonic rounds
 			Assert.Equal("Isotonic Saline", Text(Shown("UserChoice")));
 			ClickIn("PredictBloodSodium", "Increase");
 			ClickIn("PredictMatrixPressure", "Increase");
 			ClickIn("PredictNeuronRate", "Increase");
 			Assert.Null(Shown("AdministerButton"));	// one prediction still open
 			// round 1, Isotonic: its row (no change x3, out of vessel) is 4 of 4
+			Assert.True(Locked(cyvinia, "ee36e06e") && Locked(cyvinia, "edb7d3d9") && Locked(cyvinia, "151dd278"));
 			Predict(cyvinia, "NoChange", "NoChange", "NoChange", "OutOfVessel", "ee36e06e");
+			Assert.True(Locked(cyvinia, "edb7d3d9") && Locked(cyvinia, "151dd278"));	// only the saline administered
 			Assert.Equal(new object[] { "Isotonic Saline" }, data.TestedTreatments.ToArray());
 			Assert.Equal("No Change", data.BloodSodiumPrediction);
 			Assert.Equal("Out of Vessel", data.NetFreeWaterMovementPrediction);
 			Osmosis_TreatmentPredictionsPage page = (Osmosis_TreatmentPredictionsPage)((CyleTia.Case.Case)cyvinia.casestudy).Sections
 				.SelectMany(s => s.Pages).First(p => p.UID == "a807a343");
 			Assert.Equal("100%", page.Metric_TotalPrediction.MetricValue);
-			// the results close the round; the predictions unlock for the second choice, Hypotonic
+			// the treatment unlocks the results, which close the round; the predictions unlock for the second choice, Hypotonic
+			ClickShown("AdministerButton");
 			OpenPage("ResultsSection", "WaterFlowEntryButton", "b6887059");
 			OpenPage("OsmosisSection", "PredictionsEntryButton", "a807a343");
 			Assert.Equal("Hypotonic Saline", Text(Shown("SecondPriority")));
@@ -159,7 +165,8 @@ namespace Game.Tests
 			// round 2, Hypotonic (decrease, increase, increase, out of vessel): this set has only blood sodium right
 			Predict(cyvinia, "Decrease", "Decrease", "Decrease", "IntoVessel", "edb7d3d9");
 			Assert.Equal("62%", page.Metric_TotalPrediction.MetricValue);	// 5 of 8
-			Assert.DoesNotContain("Treatment.Prediction.TotalPrediction", sable.Received());	// sent with the hypertonic round
+			Assert.Equal(totals, sable.Received().Split("Treatment.Prediction.TotalPrediction").Length);	// sent with the hypertonic round
+			ClickShown("AdministerButton");
 			OpenPage("ResultsSection", "WaterFlowEntryButton", "b6887059");
 			OpenPage("OsmosisSection", "PredictionsEntryButton", "a807a343");
 			Assert.Equal("Hypertonic Saline", Text(Shown("LastPriority")));
@@ -177,20 +184,21 @@ namespace Game.Tests
 			CyviNia cyvinia = OpenCase("student3");
 			ToPredictions();
 			Predict(cyvinia, "NoChange", "Decrease", "NoChange", "IntoVessel", "ee36e06e");
-			Assert.True(Locked(cyvinia, "fae3e207"));	// the results wait for the treatment
+			Assert.True(Locked(cyvinia, "fae3e207") && Locked(cyvinia, "b6887059"));	// the results wait for the treatment
 			ClickShown("AdministerButton");
-			Assert.False(Locked(cyvinia, "fae3e207"));
+			Assert.False(Locked(cyvinia, "fae3e207") || Locked(cyvinia, "b6887059"));
 			OpenPage("ResultsSection", "PostTreatmentEntryButton", "fae3e207");
 			Assert.Equal("Isotonic Saline", Text(Shown("CurrentTreatment")));
 			// the sim's end values for the isotonic saline (up, down, down from 113.5, 27, 4.5)
 			Assert.Equal(new string[] { "119", "24", "4.1" }, new string[] { "BloodSodiumValue", "MatrixPressureValue", "NeuronRateValue" }.Select(n => Text(Shown(n))).ToArray());
+			// graded by the isotonic row as on Predictions (no change x3, out of vessel)
 			Assert.Equal("No Change", Text(Shown("BloodSodiumPrediction")));
-			Assert.Null(Shown("BloodSodiumCheck"));
-			Assert.NotNull(Shown("BloodSodiumX"));
+			Assert.NotNull(Shown("BloodSodiumCheck"));
+			Assert.Null(Shown("BloodSodiumX"));
 			Assert.Equal("Decrease", Text(Shown("MatrixPressurePrediction")));
-			Assert.NotNull(Shown("MatrixPressureCheck"));
-			Assert.Null(Shown("MatrixPressureX"));
-			Assert.NotNull(Shown("NeuronRateX"));
+			Assert.Null(Shown("MatrixPressureCheck"));
+			Assert.NotNull(Shown("MatrixPressureX"));
+			Assert.NotNull(Shown("NeuronRateCheck"));
 			// the stage buttons set the speed of the neuron view's animation in the brain scene
 			Assert.True(StepUntil(() => GameObject.Find("NeuronCamera") != null), "no brain scene\n" + Log());
 			AnimationState sway = GameObject.Find("NeuronCamera").GetComponent<Animation>()["CameraSway"];
@@ -201,9 +209,9 @@ namespace Game.Tests
 
 			OpenPage(null, "WaterFlowEntryButton", "b6887059");
 			Assert.Equal("Into Vessel", Text(Shown("FlowLabel")));
-			Assert.NotNull(Shown("FlowCheck"));
-			Assert.Null(Shown("FlowX"));
-			Assert.Equal("Into Vessel", Text(Shown("CorrectAnswer")));
+			Assert.Null(Shown("FlowCheck"));
+			Assert.NotNull(Shown("FlowX"));
+			Assert.Equal("Out of Vessel", Text(Shown("CorrectAnswer")));
 			Assert.Equal("Isotonic Saline", Text(Shown("TreatmentName")));
 			Assert.Equal(new object[] { "Isotonic Saline" }, Priorities(cyvinia).CompletedTreatments.ToArray());
 			Assert.Null(Shown("After"));	// only the hypertonic saline has an after stage
@@ -343,6 +351,7 @@ namespace Game.Tests
 			cuiSlider slider = (cuiSlider)Shown("FiringSlider");
 			cuiImageSequenceWindow frames = (cuiImageSequenceWindow)Shown("NeuronFrames");
 			Assert.Equal(50f, slider.SliderValue, 0);	// where the page puts it
+			Assert.Equal(50f, frames.Framerate);	// and the rate the layout starts the frames at
 			Assert.True(StepUntil(() => frames.CurrentFrame != 0), "the frames do not play");	// its layout plays it, looping
 			Vector2i knob = slider.Button.getScreenPos() + slider.Button.Size / 2f;
 			DragBy(knob, 195);	// to 99

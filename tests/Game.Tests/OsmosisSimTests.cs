@@ -60,8 +60,8 @@ namespace Game.Tests
 		public void AdministerRunsTheTreatmentTheHudFollowsItAndTheClockRunsSlowThenFast()
 		{
 			CyviNia cyvinia = OpenCase("student3");
-			ClickShown("Dismiss.cuiButton");	// the sync-tutorial pop-up
-			OpenPage("TreatmentsSection", "HypertonicEntryButton", "TreatmentHypertonic");
+			OsmosisCaseTests.ToPredictions("Hypertonic", "Isotonic", "Hypotonic");	// the treatment pages open from the predictions
+			OsmosisCaseTests.Predict(cyvinia, "Increase", "Decrease", "Decrease", "IntoVessel", "151dd278");
 			Assert.True(StepUntil(() => Treatments() != null && Text(Shown("BloodNaValue")) != ""), "the brain scene did not load\n" + Tree(Top()) + Log());
 			HypertonicTreatment s = Treatments().GetComponent<HypertonicTreatment>();
 			Host.RunFrames(2);
@@ -113,9 +113,9 @@ namespace Game.Tests
 		{
 			CyviNia cyvinia = OpenCase("student3");
 			Osmosis_PrioritizedTreatmentsData data = (Osmosis_PrioritizedTreatmentsData)((ModuleModel)cyvinia.casestudy).getModuleDataByUID("prioritizedTreatments");
-			ClickShown("Dismiss.cuiButton");
+			OsmosisCaseTests.ToPredictions("Hypotonic", "Isotonic", "Hypertonic");
 			Assert.Empty(data.TestedTreatments);
-			OpenPage("TreatmentsSection", "HypotonicEntryButton", "TreatmentHypotonic");
+			OsmosisCaseTests.Predict(cyvinia, "Decrease", "Increase", "Increase", "OutOfVessel", "edb7d3d9");
 			Assert.Equal(new object[] { "Hypotonic Saline" }, data.TestedTreatments.ToArray());
 			Assert.True(StepUntil(() => Treatments() != null && Text(Shown("BloodNaValue")) != ""), "the brain scene did not load\n" + Tree(Top()) + Log());
 			ClickShown("AdministerButton");
@@ -123,10 +123,12 @@ namespace Game.Tests
 			HypotonicTreatment hypo = Treatments().GetComponent<HypotonicTreatment>();
 			Assert.Equal(HYPOTONIC_STATE.UPDATE, hypo.state);
 
-			OpenPage("TreatmentsSection", "IsotonicEntryButton", "TreatmentIsotonic");	// Administer unlocked the results and opened their section
+			OpenPage("ResultsSection", "WaterFlowEntryButton", "b6887059");	// Administer unlocked the results; they close the round
+			Assert.Equal(HYPOTONIC_STATE.NULL, hypo.state);	// leaving its page stopped the hypotonic run
+			OpenPage("OsmosisSection", "PredictionsEntryButton", "a807a343");
+			OsmosisCaseTests.Predict(cyvinia, "NoChange", "NoChange", "NoChange", "OutOfVessel", "ee36e06e");
 			Host.RunFrames(2);
 			Assert.Equal(new object[] { "Hypotonic Saline", "Isotonic Saline" }, data.TestedTreatments.ToArray());
-			Assert.Equal(HYPOTONIC_STATE.NULL, hypo.state);	// leaving its page stopped the hypotonic run
 			IsotonicTreatment iso = Treatments().GetComponent<IsotonicTreatment>();
 			ClickShown("AdministerButton");
 			Host.RunFrames(300);
