@@ -41,6 +41,15 @@ namespace UnityEngine
 			m_States.Add(new AnimationState(clip, newName));
 		}
 
+		// an instantiated copy gets states of its own, of the same clips (Unity's states are per instance).
+		internal void CopyStates()
+		{
+			List<AnimationState> states = m_States;
+			m_States = new List<AnimationState>();
+			foreach (AnimationState s in states)
+				m_States.Add(new AnimationState(s.clip, s.name));
+		}
+
 		public AnimationClip GetClip(string name)
 		{
 			AnimationState s = this[name];

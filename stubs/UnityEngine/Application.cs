@@ -1,6 +1,7 @@
-// A plain stand-in for Unity's Application: paths set by the host, Quit/CancelQuit with OnApplicationQuit, OpenURL logs,
-// LoadLevel only logs. LoadLevelAdditive hands the scene name to the host's part, Host.LevelLoader (the scenes are not
-// files here: the host builds their content in code), at the start of the next frame, as Unity loads a level.
+// A plain stand-in for Unity's Application: paths set by the host, Quit/CancelQuit with OnApplicationQuit at the end of
+// the frame, OpenURL logs, LoadLevel only logs. LoadLevelAdditive hands the scene name to the host's part,
+// Host.LevelLoader (the scenes are not files here: the host builds their content in code), at the start of the next
+// frame, as Unity loads a level.
 namespace UnityEngine
 {
 	public static class Application
@@ -63,8 +64,14 @@ namespace UnityEngine
 			System.IO.File.WriteAllBytes(filename, System.Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNkYPhfDwAChwGA60e6kgAAAABJRU5ErkJggg=="));
 		}
 
-		// Unity sends OnApplicationQuit to every script; one of them may call CancelQuit to stay. Quitting saves PlayerPrefs.
+		// Unity quits when the current frame ends (Host.Step calls Quitting then).
 		public static void Quit()
+		{
+			Host.s_QuitPending = true;
+		}
+
+		// Unity sends OnApplicationQuit to every script; one of them may call CancelQuit to stay. Quitting saves PlayerPrefs.
+		internal static void Quitting()
 		{
 			s_QuitCancelled = false;
 			Host.SendToAll("OnApplicationQuit");

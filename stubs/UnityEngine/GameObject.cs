@@ -294,8 +294,9 @@ namespace UnityEngine
 			return go;
 		}
 
-		// Engine components copy every field; scripts copy what Unity serializes (public or [SerializeField]), lists,
-		// arrays and [Serializable] classes as copies; other fields keep what the constructor gave them.
+		// Engine components copy every field (an Animation then gets states of its own); scripts copy what Unity serializes
+		// (public or [SerializeField]), lists, arrays and [Serializable] classes as copies; other fields keep what the
+		// constructor gave them.
 		static void CopyFields(object from, object to, Dictionary<Object, Object> map)
 		{
 			Behaviour b = from as Behaviour;
@@ -312,6 +313,9 @@ namespace UnityEngine
 						f.SetValue(to, CloneValue(f.GetValue(from), map));
 				}
 			}
+			Animation animation = to as Animation;
+			if (animation != null)
+				animation.CopyStates();
 		}
 
 		static object Remap(object value, Dictionary<Object, Object> map)

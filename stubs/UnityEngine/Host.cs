@@ -21,6 +21,8 @@ namespace UnityEngine
 		static string s_PersistentDataPath;
 		static Vector2 s_MouseGUI;
 		internal static bool s_QuitRequested;
+		// Set by Application.Quit(): the quit happens at the end of the frame.
+		internal static bool s_QuitPending;
 		// Scenes asked for by Application.LoadLevelAdditive, loaded at the start of the next Step().
 		internal static readonly List<string> s_LevelsToLoad = new List<string>();
 		// Where each mouse button last went down (GUI coordinates), for GUI.Button.
@@ -283,7 +285,7 @@ namespace UnityEngine
 		}
 
 		// One frame, in Unity's order: Start, FixedUpdate (as often as the scaled time allows), Update, coroutines,
-		// LateUpdate, OnGUI (once per input event, then Layout and Repaint), end-of-frame coroutines, Destroy.
+		// LateUpdate, OnGUI (once per input event, then Layout and Repaint), end-of-frame coroutines, Destroy, a quit asked for.
 		public static void Step()
 		{
 			FlushDestroyQueue();
@@ -329,6 +331,11 @@ namespace UnityEngine
 			FlushDestroyQueue();
 			Input.EndFrame();
 			s_FrameEvents.Clear();
+			if (s_QuitPending)
+			{
+				s_QuitPending = false;
+				Application.Quitting();
+			}
 		}
 
 		static void LoadLevels()
@@ -569,6 +576,7 @@ namespace UnityEngine
 			s_FixedAccumulator = 0;
 			s_MouseGUI = new Vector2(0f, 0f);
 			s_QuitRequested = false;
+			s_QuitPending = false;
 			Event.s_Current = null;
 			Time.Reset();
 			Input.Reset();

@@ -163,6 +163,16 @@ namespace Game.Tests
 			Assert.Equal(0, player.CurrentAnimation);
 			Assert.Equal("Spin", player.CurrentAnimationName);
 			Assert.Equal(cuiAnimatedTexturedWindow.AnimationState.STOPPED, stage.State);
+
+			// ClipsDemo's stage is another copy of the prefab: its Spin plays while this one stays paused where it was
+			ClickShown("PlayButton");
+			ClickShown("PauseButton");
+			float paused = stage.Progress;
+			OpenPage(null, "ClipsDemoEntryButton", "ClipsControls");
+			ClickShown("PlayButton");
+			Host.RunFrames(20);
+			OpenPage(null, "StepsDemoEntryButton", "StepControls");
+			Assert.Equal((cuiAnimatedTexturedWindow.AnimationState.PAUSED, paused), (stage.State, stage.Progress));
 		}
 
 		[Fact]
@@ -309,7 +319,8 @@ namespace Game.Tests
 			Assert.True(fx[0].loop);
 
 			MusicManager.setMusicVolume(0.4f);
-			Application.Quit();	// saves PlayerPrefs
+			Application.Quit();	// at the end of the frame: saves PlayerPrefs
+			Host.Step();
 			Host.Reset();	// a second start reads the volumes the first left
 			BuildMusicScene();
 			Assert.Equal(0.4f, GameObject.Find("MusicSource").GetComponent<AudioSource>().volume);

@@ -62,7 +62,7 @@ namespace Castle
         public static void LoadDTUserData(string path)
         {
             dtReader_CSharpXML reader = new dtReader_CSharpXML();
-            if(reader.load(path) && reader.read())
+            if(reader.loadFromPath(path) && reader.read())
             {
                 List<dtTextData> textData = reader.getTexts();
                 foreach(dtTextData data in textData)
