@@ -165,7 +165,11 @@ namespace Game.Tests
 			Assert.True(StepUntil(() => ReceivedFor("metrics", "student2").Any(m => m.GetProperty("uid").GetString() == "MenuBar.StatusButton")), "no metric\n" + sable.Received());
 			Assert.Equal("Send save", ReceivedFor("metrics", "student2").First(m => m.GetProperty("uid").GetString() == "MenuBar.StatusButton").GetProperty("answer").GetString());
 
-			// exit window, then quit with save: "sending save data", then the player quits
+			// from the Summary page, its assessment sent: exit window, then quit with save: "sending save data", then the player quits
+			ClickShown("TreatmentSection");
+			ClickShown("SummaryEntryButton");
+			TypeInto(Shown("TextField1"), "Low sodium, give saline slowly");
+			ClickShown("SubmitButton");
 			ClickShown("ExitButton");
 			Assert.NotNull(Shown("ExitWindow"));
 			ClickShown("QuitButton");

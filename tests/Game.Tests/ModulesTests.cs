@@ -174,11 +174,6 @@ namespace Game.Tests
 			ClickShown("SubmitButton");
 			Assert.Null(Shown("SubmitButton"));	// answers are locked once sent
 			Assert.True(StepUntil(() => sable.Received().Contains("osmosis.summary") && sable.Received().Contains("give saline slowly")), "no summary metric\n" + Log());
-
-			// Quit with save from this page: the player quits once the save is at the server
-			ClickShown("ExitButton");
-			ClickShown("QuitButton");
-			Assert.True(StepUntil(() => Host.QuitRequested), "no quit\n" + Log());
 		}
 
 		// Opens the Plan page: the Labs page's Done unlocks it.
