@@ -47,7 +47,7 @@ namespace UnityEngine
 			List<AnimationState> states = m_States;
 			m_States = new List<AnimationState>();
 			foreach (AnimationState s in states)
-				m_States.Add(new AnimationState(s.clip, s.name));
+				AddClip(s.clip, s.name);
 		}
 
 		public AnimationClip GetClip(string name)
