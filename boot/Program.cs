@@ -108,13 +108,15 @@ namespace Boot
 			return !Host.QuitRequested;
 		}
 
-		// Steps frames with a short sleep, so that replies over HTTP reach the program.
+		// Steps frames that last at least their game time (Host.FrameStep), as a Unity frame does: the wall clock that the
+		// program's threads wait by keeps pace with the game clock, and replies over HTTP reach the program.
 		static void Step(int frames)
 		{
 			for (int i = 0; i < frames && !Host.QuitRequested; i++)
 			{
+				DateTime end = DateTime.UtcNow.AddSeconds(Host.FrameStep);
 				Host.Step();
-				System.Threading.Thread.Sleep(5);
+				System.Threading.Thread.Sleep(Math.Max(0, (int)(end - DateTime.UtcNow).TotalMilliseconds));
 			}
 		}
 	}

@@ -79,7 +79,7 @@ namespace Game.Tests
 		{
 			List<string> d = Run(File.ReadAllLines(Path.Combine(RepositoryFolder(), "boot", "book.script")));
 
-			Assert.True(d.Count == 9, string.Join("\n", d));
+			Assert.True(d.Count == 10, string.Join("\n", d));
 			Assert.Contains("'SimpleLoginView'", d[0]);
 			Assert.False(d[0].Contains("'TOC_ProgressBarView'"), d[0]);
 			// signed in as demo/demo: the table of contents, first chapter unfolded
@@ -103,14 +103,16 @@ namespace Game.Tests
 			// the page:// link jumps into the second chapter
 			Assert.Contains("'PageTitle' 180,60 700x20 \"Tonicity\"", d[6]);
 			Assert.Contains("'PageNumber' 482,680 60x20 \"4\"", d[6]);
-			// Contents: the table of contents at the current chapter with a Back button; Back: the page again
+			// Contents: the table of contents at the current chapter with a Back button; a click on another entry only
+			// selects it (the release of the entry selected before opens nothing); Back: the page again
 			Assert.Contains("'TOC_ProgressBarView'", d[7]);
 			Assert.Contains("'SolutionsSectionRadioGroup'", d[7]);
 			Assert.Contains("'Back'", d[7]);
 			Assert.DoesNotContain("'SimpleBookView'", d[7]);
-			Assert.Contains("'SimpleBookView'", d[8]);
-			Assert.Contains("\"Tonicity\"", d[8]);
-			Assert.Contains("'TOC'", d[8]);
+			Assert.DoesNotContain("'SimpleBookView'", d[8]);
+			Assert.Contains("'SimpleBookView'", d[9]);
+			Assert.Contains("\"Tonicity\"", d[9]);
+			Assert.Contains("'TOC'", d[9]);
 			// Quit: windows destroyed, the application quits
 			Assert.True(Host.QuitRequested);
 			Assert.Empty(mgr.getTopWindow().SubWindows);

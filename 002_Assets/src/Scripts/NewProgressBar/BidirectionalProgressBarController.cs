@@ -178,6 +178,8 @@ namespace ProgressBar{
 
 		protected void onClickEntry(cuiButton sender){
 			if (sender is cuiRadioButton) {
+				//the group releases the entry selected before when another is pressed: that opens nothing
+				if (this.currentEntryGroup.RadioButtonWindows.Exists (entry => entry.State == cuiButton.ButtonState.Depressed)) return;
 				cuiRadioButton radio = (cuiRadioButton)sender;
 				int buttonNum = this.currentEntryGroup.getButtonNumber (radio);
 				this.currentEntryGroup.CurrentSelection = radio;
