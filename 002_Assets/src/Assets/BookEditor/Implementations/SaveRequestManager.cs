@@ -129,7 +129,7 @@ public class SaveRequestManager
                     //check if local data has been changed since server time
                     latestLocalTime = GetLatestLocalFilesUniversal(filePath);
                     latestServerTime = Convert.ToDateTime(reply.packages[0].updatedDate);
-                    latestServerTime.ToUniversalTime();
+                    latestServerTime = latestServerTime.ToUniversalTime();
 
                     if(!File.Exists(filePath + Path.DirectorySeparatorChar+ "sessionInfo.xml"))
                     {
@@ -237,7 +237,7 @@ public class SaveRequestManager
                 saveDateTime = allFiles[i].LastWriteTime;
             }
         }
-        saveDateTime.ToUniversalTime();
+        saveDateTime = saveDateTime.ToUniversalTime();
         return saveDateTime;
     }
 
