@@ -370,8 +370,11 @@ namespace CyleTia.Widgets
 				
 				for(int i=0; i<sim.SimScenes.Count; ++i)
 				{
+					sim.SimScenes[i].onAnimationLoopDelegate.onFire -= broadcast_onAnimationLoopDelegate;
 					sim.SimScenes[i].onAnimationLoopDelegate.onFire += broadcast_onAnimationLoopDelegate;
+					sim.SimScenes[i].OnAnimationStateChange -= broadcast_OnAnimationStateChange;
 					sim.SimScenes[i].OnAnimationStateChange += broadcast_OnAnimationStateChange;
+					sim.SimScenes[i].onFinishPlayingAllStates.onFire -= broadcast_onFinishPlayingAllStates;
 					sim.SimScenes[i].onFinishPlayingAllStates.onFire += broadcast_onFinishPlayingAllStates;
 				}
 			}
@@ -435,6 +438,13 @@ namespace CyleTia.Widgets
 					{
 						sim.SimScenes[i].Show = false;
 					}
+				}
+				
+				for(int i = 0; i < sim.SimScenes.Count; ++i)
+				{
+					sim.SimScenes[i].onAnimationLoopDelegate.onFire -= broadcast_onAnimationLoopDelegate;
+					sim.SimScenes[i].OnAnimationStateChange -= broadcast_OnAnimationStateChange;
+					sim.SimScenes[i].onFinishPlayingAllStates.onFire -= broadcast_onFinishPlayingAllStates;
 				}
 				
 				SimManager.deregisterSimWidget(this);

@@ -178,7 +178,7 @@ namespace CyleTia.Widgets
 					}
 				}
 				// assign observable event
-				if ( observedEvent != null ) observedEvent.onFire += playAnimation;
+				if ( observedEvent != null ) { observedEvent.onFire -= playAnimation; observedEvent.onFire += playAnimation; }
 				
 				if ( LastOpenedState != string.Empty )
 				{
