@@ -158,6 +158,14 @@ namespace CyleTia.Case
         public override void Dispose()
         {
             // clean up!
+            cuiTextControl.onAllAnchorPick -= this.listenForAnchor;
+            cuiButton.onButtonAction -= this.listenForMessage;
+            SimClickable.OnSimActionEvent -= this.listenForMessage;
+            if (guideController != null) {
+                guideController.OnGuideBlockMessage -= page_blockCondition;
+                guideController.HandleRequestClose -= this.onGuideRequestClose;
+                guideController.HandleRequestGlossary -= this.onGuideRequestGlossary;
+            }
 			if (caseview != null) {
 				if (caseview.TopWindow != null)
 					caseview.TopWindow.Parent = null; // so that we dont destroy it.
@@ -238,6 +246,7 @@ namespace CyleTia.Case
 				this.CurrentCase.GuideOpen = false;
 				caseview.ToggleGuideButton = false;
 				caseview.ContentArea.Show = true;
+				caseview.ShowProgressBar = true;
 			}
 		}	
 				
