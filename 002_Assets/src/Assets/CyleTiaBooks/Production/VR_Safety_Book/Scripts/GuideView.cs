@@ -113,7 +113,7 @@ namespace CyleTia.Guide
 		{
 			TopWindow.destroy();
 
-			progressBar.Dispose();
+			progressBar?.Dispose();
 		}
 		#endregion
 
@@ -210,7 +210,7 @@ namespace CyleTia.Guide
 				if(progressBar != null)
 				{
 					//Empty the GlossaryCaseGroup window if it is filled from another progressBar instance
-					glossaryCaseGroup.Parent = null;
+					if(glossaryCaseGroup != null) glossaryCaseGroup.Parent = null;
 					progressBar.Dispose();
 				}
 
@@ -362,7 +362,8 @@ namespace CyleTia.Guide
 					return;
 				}
 
-				onPageChangeClick(this, section.iPages[0].UID);
+				if(section.iPages.Count > 0)
+					onPageChangeClick(this, section.iPages[0].UID);
 			}
 		}
 		#region GuideView Specific Interface Overrides
