@@ -70,6 +70,11 @@ namespace CyleTia
 			set
 			{
 				_trackList = value;
+				foreach (cuiRadioButton oldButton in moduleButtons) {
+					oldButton.onClickDelegate-=onModuleButtonEvent;
+					oldButton.Show = false;
+				}
+				moduleButtons.Clear();
 				for (int i = 0; i < _trackList.Count; i++) {
 					moduleButtons.Add(cuiFactory.make(buttonTemplate.getWindowData(),buttonParent) as cuiRadioButton);
 					((cuiRadioButton)moduleButtons[i]).Name 		= _trackList[i].Name + "Button";
