@@ -612,10 +612,10 @@ namespace CyleTia
 					{
 						if(table.CellArray[i, j] != null)
 						{
-							table.CellArray[i, j].Show = showCells[j][i];
+							table.CellArray[i, j].Show = ShowCells[j][i];
 							if(table.CellArray[i, j].getWindowByName("Label") != null)
 							{
-								table.CellArray[i, j].getWindowByName("Label").Show = showLabels[j][i];
+								table.CellArray[i, j].getWindowByName("Label").Show = ShowLabels[j][i];
 							}
 						}
 					}
@@ -640,6 +640,7 @@ namespace CyleTia
 			public bool CleanGenerate(out cuiWindowDataType wdt, out List<dtTextInterface> mainText, out List<dtTextInterface> etcText)
 			{
 				Debug.Log ("CleanGenerate");
+				ColumnWidthsList = ColumnWidthsList;
 				mainText = new List<dtTextInterface>();
 				etcText = new List<dtTextInterface>();
 
@@ -679,7 +680,7 @@ namespace CyleTia
 				{
 					for(int y = 0; y < rows; y++)
 					{
-						showCells[y][x] = true;
+						showCells[y][x] = showLabels[y][x] = true;
 						Cell cell = null;
 						cuiLabel cLabel = null;
 						if(y == 0 && IncludeColumnHeader)
@@ -720,6 +721,7 @@ namespace CyleTia
 			public bool Generate(out cuiWindowDataType wdt, out List<dtTextInterface> mainText, out List<dtTextInterface> etcText)
 			{
 				Debug.Log ("Generate");
+				ColumnWidthsList = ColumnWidthsList;
 				mainText = new List<dtTextInterface>();
 				etcText = new List<dtTextInterface>();
 				
@@ -794,7 +796,7 @@ namespace CyleTia
 						
 						cell.Parent = this.table;
 						cell.CellIndex = new Vector2i(x, y);
-						cell.Show = showCells[y][x];
+						cell.Show = ShowCells[y][x];
 						if(cLabel != null)
 						{
 							etcText.Add(cLabel.Text);
@@ -904,7 +906,7 @@ namespace CyleTia
 				}
 				for(int i = 0; i < Rows; i++)
 				{
-					showCells[i][column] = show;
+					ShowCells[i][column] = show;
 				}
 
 				ApplyCells();
