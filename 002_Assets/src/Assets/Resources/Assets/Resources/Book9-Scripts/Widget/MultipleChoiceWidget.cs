@@ -236,7 +236,13 @@ namespace CyleTia{
 		
 		public override void Dispose()
 		{
+			if(controller != null)
+			{
+				controller.Dispose();
+				controller = null;
+			}
 			layout.Dispose();
+			base.Dispose();
 		}
 
 		#endregion Public Properties
