@@ -10,10 +10,10 @@ public class DoubleSidedArrow{
 		
 		pts[0] = a;
 		
-		Ray ray = new Ray(a,a-b);
+		Ray ray = new Ray(a,b-a);
 		pts[1] = ray.GetPoint(sizeOfArrow);
 		
-		ray = new Ray(b, b-a);
+		ray = new Ray(b, a-b);
 		pts[2] = ray.GetPoint(sizeOfArrow);
 		
 		pts[3] = b;
@@ -25,7 +25,7 @@ public class DoubleSidedArrow{
 	}
 	
 	
-	public DoubleSidedArrow makeDoubleSidedArrow( Vector3[] points, float width, float sizeOfArrow, LineColorer color){
+	public static DoubleSidedArrow makeDoubleSidedArrow( Vector3[] points, float width, float sizeOfArrow, LineColorer color){
 		return new DoubleSidedArrow(points[0],points[1],width,sizeOfArrow,color);
 	}
 }
