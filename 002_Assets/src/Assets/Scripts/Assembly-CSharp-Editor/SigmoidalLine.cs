@@ -78,6 +78,12 @@ public class SigmoidalLine{
 		}
 		set{
 			numVerts = value;
+			lineLength = numVerts / 2;
+			col.Colors = new Color[numVerts];
+			verts = new Vector3[numVerts];
+			colors = new Color[numVerts];
+			tris = new int[(numVerts - 2) * 3];
+			mesh.Clear();
 			Update();
 		}
 	}
@@ -146,6 +152,8 @@ public class SigmoidalLine{
 		{
 			c[i*2] = a[i];
 			c[(i*2)+1] = b[i];
+			verts[i*2] = a[i];
+			verts[(i*2)+1] = b[i];
 		}
 		col.Update(verts);
 		for (int i = 0; i < a.Length; i++)
