@@ -80,7 +80,7 @@ namespace CyleTia.Book
         [XmlIgnore]
         public override IList<iUnitModel> Units
         {
-            get { return (from p in pages select (iUnitModel)p).ToList().AsReadOnly(); }
+            get { return (from p in (pages ?? new List<Page>()) select (iUnitModel)p).ToList().AsReadOnly(); }
         }
 
     }
