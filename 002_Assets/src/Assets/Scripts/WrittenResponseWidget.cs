@@ -282,6 +282,7 @@ namespace CyleTia
 			{
 				isDone=true;
 				Done.fire(this);	
+				base.Done.fire(this);
 			}
 
 			WrittenResponseController controller;
