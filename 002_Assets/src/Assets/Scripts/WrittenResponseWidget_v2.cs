@@ -161,6 +161,7 @@ namespace CyleTia.Widgets
 		{
 			isDone=true;
 			Done.fire(this);	
+			base.Done.fire(this);
 		}
 		
 		WrittenResponseController controller;
