@@ -9,6 +9,7 @@ using System.Collections.Generic;
 using System.Reflection;
 using System.Linq;
 using System;
+using System.Globalization;
 using Castle.Serialization;
 
 namespace CyleTia.Sim{
@@ -103,6 +104,8 @@ namespace CyleTia.Sim{
                             obj = property.PropertyType.GetConstructor(new Type[0]).Invoke(null);
                         }
                         readWDT(xmlDoc, Component, property.Name, obj);
+                    } else if(property.PropertyType.IsArray) {
+                        handleArray(xmlDoc, Component, property, property.GetValue(wdt, null));
                     } else if(property.PropertyType.GetInterface("ICollection") != null) {
                         handelCollection(xmlDoc, Component, property, property.GetValue(wdt, null));
                     } else {
@@ -113,7 +116,7 @@ namespace CyleTia.Sim{
                         memberType.Value = property.PropertyType.ToString();
                         member.Attributes.Append(memberName);
                         member.Attributes.Append(memberType);
-                        member.InnerText = property.GetValue(wdt, null).ToString();
+                        member.InnerText = property.GetValue(wdt, null) != null ? property.GetValue(wdt, null).ToString() : " ";
                         Component.AppendChild(member);
                     }
                 }
@@ -151,6 +154,7 @@ namespace CyleTia.Sim{
         }
 
         static XmlNode handleArray(XmlDocument xmlDoc, XmlNode parent, FieldInfo info, object obj) {
+            if(obj == null) return null;
             Debug.Log(obj.GetType());
             System.Collections.IList objList = obj as System.Collections.IList;
             XmlNode CustomClass = xmlDoc.CreateNode(XmlNodeType.Element, "Collection", null);
@@ -179,6 +183,7 @@ namespace CyleTia.Sim{
         }
 
         static XmlNode handleArray(XmlDocument xmlDoc, XmlNode parent, PropertyInfo info, object obj) {
+            if(obj == null) return null;
             Debug.Log(obj.GetType());
             System.Collections.IList objList = obj as System.Collections.IList; 
             XmlNode CustomClass = xmlDoc.CreateNode(XmlNodeType.Element, "Collection", null);
@@ -207,6 +212,7 @@ namespace CyleTia.Sim{
             return CustomClass;
         }
         static XmlNode handelCollection(XmlDocument xmlDoc, XmlNode parent, FieldInfo info, object obj) {
+            if(obj == null) return null;
             XmlNode CustomClass = xmlDoc.CreateNode(XmlNodeType.Element, "Collection", null);
             if(parent != null) {
                 parent.AppendChild(CustomClass);
@@ -220,15 +226,15 @@ namespace CyleTia.Sim{
                 CustomClass.Attributes.Append(name);
                 CustomClass.Attributes.Append(type);
                 for(int i = 0; i < objList.Count; ++i) {
-                    Debug.Log(objList[i].GetType());
-                    if(objList[i].GetType() == typeof(GameObject)) {
+                    Debug.Log(objList[i] != null ? objList[i].GetType() : null);
+                    if(objList[i] != null && objList[i].GetType() == typeof(GameObject)) {
                         readWDT(xmlDoc, CustomClass, objList[i] as GameObject);
-                    } else if(objList[i].GetType().GetInterface("Castle.Serialization.iSerializable") != null) {
+                    } else if(objList[i] != null && objList[i].GetType().GetInterface("Castle.Serialization.iSerializable") != null) {
                         if(objList[i] == null) {
                             objList[i] = info.FieldType.GetConstructor(new Type[0]).Invoke(null);
                         }
                         readWDT(xmlDoc, CustomClass, objList[i].GetType().ToString(), objList[i]);
-                    } else if(objList[i].GetType().GetInterface("iSimState") != null) {
+                    } else if(objList[i] != null && objList[i].GetType().GetInterface("iSimState") != null) {
                         Debug.Log(objList[i]);
                         if(objList[i] == null) {
                             Debug.Log("null");
@@ -269,7 +275,7 @@ namespace CyleTia.Sim{
                             }
                             readWDT(xmlDoc, CustomClass, i.GetType().GetProperties()[n].GetValue(i, null) as GameObject);
                         } else if(info.FieldType.GetGenericArguments()[n].GetInterface("Castle.Serialization.iSerializable") != null) {
-                        } else if(((i.GetType().GetProperties()[n].GetValue(i, null) as System.Object).GetType().GetInterface("iSimState") != null)) {
+                        } else if(entryValue(i, n) != null && entryValue(i, n).GetType().GetInterface("iSimState") != null) {
                             readWDT(xmlDoc, CustomClass, i.GetType().GetProperties()[n].GetValue(i, null) as UnityEngine.Component);
                         }
                         else {
@@ -281,7 +287,7 @@ namespace CyleTia.Sim{
                             memberType_1.Value = info.FieldType.GetGenericArguments()[n].ToString();
                             member_1.Attributes.Append(memberName_1);
                             member_1.Attributes.Append(memberType_1);
-                            member_1.InnerText = i != null ? i.ToString().Replace("[", string.Empty).Replace("]", string.Empty).Split(',')[n] : " ";
+                            member_1.InnerText = entryText(i, n);
                             CustomClass.AppendChild(member_1);
                         }
                     }
@@ -290,6 +296,7 @@ namespace CyleTia.Sim{
             return CustomClass;
         }
         static XmlNode handelCollection(XmlDocument xmlDoc, XmlNode parent, PropertyInfo info, object obj) {
+            if(obj == null) return null;
             XmlNode CustomClass = xmlDoc.CreateNode(XmlNodeType.Element, "Collection", null);
             if(parent != null) {
                 parent.AppendChild(CustomClass);
@@ -303,15 +310,15 @@ namespace CyleTia.Sim{
                 CustomClass.Attributes.Append(name);
                 CustomClass.Attributes.Append(type);
                 for(int i = 0; i < objList.Count; ++i) {
-                    Debug.Log(objList[i].GetType());
-                    if(objList[i].GetType() == typeof(GameObject)) {
+                    Debug.Log(objList[i] != null ? objList[i].GetType() : null);
+                    if(objList[i] != null && objList[i].GetType() == typeof(GameObject)) {
                         readWDT(xmlDoc, CustomClass, objList[i] as GameObject);
-                    } else if(objList[i].GetType().GetInterface("Castle.Serialization.iSerializable") != null) {
+                    } else if(objList[i] != null && objList[i].GetType().GetInterface("Castle.Serialization.iSerializable") != null) {
                         if(objList[i] == null) {
                             objList[i] = info.PropertyType.GetConstructor(new Type[0]).Invoke(null);
                         }
                         readWDT(xmlDoc, CustomClass, objList[i].GetType().ToString(), objList[i]);
-                    } else if(objList[i].GetType().GetInterface("iSimState") != null) {
+                    } else if(objList[i] != null && objList[i].GetType().GetInterface("iSimState") != null) {
                         Debug.Log(objList[i]);
                         if(objList[i] == null) {
                             Debug.Log("null");
@@ -353,7 +360,7 @@ namespace CyleTia.Sim{
                             }
                             readWDT(xmlDoc, CustomClass, i.GetType().GetProperties()[n].GetValue(i, null) as GameObject);
                         } else if(info.PropertyType.GetGenericArguments()[n].GetInterface("Castle.Serialization.iSerializable") != null) {
-                        } else if(((i.GetType().GetProperties()[n].GetValue(i, null) as System.Object).GetType().GetInterface("iSimState") != null)) {
+                        } else if(entryValue(i, n) != null && entryValue(i, n).GetType().GetInterface("iSimState") != null) {
                             readWDT(xmlDoc, CustomClass, i.GetType().GetProperties()[n].GetValue(i, null) as UnityEngine.Component);
                         }
                         else {
@@ -365,13 +372,29 @@ namespace CyleTia.Sim{
                             memberType_1.Value = info.PropertyType.GetGenericArguments()[n].ToString();
                             member_1.Attributes.Append(memberName_1);
                             member_1.Attributes.Append(memberType_1);
-                            member_1.InnerText = i != null ? i.ToString().Replace("[",string.Empty).Replace("]", string.Empty).Split(',')[n] : " ";
+                            member_1.InnerText = entryText(i, n);
                             CustomClass.AppendChild(member_1);
                         }
                     }
                 }
             }
             return CustomClass;
+        }
+
+        private static object entryValue(object i, int n) {
+            if(i == null) return null;
+            PropertyInfo[] props = i.GetType().GetProperties();
+            return n < props.Length && props[n].GetIndexParameters().Length == 0 ? props[n].GetValue(i, null) : null;
+        }
+
+        private static string entryText(object i, int n) {
+            if(i == null) return " ";
+            Type t = i.GetType();
+            if(t.IsGenericType && t.GetGenericTypeDefinition() == typeof(KeyValuePair<,>)) {
+                object v = t.GetProperty(n == 0 ? "Key" : "Value").GetValue(i, null);
+                return v != null ? v.ToString() : " ";
+            }
+            return i.ToString();
         }
 
         public static XmlNode readWDT(XmlDocument xmlDoc, XmlNode parent, Transform wdt) {
@@ -401,10 +424,10 @@ namespace CyleTia.Sim{
                         var temp = property.GetValue(wdt, null);
                         if(temp.GetType() == typeof(Vector3)) {
                             Vector3 v3 = (Vector3)temp;
-                            member.InnerText = v3.x + "," + v3.y + "," + v3.z;
+                            member.InnerText = v3.x.ToString(CultureInfo.InvariantCulture) + "," + v3.y.ToString(CultureInfo.InvariantCulture) + "," + v3.z.ToString(CultureInfo.InvariantCulture);
                         } else if(temp.GetType() == typeof(Quaternion)) {
                             Quaternion quat = (Quaternion)temp;
-                            member.InnerText = quat.x + "," + quat.y + "," + quat.z + "," + quat.w;
+                            member.InnerText = quat.x.ToString(CultureInfo.InvariantCulture) + "," + quat.y.ToString(CultureInfo.InvariantCulture) + "," + quat.z.ToString(CultureInfo.InvariantCulture) + "," + quat.w.ToString(CultureInfo.InvariantCulture);
                         }
                         Transform.AppendChild(member);
                     }
@@ -455,7 +478,7 @@ namespace CyleTia.Sim{
                                 Debug.Log(wdt);
                                 Debug.Log(property.GetValue(wdt, null));
                             }
-                            member.InnerText = property.GetValue(wdt, null).ToString();
+                            member.InnerText = property.GetValue(wdt, null) != null ? property.GetValue(wdt, null).ToString() : " ";
                             CustomClass.AppendChild(member);
                         }
                     }
@@ -466,8 +489,7 @@ namespace CyleTia.Sim{
                             continue;
                         if(field.FieldType.GetInterface("Castle.Serialization.iSerializable") != null) {
                             readWDT(xmlDoc, CustomClass, field.Name, field.GetValue(wdt));
-                        }
-                        if(field.FieldType.IsArray) {
+                        } else if(field.FieldType.IsArray) {
                             handleArray(xmlDoc, CustomClass, field, field.GetValue(wdt));
                         } else if(field.FieldType.GetInterface("ICollection") != null) {
                             handelCollection(xmlDoc, CustomClass, field, field.GetValue(wdt));
