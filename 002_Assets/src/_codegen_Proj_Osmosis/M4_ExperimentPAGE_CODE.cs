@@ -109,12 +109,14 @@ public class M4_ExperimentPAGE : CyleTia.Guide.Page
 		applyPrivateData();
 		for(int i = 0; i < LeftSide_QAv2.get<QuestionAnswerWidget_v2>().buttons.Count; i++)
 		{
-			LeftSide_QAv2.get<QuestionAnswerWidget_v2>().buttons[i].release(false);
+			if (LeftSide_QAv2.get<QuestionAnswerWidget_v2>().buttons[i] != null)
+				LeftSide_QAv2.get<QuestionAnswerWidget_v2>().buttons[i].release(false);
 		}
 		
 		for(int i = 0; i < RightSide_QAv2.get<QuestionAnswerWidget_v2>().buttons.Count; i++)
 		{
-			RightSide_QAv2.get<QuestionAnswerWidget_v2>().buttons[i].release(false);
+			if (RightSide_QAv2.get<QuestionAnswerWidget_v2>().buttons[i] != null)
+				RightSide_QAv2.get<QuestionAnswerWidget_v2>().buttons[i].release(false);
 		}
 	}
 	

@@ -191,7 +191,7 @@ namespace CyleTia.Widgets
             List<bool> downStates = new List<bool>();
             for(int q=0;q<buttons.Count;q++)
             {
-                downStates.Add(buttons[q].isDown());
+                downStates.Add(buttons[q] != null && buttons[q].isDown());
             }
             if(OnAnswered!=null)
             {
@@ -219,7 +219,7 @@ namespace CyleTia.Widgets
             List<bool> downStates = new List<bool>();
             for (int q = 0; q < buttons.Count; q++)
             {
-                downStates.Add(buttons[q].isDown());
+                downStates.Add(buttons[q] != null && buttons[q].isDown());
             }
                 if (OnAnswered != null) OnAnswered.fire(this, buttonNum, downStates);
                 if (OnAnswerCheck != null) OnAnswerCheck(this, buttonNum, downStates);
@@ -379,9 +379,10 @@ namespace CyleTia.Widgets
                 allGroups.AddRange(TopWindow.getAllSubWindowsByType<cuiRadioButtonTable>().Cast<cuiRadioButtonGroupInterface>());
                 for (int q = 0; q < data.answerMetricValues.Count; q++)
                 {
-                    if (!allGroups.Contains(data.answerMetricValues[q].getWindow<cuiRadioButton>().RadioButtonGroup))
+                    cuiRadioButton answerButton = data.answerMetricValues[q].getWindow<cuiRadioButton>();
+                    if (answerButton != null && !allGroups.Contains(answerButton.RadioButtonGroup))
                     {
-                        allGroups.Add(data.answerMetricValues[q].getWindow<cuiRadioButton>().RadioButtonGroup);
+                        allGroups.Add(answerButton.RadioButtonGroup);
                     }
                 }
                 if (allGroups.Count > 0)
@@ -436,7 +437,7 @@ namespace CyleTia.Widgets
             if(!IsStarted) {return;}
                 for (int q = 0; q < buttons.Count; q++)
                 {
-                    cuiWindow explain = buttons[q].getWindowByName("Explanation");
+                    cuiWindow explain = buttons[q] != null ? buttons[q].getWindowByName("Explanation") : null;
                     if (explain != null)
                     {
                         explain.Show = showExplanations && buttons[q].State == cuiButton.ButtonState.DOWN;
