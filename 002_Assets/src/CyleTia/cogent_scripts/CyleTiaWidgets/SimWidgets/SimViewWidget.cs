@@ -186,6 +186,15 @@ namespace CyleTia.Widgets
                         simScene.Show = false;
                     }
                 }
+                foreach (ObservableEventBase obsEvent in StateObservableEvents.Keys)
+                {
+                    obsEvent.onFire -= loadState;
+                }
+                StateObservableEvents.Clear();
+                if (observedEvent != null)
+                {
+                    observedEvent.onFire -= playAnimation;
+                }
                 SimManager.deregisterSimWidget(this);
             }
         }
