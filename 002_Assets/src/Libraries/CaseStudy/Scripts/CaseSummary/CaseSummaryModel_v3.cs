@@ -538,8 +538,13 @@ public class CaseSummaryModel_v3 : Page
                 }
             }
             if (submit == null)
+            {
                 submit = TopWindow.getWindowByName("SubmitButton") as cuiButton;
-            submit.Show = true;
+                if (submit != null)
+                    submit.onReleaseDelegate += OnSubmit;
+            }
+            if (submit != null)
+                submit.Show = true;
         }
     }
 

@@ -434,8 +434,11 @@ public class CaseSummaryModel_v2 : Page
             if (submit == null)
             {
                 submit = TopWindow.getWindowByName("SubmitButton") as cuiButton;
+                if (submit != null)
+                    submit.onReleaseDelegate += OnSubmit;
             }
-            submit.Show = true;
+            if (submit != null)
+                submit.Show = true;
         }
     }
     #endregion
