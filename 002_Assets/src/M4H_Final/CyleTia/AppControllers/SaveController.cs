@@ -72,6 +72,8 @@ namespace CyleTia
             UnityEngine.Debug.Log("suspendQuit_UntilSuccess: " + status);
             if (status == SaveRequestManager.SaveRequestStatus.SuccessSendingSave)
             {
+                saveInProgress = false;
+                close();
             }
             else if (status == SaveRequestManager.SaveRequestStatus.FailedSendingSave)
                 View.gotoFailedSaveMessage();
