@@ -8,6 +8,7 @@ public class SquareMatrix : Matrix {
 	private int[] signs;
 	private float determinate;
 	private SquareMatrix inverse;
+	private float[] snapshot;
 	private static SquareMatrix scaled;
 	private SquareMatrix t;
     private SquareMatrix miniMatrix;
@@ -53,9 +54,27 @@ public class SquareMatrix : Matrix {
 		return id;
 	}
 	
+	private void RefreshCache(){
+		if(snapshot == null || snapshot.Length != size*size){
+			snapshot = new float[size*size];
+			inverse = null;
+			determinate = 0;
+		}
+		for(int r = 0; r < size; r++){
+			for(int c = 0; c < size; c++){
+				if(snapshot[r*size+c] != this[r,c]){
+					snapshot[r*size+c] = this[r,c];
+					inverse = null;
+					determinate = 0;
+				}
+			}
+		}
+	}
+	
 	public SquareMatrix Inverse{
 		get{
 			
+			RefreshCache();
 			if(inverse == null){
 				inverse = ComputeInverse();
 			}
@@ -84,6 +103,7 @@ public class SquareMatrix : Matrix {
 	
 	public float Determinate{
 		get{
+			RefreshCache();
 			if(determinate == 0){
 				determinate = FindDeterminate(this,Permutes,Signs);
 			}
