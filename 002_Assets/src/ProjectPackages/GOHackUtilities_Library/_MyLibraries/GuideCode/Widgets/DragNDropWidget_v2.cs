@@ -507,6 +507,7 @@ namespace CyleTia
                     dragWindows.Add(dragWindow);
 				}
 
+				if (dragNDropData.dropWindowPaths != null)
 				foreach (string dropWindow in dragNDropData.dropWindowPaths)
 				{
                     UnityEngine.Debug.Log("DROP WINDOW: " + dropWindow);
