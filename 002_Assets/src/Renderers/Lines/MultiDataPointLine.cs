@@ -111,7 +111,7 @@ public class MultiDataPointLine {
 		if(spline){
 			for(int k = 0; k < lineLength; k++){
 				y += tempPt;
-				if(dataPointIndex<dataPts.Length && y>dataPts[dataPointIndex].y){
+				if(dataPointIndex>=dataPts.Length || y<=dataPts[dataPointIndex].y){
 					
 				}else{
 					index++;
@@ -145,7 +145,7 @@ public class MultiDataPointLine {
 				
 				Debug.Log("dataPointIndex " +dataPointIndex+ " < dataPts.Length "+dataPts.Length+" && y "+y+" > dataPts[dataPointIndex].y "+dataPts[dataPointIndex].y);
 				
-				if(dataPointIndex<dataPts.Length && y>dataPts[dataPointIndex].y){
+				if(dataPointIndex>=dataPts.Length-1 || y<=dataPts[dataPointIndex].y){
 				}else{
 					index++;
 					dataPointIndex++;
