@@ -63,7 +63,7 @@ namespace CyleTia
                     }
                     for (int j = 0; j < this.widget.ShowEventPaths.Count; j++)
                     {
-                        ObservableEventBase eve = widget.ShowEventPaths[j].resolve(widget.Unit.ObservableEventPathResolverDel);
+                        ObservableEventBase eve = widget.Unit != null ? widget.ShowEventPaths[j].resolve(widget.Unit.ObservableEventPathResolverDel) : null;
                         if (eve != null)
                         {
                             eve.onFire += showPopup;
@@ -81,7 +81,7 @@ namespace CyleTia
 
                 if (this.widget.DismissEventPath != null && this.widget.DismissEventPath.ObservedEventPath != String.Empty)
                 {
-                    ObservableEventBase eve = widget.DismissEventPath.resolve(widget.Unit.ObservableEventPathResolverDel);
+                    ObservableEventBase eve = widget.Unit != null ? widget.DismissEventPath.resolve(widget.Unit.ObservableEventPathResolverDel) : null;
 
                     if (eve != null)
                     {
@@ -100,7 +100,7 @@ namespace CyleTia
 
                     for (int j = 0; j < this.widget.HideEventPaths.Count; j++)
                     {
-                        ObservableEventBase eve = widget.HideEventPaths[j].resolve(widget.Unit.ObservableEventPathResolverDel);
+                        ObservableEventBase eve = widget.Unit != null ? widget.HideEventPaths[j].resolve(widget.Unit.ObservableEventPathResolverDel) : null;
                         if (eve != null)
                         {
                             eve.onFire += dismissPopup;
