@@ -18,12 +18,12 @@ namespace CyleTia.Widgets
 			this.widget = widget;
 
 
-			widget.PlayCondition.Event -= play;
-			widget.PauseCondition.Event -= pause;
-			widget.StopCondition.Event -= stop;
-			widget.NextCondition.Event -= next;
-			widget.PrevCondition.Event -= prev;
-			widget.ResetCondition.Event -= reset;
+			if(widget.PlayCondition != null) widget.PlayCondition.Event -= play;
+			if(widget.PauseCondition != null) widget.PauseCondition.Event -= pause;
+			if(widget.StopCondition != null) widget.StopCondition.Event -= stop;
+			if(widget.NextCondition != null) widget.NextCondition.Event -= next;
+			if(widget.PrevCondition != null) widget.PrevCondition.Event -= prev;
+			if(widget.ResetCondition != null) widget.ResetCondition.Event -= reset;
 			
 			if(widget.PlayCondition != null)
 			{
