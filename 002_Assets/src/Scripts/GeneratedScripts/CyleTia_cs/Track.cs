@@ -32,6 +32,7 @@ namespace CyleTia {
 			generateGUID();
 		}
 		public void init() {
+			pages.Clear();
 			for(int i=0; i<Sections.Count; i++) {
 				Sections[i].Module = this.Module;
 				Sections[i].init();
