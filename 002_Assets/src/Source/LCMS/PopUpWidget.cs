@@ -203,7 +203,9 @@ namespace CyleTia.Widgets
 
         public override void Dispose()
         {
+            if (Controller != null) { Controller.Dispose(); Controller = null; }
             layout.Dispose();
+            base.Dispose();
         }
         public void destroyTopWindow()
         {
