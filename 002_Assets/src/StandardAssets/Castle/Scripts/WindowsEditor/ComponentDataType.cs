@@ -30,6 +30,7 @@ namespace Castle
         {
             init(null, copy.type, copy.name);
             this.attributes = new List<cuiAttributePair>(copy.attributes);
+            this.stylers = new List<cuiStylerDataType>(copy.stylers);
             this.children = new List<cuiWindowDataType>(copy.children.Count);
             for (int i = 0; i < copy.children.Count; ++i)
             {
