@@ -268,7 +268,7 @@ namespace CyleTia.Sim
 							Debug.Log(string.Format("LayoutReader: could not find [{0}] in Filesystem.", path));
                             Debug.Log(Directory.GetCurrentDirectory().ToString());
 						}
-						LeaderOfThePack.loadFromPath(path, parent); // does not deal with prefixes
+						LeaderOfThePack.loadFromPath(path); // does not deal with prefixes
 					}
                     if (LeaderOfThePack.getTopWindowDataType() == null)
                     {
