@@ -173,6 +173,13 @@ namespace Game.Tests
 			DragTo("HalfSalineCard", "LowSlot");	// locked: stays
 			Assert.Equal("HighSlot", SnappedTo("HalfSalineCard"));
 			Assert.True(MetricsArrive("osmosis.answers.pretest", "0"), "no pretest metric\n" + sable.Received() + Log());
+
+			OpenPage("AnswersSection", "EssayEntryButton", "AnswersEssay");	// back again: each card on the slot it was dropped on
+			OpenPage("AnswersSection", "SortOnceEntryButton", "AnswersSort");
+			Host.RunFrames(2);
+			Assert.Equal("HighSlot", SnappedTo("HalfSalineCard"));
+			Assert.Equal(TestScene.Centre(Shown("HighSlot")), TestScene.Centre(Shown("HalfSalineCard")));
+			Assert.Equal(TestScene.Centre(Shown("LowSlot")), TestScene.Centre(Shown("ThreePercentCard")));
 		}
 	}
 }

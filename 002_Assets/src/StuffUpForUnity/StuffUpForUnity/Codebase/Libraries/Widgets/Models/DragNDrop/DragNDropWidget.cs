@@ -289,8 +289,9 @@ namespace CyleTia
 			for(int i=0; i<dragWindows.Count; i++) {
 				UnityEngine.Debug.Log(dragWindows.Count + " : " + Data.Count + " : " + Data[i].droppedPosition);
 				HandleOnWindowSnap(dragWindows[i], TopWindow.getWindowByName(Data[i].droppedPosition));
-				if(i < dragWindows[i].snapWindows.Count)
-					dragWindows[i].Pos = dragWindows[i].snapWindows[i].Pos + dragWindows[i].snapWindows[i].Size/2 - dragWindows[i].Size/2;
+				cuiWindow droppedWindow = dragWindows[i].snapWindows.Find(w => w.Name == Data[i].droppedPosition);
+				if(droppedWindow != null)
+					dragWindows[i].Pos = droppedWindow.Pos + droppedWindow.Size/2 - dragWindows[i].Size/2;
 			}
 			TopWindow.OnUpdateEvent -= OnUpdate;
 		}
