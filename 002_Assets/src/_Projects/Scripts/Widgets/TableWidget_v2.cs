@@ -415,6 +415,7 @@ namespace CyleTia.Widgets
         public bool CleanGenerate(out cuiWindowDataType wdt, out List<dtTextInterface> mainText, out List<dtTextInterface> etcText)
         {
             Debug.Log("CleanGenerate");
+            ColumnWidthsList = ColumnWidthsList;
             mainText = new List<dtTextInterface>();
             etcText = new List<dtTextInterface>();
             int numCol = Columns;
@@ -451,7 +452,7 @@ namespace CyleTia.Widgets
             {
                 for (int j = 0; j < numRow; j++)
                 {
-                    showCells[j][i] = true;
+                    showCells[j][i] = showLabels[j][i] = true;
                     Cell cell = null;
                     cuiLabel label = null;
                     if (j == 0 && IncludeColumnHeader)
@@ -502,6 +503,7 @@ namespace CyleTia.Widgets
         public bool Generate(out cuiWindowDataType wdt, out List<dtTextInterface> mainText, out List<dtTextInterface> etcText)
         {
             Debug.Log("Generate");
+            ColumnWidthsList = ColumnWidthsList;
             mainText = new List<dtTextInterface>();
             etcText = new List<dtTextInterface>();
 
@@ -578,7 +580,7 @@ namespace CyleTia.Widgets
 
                     cell.Parent = table;
                     cell.CellIndex = new Vector2i(i, j);
-                    cell.Show = showCells[j][i];
+                    cell.Show = ShowCells[j][i];
 
                     if (label != null)
                     {
@@ -667,7 +669,7 @@ namespace CyleTia.Widgets
             }
             for (int i = 0; i < Rows; i++)
             {
-                showCells[i][column] = show;
+                ShowCells[i][column] = show;
             }
             ApplyCells();
         }
