@@ -323,7 +323,8 @@ namespace CyleTia.Guide
                 else if (!fullAndPopoutParent.Show) {
                     fullAndPopoutParent.Show    = true;
                     fullLegendDisplay.Show      = true;
-                    popOutLegend.Show           = false;
+                    if (popOutLegend != null)
+                        popOutLegend.Show       = false;
                 }
                 else {
                     CloseFullLegendButtonClicked(sender);
