@@ -28,7 +28,8 @@ void Start ()
 	sMgr.OnTypeVolumeChange += SMgr_OnTypeChange;
 
 	_neuronSoundManager.volumeSFX(sMgr.getTypeVolume("SFX"));
-	_neuronSoundManager.muteSFX(sMgr.getTypeMute("SFX"));
+	muteSFX = sMgr.getTypeMute("SFX");
+	_neuronSoundManager.muteSFX(muteSFX);
 }
 
 
