@@ -106,6 +106,11 @@ namespace Game.Tests
 			Assert.Equal("11", Text(Shown("MatrixPressureValue")));
 			Assert.Equal("2.9", Text(Shown("NeuronFiringRateValue")));
 			Assert.Equal(1.52f, Slider("FreeWaterSlider"));
+
+			ClickShown("AdministerButton");	// again: the clock starts from 0
+			Host.RunFrames(60);
+			Assert.True(clock.Timer > 0f && clock.Timer < 5f, "timer " + clock.Timer);
+			Assert.Equal(120f * 0.10f / 5f, clock.CurrentValue / clock.Timer, 2);
 		}
 
 		[Fact]

@@ -134,7 +134,7 @@ public class StopWatchWIDGET : UtilityWidget
 	
 	void Trigger_Start_Event_onFire (ObservableEventBase sender)
 	{
-		setClockText();
+		Trigger_Reset_Event_onFire(sender);
 		stage = 1;
 		TickSound.stop();
 		TickSound.play();
