@@ -109,7 +109,9 @@ namespace CyleTia.References
 
         public override void Dispose()
         {
-            
+            cuiTextControl.onAllAnchorPick -= this.listenForAnchor_TextControl;
+            cuiButton.onButtonAction -= this.listenForAnchor_Button;
+            SimClickable.OnSimActionEvent -= listenForSimClickable;
         }
 
         public override void open()

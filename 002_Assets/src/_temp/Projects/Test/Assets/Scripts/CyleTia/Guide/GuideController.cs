@@ -111,6 +111,10 @@ namespace CyleTia
 
 						public override void Dispose ()
 						{
+								cuiTextControl.onAllAnchorPick -= listenForAnchor_TextControl;
+								cuiButton.onButtonAction -= listenForAnchor_Button;
+								SimClickable.OnSimActionEvent -= listenForAnchor;
+
 								if (guideView != null) {
 										if (guideView.TopWindow != null)
 												guideView.TopWindow.Parent = null;

@@ -112,7 +112,8 @@ namespace CyleTia
 
 						public override void Dispose ()
 						{
-				
+								cuiTextControl.onAllAnchorPick -= listenForAnchor_TextControl;
+								cuiButton.onButtonAction -= listenForAnchor_Button;
 						}
 
 						public override void open ()
