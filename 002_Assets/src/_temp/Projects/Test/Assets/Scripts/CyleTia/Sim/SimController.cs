@@ -15,6 +15,7 @@ namespace CyleTia
 			
 						public static List<SimController> inst = new List<SimController> ();
 						public static SimView simView = null;
+						private SimView loadedView = null;
 						
 						public event SimControllerEvent OnSimChange;
 						
@@ -32,6 +33,7 @@ namespace CyleTia
 						{
 								Debug.Log ("Loaded: " + CurrentSim.ToString ());
 								simView = new SimpleSimView ();
+								loadedView = simView;
 								simView.Sim = CurrentSim;
 				
 								mgr.getTopWindow ().insertSubWindowAt (simView.TopWindow, 0);
@@ -42,10 +44,14 @@ namespace CyleTia
 
 						public override void Dispose ()
 						{
-								simView.TopWindow.Parent = null;
+								if (loadedView != null) {
+										loadedView.TopWindow.Parent = null;
 								
-								simView.Dispose ();
-								simView = null;
+										loadedView.Dispose ();
+										if (simView == loadedView)
+												simView = null;
+										loadedView = null;
+								}
 								
 								CurrentSim.Dispose ();
 								CurrentSim = null;	
