@@ -168,7 +168,7 @@ namespace Castle{
 			
 			if(dc.AlphaBlend <1)
 			{
-				currentMaterial.SetColor("Main Color", new UnityEngine.Color(1,1,1, dc.AlphaBlend));
+				currentMaterial.SetColor("_Color", new UnityEngine.Color(1,1,1, dc.AlphaBlend));
 			}
 			renderer.sharedMaterial = currentMaterial;
 			renderer.enabled = Target.WindowShow && texture != null;
