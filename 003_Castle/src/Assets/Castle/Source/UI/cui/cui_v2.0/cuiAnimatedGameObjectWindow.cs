@@ -29,11 +29,17 @@ namespace Castle
 			}
 			set
 			{
+				this.animations.Added -= this.AddedAnimation;
 				this.animations = value;
+				this.animations.Added += this.AddedAnimation;
 				this.OnStop_v2.Clear();
+				this.OnPlay.Clear();
+				this.OnPause.Clear();
 				for(int i = 0; i < this.animations.Count; i++)
 				{
 					this.OnStop_v2.Add( new ObservableEvent<AnimationController_v2>());
+					this.OnPlay.Add( new ObservableEvent<AnimationController_v2>());
+					this.OnPause.Add( new ObservableEvent<AnimationController_v2>());
 				}
 			}
 		}
@@ -404,6 +410,9 @@ namespace Castle
 					float length = 0;
 					float p = 0;
 					
+					if(this.currentAnimationState == null)
+						return 0.0f;
+					
 					bool reverse = currentAnimationState.speed > 0;
 					
 					for(int i=0; i < this.AnimationStates.Count; i++)
@@ -471,6 +480,10 @@ namespace Castle
 				
 				if(this.currentAnimationState != null)
 				{
+					int stateIndex = this.AnimationStates.IndexOf(animState);
+					if(stateIndex >= 0)
+						this.currentAnimation = stateIndex;
+					
 					try
 					{
 						this.currentAnimationState.speed = this.speedMagnitude;
