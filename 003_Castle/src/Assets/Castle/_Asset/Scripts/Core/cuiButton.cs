@@ -352,8 +352,8 @@ namespace Castle
 			if (State == ButtonState.Normal) {
 				this.playSound(this.state, ButtonStateTransition.Exit);
 				this.State = ButtonState.Focused;
-				if (onHoverDelegate != null) {
-					onHoverDelegate(this);				 
+				if (onFocusDelegate != null) {
+					onFocusDelegate(this);				 
 				}
 				this.playSound(this.State, ButtonStateTransition.Enter);
 			}
@@ -646,10 +646,10 @@ namespace Castle
 				ButtonState bs = StateEnumList[i];
 				if (this.getTexture(bs) != null) {
 					if (isXml.ContainsKey(bs)) {
-						// find the DTText key to that xml filename so that the button can be serialized
+						// use the stored DTText key to that xml filename so that the button can be serialized
 						// with the dtText untiched
 						reteval.Add(new cuiAttributePair(bs.ToString(), 
-							dtManager.getDTManager().getTextValue(isXml[bs])));
+							isXml[bs]));
 					} else {
 						reteval.Add (new cuiAttributePair (bs.ToString (), this.getTexture(bs).ResourcePath));
 					}
@@ -699,7 +699,7 @@ namespace Castle
 							this.setGraphic(state, reader.getTopWindow() as cuiGraphicControl);
 							// size it zero relative to parent so that it does not mess up the prefered size
 							this.getGraphic(state).sizeRelativeToParent(1.0f, 1.0f);
-							this.isXml.Add(state, val);
+							this.isXml.Add(state, tAttr.value);
 						} else {
 							this.setGraphic(state, cuiGraphicControl.makeGraphicControl(null, val, Name + "_" + state.ToString()));
 							// size it zero relative to parent so that it does not mess up the prefered size
