@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Castle.Units;
 using Castle.IO;
 using Castle.Generics;
+using System.Globalization;
 
 namespace Castle
 {
@@ -159,7 +160,7 @@ namespace Castle
 		public override List<cuiAttributePair> getWindowDataAttributes ()
 		{
 			List<cuiAttributePair> retval = base.getWindowDataAttributes ();
-			retval.Add (new cuiAttributePair ("FOV", this.FOV.ToString ()));
+			retval.Add (new cuiAttributePair ("FOV", this.FOV.ToString (CultureInfo.InvariantCulture)));
 			retval.Add (new cuiAttributePair ("Camera", this.cameraName));
 			return retval;
 		}
@@ -176,7 +177,11 @@ namespace Castle
 				tAttr = attributes [i];
 				switch (tAttr.Key) {
 					case "FOV":
-						FOV = float.Parse (tAttr.Value);
+						float tFov;
+						if (!float.TryParse (tAttr.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out tFov)) {
+							tFov = float.Parse (tAttr.Value);
+						}
+						FOV = tFov;
 						break;
 					case "Camera":
 						setCamera(tAttr.Value);
