@@ -331,7 +331,7 @@ public class AuthenticateUser_GUI
 		// Guest Login button
 		this.guestButton = cuiButton.makeButton(topWindow, "Login as Guest","Authenication.GuestLogin");
 		this.guestButton.sizeRelativeToParent(0.5f,0.08f);
-		cuiSizer.centerHorizontalOnParent(this.guestButton,(int)((logingGroup.Pos.y+logingGroup.Size.y) * 1.05f) );	
+		cuiSizer.centerHorizontalOnParent(this.guestButton,(int)((loginButton.Pos.y+loginButton.Size.y) * 1.02f) );	
 		this.guestButton.onClickDelegate += this.onGuestLogin;
 		this.guestButton.Font = buttonFont;
 		this.guestButton.setTexture(cuiButton.ButtonState.Normal,cuiTexturedWindow.makeTexturedWindow(null,"CastleResources/Textures/shadeBackground",string.Empty));
