@@ -67,7 +67,7 @@ namespace Castle
 			if(Event.current.isMouse)
 			{
 				if((viewport.ViewportRegion.y <= Event.current.mousePosition.y) && 
-					Event.current.mousePosition.y <= viewport.ViewportRegion.height	)
+					Event.current.mousePosition.y <= viewport.ViewportRegion.y + viewport.ViewportRegion.height	)
 	       			unityMouseEvent.Add(new Event(Event.current));	
 			}
 		}
@@ -163,13 +163,13 @@ namespace Castle
 				Event ev = handleMouseEventViewportOffset(unmodifiedEvent, viewport);
 				if(ev.isMouse)
 				{
-					cuiMouseEvent.MouseState	prevState = prev.button(ev.button);
+					cuiMouseEvent.MouseState	prevState = buttonStates[ev.button];
 
 					if(ev.type == EventType.mouseUp)
 					{
 						if(prev != null)
 						{
-							if(prevState == cuiMouseEvent.MouseState.DOWN || prev.button(ev.button) == cuiMouseEvent.MouseState.PRESS)
+							if(prevState == cuiMouseEvent.MouseState.DOWN || prevState == cuiMouseEvent.MouseState.PRESS)
 								buttonStates[ev.button] = cuiMouseEvent.MouseState.RELEASE;
 							else
 								buttonStates[ev.button] = cuiMouseEvent.MouseState.UP;
@@ -215,6 +215,7 @@ namespace Castle
 
 			string input = string.Empty;
 			bool shift = false;
+			bool anyKey = false;
 
 			foreach(Event ev in eves)
 			{
@@ -222,14 +223,18 @@ namespace Castle
 				{
 					updateKey( keyMap[ev.keyCode], (ev.type == EventType.keyDown) );
 					shift |= ev.shift;
+					anyKey = true;
 					input += ev.character.ToString();
 				}
 			}
 
 			if(shift)
 				Debug.Log("shift down");
-			updateKey(Defines.Keycode.SHIFT_LEFT, shift);
-			updateKey(Defines.Keycode.SHIFT_RIGHT, shift);
+			if(anyKey)
+			{
+				updateKey(Defines.Keycode.SHIFT_LEFT, shift);
+				updateKey(Defines.Keycode.SHIFT_RIGHT, shift);
+			}
 
 			return new cuiKeyEvent(keys, input);
 		}
