@@ -293,7 +293,7 @@ public class cmSableAPI_v2
 			MetricPacket.Metric newMetric = new MetricPacket.Metric();
 
             DateTime dt = eventList[i].FullTime.Add(timeShift);
-            newMetric.client_time = dt.ToString("ddd, dd MMM yyyy HH:mm:ss zzz");
+            newMetric.client_time = dt.ToString("ddd, dd MMM yyyy HH:mm:ss zzz", System.Globalization.CultureInfo.InvariantCulture);
 			newMetric.access = eventList[i].Access;
 			newMetric.uid = eventList[i].ID;
 			newMetric.answer = eventList[i].Value;

@@ -127,7 +127,7 @@ public class cmSableAPI_v1
 		{
 			JSONObject event_data = new JSONObject( JSONObject.Type.OBJECT );
 			DateTime shiftTime = _event.FullTime.Add( timeShift );
-			event_data.AddField( "client_time", Escape( shiftTime.ToString("ddd, dd MMM yyyy HH:mm:ss zzz")) );
+			event_data.AddField( "client_time", Escape( shiftTime.ToString("ddd, dd MMM yyyy HH:mm:ss zzz", System.Globalization.CultureInfo.InvariantCulture)) );
 			event_data.AddField( "access", Escape(_event.SafeAccess ) );
 			event_data.AddField( "uid", Escape(_event.SafeID) );
 			event_data.AddField( "answer", Escape(_event.SafeValue) );
