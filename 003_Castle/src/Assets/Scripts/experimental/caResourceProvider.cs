@@ -44,4 +44,12 @@ public class caResourceProvider : MonoBehaviour
 	//Sample stub if someone needs it for future debugging
 	public void printAllNames() {
 	}
+
+	void OnEnable() {
+		list = null;
+	}
+
+	void OnDestroy() {
+		list = null;
+	}
 }
