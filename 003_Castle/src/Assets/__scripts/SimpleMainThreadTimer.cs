@@ -72,6 +72,7 @@ namespace Castle.Utilities
     {
         bool _isRunning = false;
         float intervalSec = 0;
+        int _runId = 0;
 
         ObservableEvent _onFire = new ObservableEvent();
 
@@ -112,9 +113,10 @@ namespace Castle.Utilities
         }
         private IEnumerator runTimer(CoroutineAgentInterface sender, object param = null)
         {
+            int runId = ++_runId;
             _isRunning = true;
             yield return new WaitForSeconds(this.intervalSec);
-            if (_isRunning)
+            if (_isRunning && runId == _runId)
             {
                 cuiWindowManager_Unity.get().OnNextFrameUpdate += distribute;
             }
