@@ -109,6 +109,7 @@ public class cmWebConnection_WebPlayer : MonoBehaviour, cmWebConnectionInterface
     {
         this.username = username;
         this.authenticationDone = false;
+        this.authenticationSuccess = false;
         //Started the authentication thread
         StartCoroutine(this.authentication(username, password));
     }
