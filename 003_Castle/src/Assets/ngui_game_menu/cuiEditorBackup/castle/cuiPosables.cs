@@ -232,6 +232,7 @@ namespace Castle
         {
             GameObject gameObject = null;
             cuiPosableGameObjectWindow_Unity3D newPosableGameObjectWindow = makePosableGameObjectWindow_Unity3D(parent, gameObject, name);
+            newPosableGameObjectWindow.PrefabPath = prefabResource;
 
             return newPosableGameObjectWindow;
         }
