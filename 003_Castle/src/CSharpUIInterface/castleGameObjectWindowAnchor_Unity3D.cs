@@ -66,7 +66,7 @@ namespace Castle
 				cuiMeshButton_UnityMono[] checkMeshButtons = this.currentGameObject.GetComponentsInChildren<cuiMeshButton_UnityMono>();
 				cuiMeshButton_UnityMono[] checkMeshRadioButtons = this.currentGameObject.GetComponentsInChildren<cuiMeshRadioButton_UnityMono>();
 				Array.Resize(ref checkMeshButtons, checkMeshButtons.Length + checkMeshRadioButtons.Length);
-				Array.Copy(checkMeshRadioButtons, checkMeshButtons, checkMeshRadioButtons.Length);
+				Array.Copy(checkMeshRadioButtons, 0, checkMeshButtons, checkMeshButtons.Length - checkMeshRadioButtons.Length, checkMeshRadioButtons.Length);
 				for(int i = 0; i < checkMeshButtons.Length; i++)
 				{
 					if(checkMeshButtons[i].WindowMesh != null)
