@@ -67,7 +67,7 @@ namespace Castle
 
         public override string ToString()
         {
-            return eTime_original.ToString("yyyy-MM-dd HH:mm:ss") + "," + ePriority.ToString() + ", " + eClass.ToString() + ", " + eType.ToString() + ", " + eID + ", " + eValue + ", " + eDescription;
+            return eTime_original.ToString("yyyy-MM-dd HH:mm:ss") + "," + Priority + ", " + eClass.ToString() + ", " + eType.ToString() + ", " + eID + ", " + eValue + ", " + eDescription;
         }
 
 
@@ -78,7 +78,7 @@ namespace Castle
         /// 
         public string Priority
         {
-            get { return ePriority.ToString(); }
+            get { return ePriority == EventPriority.MID ? "MID" : ePriority.ToString(); }
         }
 
         public string ID
