@@ -110,7 +110,7 @@ namespace Castle
             }
             else if (SystemInfo.operatingSystem.Contains("Linux"))
             { }
-            return path;  
+            return System.Environment.ExpandEnvironmentVariables(path);  
         }
 
         public static string getSystemDataLocation()
@@ -134,7 +134,7 @@ namespace Castle
             else if (SystemInfo.operatingSystem.Contains("Linux"))
             {
             }
-            return path;
+            return System.Environment.ExpandEnvironmentVariables(path);
         }
 
         public static string getAppDataLocation()
