@@ -105,6 +105,7 @@ namespace Castle
         private void setAlias(dtTextInterface text)
         {
             aliasedText = text;
+            _AliasedTextUID = text != null ? text.getUID() : string.Empty;
         }
 
         public static string makeAlias(dtTextInterface text)
