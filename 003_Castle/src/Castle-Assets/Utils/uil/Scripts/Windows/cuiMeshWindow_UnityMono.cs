@@ -55,9 +55,9 @@ namespace Castle
     {
       if ((Object) renderer != (Object) null)
         ((Renderer) renderer).enabled = enabled;
-      if (!this.GroupAllChildren || !((Object) this != (Object) null) || !((Object) ((Component) this).gameObject != (Object) null))
+      if (!this.GroupAllChildren || !((Object) renderer != (Object) null) || !((Object) ((Component) renderer).gameObject != (Object) null))
         return;
-      MeshRenderer[] componentsInChildren = ((Component) this).gameObject.GetComponentsInChildren<MeshRenderer>();
+      MeshRenderer[] componentsInChildren = ((Component) renderer).gameObject.GetComponentsInChildren<MeshRenderer>();
       for (int index = 0; index < componentsInChildren.Length; ++index)
         ((Renderer) componentsInChildren[index]).enabled = enabled;
     }
