@@ -28,7 +28,7 @@ namespace Castle {
 
         public static cuiDropWindow makeDropWindow(string name = "", List<cuiAttributePair> attributes = null, List<cuiWindowDataType> children = null, cuiWindow parent = null) {
             cuiDropWindow window = new cuiDropWindow(parent, name, string.Empty);
-            window.setWindowDataAttributes(attributes);
+            window.setWindowDataAttributes(attributes ?? new List<cuiAttributePair>());
             window.anchor = new cuiTexturedWindowAnchor_Unity3DOrtho(window, false);
             window.applyResourcePath(window.ColorResource);
             window.anchor.setTexture(window.getTexture());

@@ -55,7 +55,7 @@ public class PipArray : Castle.cuiWindow_Unity3D
 		)
 	{
 		PipArray pipArray = new PipArray(parent, name);
-		pipArray.setWindowDataAttributes(attributes);
+		pipArray.setWindowDataAttributes(attributes ?? new List<Castle.cuiAttributePair>());
 		return pipArray;
 	}//end makePipArray
 
