@@ -48,6 +48,8 @@ namespace Castle
 				{
 					float factor= requiredHeight / (float)Source.Size.y;
 					float newSize = font.FontSize / factor;
+					if (newSize > orginalFont.FontSize)
+						newSize	= orginalFont.FontSize;
 					if (newSize > FontMinimum)
 						font.FontSize	= newSize;
 
