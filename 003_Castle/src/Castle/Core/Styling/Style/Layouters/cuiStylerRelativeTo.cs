@@ -51,6 +51,13 @@ namespace Castle
 
 			posOptions								= copy.posOptions;
 			sizeOptions								= copy.sizeOptions;
+
+			offset									= copy.offset;
+			relativeOffset							= copy.relativeOffset;
+			useRelativeOffset						= copy.useRelativeOffset;
+			padding									= copy.padding;
+			screenRelativePadding					= copy.screenRelativePadding;
+			useScreenRelativePadding				= copy.useScreenRelativePadding;
 		}
 
 		public cuiStylerRelativeTo setSize(RelativeOptions options, Vector2f relative)
@@ -157,7 +164,7 @@ namespace Castle
 			if (Source == null)
 				return false;
 
-			Vector2i	newSize			= region.Size;
+			Vector2i	newSize			= region.Size - Padding;
 			if (sizeOptions == RelativeOptions.HEIGHT)
 			{
 				newSize					= new Vector2i(size.x * Source.Size.y, size.y * Source.Size.y);
@@ -172,11 +179,11 @@ namespace Castle
 			}
 			else if (sizeOptions == RelativeOptions.WIDTHONLY)
 			{
-				newSize					= new Vector2i(size.x * Source.Size.x, (float)Target.Size.y);
+				newSize					= new Vector2i(size.x * Source.Size.x, (float)(Target.Size.y - Padding.y));
 			}
 			else if (sizeOptions == RelativeOptions.HEIGHTONLY)
 			{
-				newSize					= new Vector2i((float)Target.Size.x, size.y * Source.Size.y);
+				newSize					= new Vector2i((float)(Target.Size.x - Padding.x), size.y * Source.Size.y);
 			}
 			
 			if (newSize + Padding != region.Size)
