@@ -3,6 +3,7 @@ using Castle;
 using Castle.Units;
 using Castle.Geom;
 using System;
+using System.Globalization;
 using UnityEngine;
 
 namespace Castle
@@ -46,7 +47,7 @@ namespace Castle
 		public static BarGraph makeBarGraph (string name = "", List<cuiAttributePair> attributes = null, List<cuiWindowDataType> children = null, cuiWindow parent = null)
 		{
 			BarGraph temp = new BarGraph(parent, name);
-			temp.setWindowDataAttributes(attributes);
+			temp.setWindowDataAttributes(attributes ?? new List<cuiAttributePair>());
 			return temp;
 		}
 
@@ -128,7 +129,10 @@ namespace Castle
 			set
 			{
 				values = value;
-				SetBarSizes();
+				if(bars != null && values.Length <= bars.Length && (values.Length == 0 || bars[values.Length - 1] != null))
+				{
+					SetBarSizes();
+				}
 			}
 		}
 
@@ -142,9 +146,9 @@ namespace Castle
 				{
 					for(int i = 0; i < values.Length - 1; i ++)
 					{
-						temp += values[i].ToString() + ",";
+						temp += values[i].ToString(CultureInfo.InvariantCulture) + ",";
 					}
-					temp += values[values.Length - 1];
+					temp += values[values.Length - 1].ToString(CultureInfo.InvariantCulture);
 				}
 
 				return temp;
@@ -160,6 +164,7 @@ namespace Castle
 				if(barI == null || barI.Length < a.Length)
 				{
 					barI = new int[a.Length];
+					for(int j = 0; j < barI.Length; j ++) barI[j] = -1;
 				}
 				if(val == null || val.Length < a.Length)
 				{
@@ -172,7 +177,7 @@ namespace Castle
 
 				for(int i = 0; i < a.Length; i ++)
 				{
-					values[i] = Convert.ToSingle(a[i]);
+					values[i] = Convert.ToSingle(a[i], CultureInfo.InvariantCulture);
 				}
 			}
 		}
@@ -199,9 +204,9 @@ namespace Castle
 				{
 					for(int i = 0; i < barWidths.Length - 1; i ++)
 					{
-						temp += barWidths[i].ToString() + ",";
+						temp += barWidths[i].ToString(CultureInfo.InvariantCulture) + ",";
 					}
-					temp += barWidths[barWidths.Length - 1];
+					temp += barWidths[barWidths.Length - 1].ToString(CultureInfo.InvariantCulture);
 				}
 				
 				return temp;
@@ -218,7 +223,7 @@ namespace Castle
 				
 				for(int i = 0; i < a.Length; i ++)
 				{
-					barWidths[i] = Convert.ToSingle(a[i]);
+					barWidths[i] = Convert.ToSingle(a[i], CultureInfo.InvariantCulture);
 				}
 			}
 		}
