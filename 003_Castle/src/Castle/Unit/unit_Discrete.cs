@@ -23,12 +23,9 @@ public class unit_Discrete : unit_Simple {
         if(testList.Count > 0) {
             unit_Simple.testCase now = testList[0];
             
-            if(testList.Count > 1){
-                shutDown();
-            }
-            
             startUp();
             now();
+            shutDown();
             
             testList.Remove(now);
         }
