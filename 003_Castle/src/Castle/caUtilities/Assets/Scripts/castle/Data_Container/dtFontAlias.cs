@@ -24,7 +24,7 @@ namespace Castle
                                                 dtFontInterface aliasedFont)
         {
             dtFontAlias ret = new dtFontAlias(manager, uid);
-            ret.aliasedFont = aliasedFont.getUID();
+            ret.setFontAlias(aliasedFont.getUID());
             return ret;
         }
 
@@ -33,7 +33,7 @@ namespace Castle
                                                 string aliasedFont)
         {
             dtFontAlias ret = new dtFontAlias(manager, uid);
-            ret.aliasedFont = aliasedFont;
+            ret.setFontAlias(aliasedFont);
             return ret;
         }
 
@@ -120,7 +120,17 @@ namespace Castle
         }
         public void setFontAlias(string alias)
         {
+            dtFontInterface odt = AliasedFont;
+            if (odt != null)
+            {
+                odt.OnAttributeChange -= onAliasChange;
+            }
             aliasedFont = alias;
+            odt = AliasedFont;
+            if (odt != null)
+            {
+                odt.OnAttributeChange += onAliasChange;
+            }
         }
 
         //got to be a way faster way to do this
