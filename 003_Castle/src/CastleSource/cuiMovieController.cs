@@ -42,7 +42,7 @@ namespace Castle
 					List<cuiWindowDataType> children = null, cuiWindow parent = null)
 		{
 			cuiMovieController mvController = new cuiMovieController (parent, name, attributes);
-			mvController.setWindowDataAttributes (attributes);
+			mvController.setWindowDataAttributes (attributes ?? new List<cuiAttributePair>());
 			return mvController;
 		}
 		
