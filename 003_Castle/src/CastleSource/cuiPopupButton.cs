@@ -207,7 +207,11 @@ namespace Castle
 				State = cuiButton.ButtonState.Depressed;
 				
 				sendOnClickDelegate();
-				if(modalWindow.State == cuiModalWindow.ModalWindowState.CLOSED)
+				if(ModalWindow == null)
+				{
+					modalWindow = cuiModalWindow.makeModalWindow(modalLayout, this, Name);
+				}
+				if(ModalWindow.State == cuiModalWindow.ModalWindowState.CLOSED)
 				{
 					if(onOpen != null) 
 					{
