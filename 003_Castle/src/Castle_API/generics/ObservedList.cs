@@ -44,5 +44,28 @@ namespace Castle.Generics
 				foreach (T item in items)
 					Removed(item);
 		}
+
+		public new bool Remove(T item)
+		{
+			bool removed = base.Remove(item);
+			if (removed && Removed != null)
+				Removed(item);
+			return removed;
+		}
+
+		public new void RemoveAt(int index)
+		{
+			T item = base[index];
+			base.RemoveAt(index);
+			if (Removed != null)
+				Removed(item);
+		}
+
+		public new void Insert(int index, T item)
+		{
+			base.Insert(index, item);
+			if (Added != null)
+				Added(item);
+		}
 	}
 }
