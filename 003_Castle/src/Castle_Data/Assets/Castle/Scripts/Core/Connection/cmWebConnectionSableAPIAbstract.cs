@@ -257,7 +257,11 @@ namespace Castle
                     this.lastError = packet.ReplyException.ToString();
 
                 cmPacket p = new cmPacket(packet.TargetAddress, null,packet.SendMessage);
-                p.OnReply += new cmPacket.ReplyDelegate(this.handleNewEventReply);
+                p.OnReply += delegate(cmPacket retryPacket)
+                {
+                    if (retryPacket.ReplyException != null)
+                        this.lastError = retryPacket.ReplyException.ToString();
+                };
 
                 connection.sendPacket(p);
                 Debug.Log("WebConnection: Failed to Send Event: " + packet.TargetAddress + " \n" + packet.SendMessage);
