@@ -207,6 +207,7 @@ namespace Castle
                                     break;
                                 default:
                                     Debug.LogError(spr.message);
+                                    this.authenticationStatus = cmWebConnectionState.AUTH_ERROR;
                                     break;
 
                             }
