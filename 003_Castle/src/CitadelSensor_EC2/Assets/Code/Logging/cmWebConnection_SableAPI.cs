@@ -319,7 +319,7 @@ namespace Castle
 
             protected static byte[] GetBytes(string str)
             {
-                ASCIIEncoding encoding = new ASCIIEncoding();
+                UTF8Encoding encoding = new UTF8Encoding(false);
 
                 Byte[] bytes = encoding.GetBytes(str);
 
