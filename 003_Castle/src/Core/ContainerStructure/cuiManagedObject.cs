@@ -53,7 +53,7 @@ namespace Castle {
 		 */
 		public void generateGUID()
 		{
-			UID = System.Guid.NewGuid().ToString().Remove(5);
+			UID = System.Guid.NewGuid().ToString();
 		}
 		
 		/*
