@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using System.Reflection;
+using System.Globalization;
 using Castle.Units;
 using Castle;
 
@@ -226,6 +227,7 @@ public class cuiFactory {
                     newWindow = getFactory().makeDict[window_dt.Type](window_dt.Name, window_dt.attributes, window_dt.children, parent);
                     newWindow.Parent = parent;
                 } catch (Exception e) {
+                    throw;
                 }
             }
 
@@ -485,8 +487,8 @@ public class cuiFactory {
         float x,y;
         string[] data = attribute.Split(delimiterChars);
         try {
-            x = float.Parse(data[0]);
-            y = float.Parse(data[1]);
+            x = float.Parse(data[0], CultureInfo.InvariantCulture);
+            y = float.Parse(data[1], CultureInfo.InvariantCulture);
         }
         catch (Exception exp) {
             return new Vector2f(0f, 0f);
@@ -536,9 +538,9 @@ public class cuiFactory {
         float x, y, z;
 		string[] data = attribute.Split(delimiterChars);
         try {
-            x = float.Parse(data[0]);
-            y = float.Parse(data[1]);
-            z = float.Parse(data[2]);
+            x = float.Parse(data[0], CultureInfo.InvariantCulture);
+            y = float.Parse(data[1], CultureInfo.InvariantCulture);
+            z = float.Parse(data[2], CultureInfo.InvariantCulture);
         } catch (Exception exp) {
             Debug.Log("UnityVector3 cannot be parsed, format error, returned as default (0,0,0) \nException message: " + exp.Message);
             return new Vector3(0f, 0f, 0f);
@@ -687,7 +689,7 @@ public class cuiFactory {
     /// </summary>
     static public cuiAttributePair makeRelativeSizeAttr(Vector2f size) {
         //needs to match the key in cuiWindow.setWindowDataBase
-        return new cuiAttributePair("RelativeSize", size.x.ToString() + "," + size.y.ToString());
+        return new cuiAttributePair("RelativeSize", size.x.ToString(CultureInfo.InvariantCulture) + "," + size.y.ToString(CultureInfo.InvariantCulture));
     }
 
     /// <summary>
@@ -720,7 +722,7 @@ public class cuiFactory {
     /// <param name="pos"></param>
     /// <returns>A string in form "[x],[y]"</returns>
     static public string makeVector2f(Vector2f pos) {
-        string scrollSize = pos.x.ToString() + "," + pos.y.ToString();
+        string scrollSize = pos.x.ToString(CultureInfo.InvariantCulture) + "," + pos.y.ToString(CultureInfo.InvariantCulture);
         return scrollSize;
     }
 
