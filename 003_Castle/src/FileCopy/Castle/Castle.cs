@@ -278,6 +278,21 @@ public class cuiTextMeshWindowAnchor_Unity3DOrtho : cuiWindowAnchor_Unity3DOrtho
 
 
     protected override void _destroyAnchor() {
+        if (WindowManager != null)
+            WindowManager.OnFontSizeScaleFactorChange -= changeFontScale;
+        if (this.text != null)
+            this.text.OnValueChange -= this.updateTextValue;
+        if (this.font != null)
+            this.font.OnAttributeChange -= this.onFontChange;
+        if (this.target != null) {
+            this.target.onSetText -= this.setText;
+            this.target.onSetFont -= this.setFont;
+            this.target.onCursorPositionChange -= this.cursorChange;
+            this.target.onCursorShowChange -= this.cursorChange;
+            this.target.onWindowFocus -= this.onFocusChange;
+            if (this.target.Font != null)
+                this.target.Font.OnAttributeChange -= this.onFontChange;
+        }
         if (this.materials != null) {
             for (int x = 0; x < this.materials.Length; x++) {
                 caMaterialPool.depositFont(this.materials[x]);
