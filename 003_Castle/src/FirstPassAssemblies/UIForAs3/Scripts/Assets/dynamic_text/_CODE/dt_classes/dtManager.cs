@@ -67,7 +67,7 @@ namespace Castle
                 List<dtTextData> textData = reader.getTexts();
                 foreach(dtTextData data in textData)
                 {
-                    manager.addText(dtText.makeText(data._uid,data._value));
+                    getDTManager().addText(dtText.makeText(data._uid,data._value));
                 }
 
                 Debug.Log("dt user data loaded from: "+path);
@@ -174,9 +174,9 @@ namespace Castle
         public dtFontInterface getFont(string uid)
         {
             if (hasFont(uid)) { return fontDict[uid]; }
-            for (int i = 0; i < manager.linkedManagers.Count; i++)
+            for (int i = 0; i < linkedManagers.Count; i++)
             {
-                if (manager.linkedManagers[i].hasFont(uid)) { return manager.linkedManagers[i].getFont(uid); }
+                if (linkedManagers[i].hasFont(uid)) { return linkedManagers[i].getFont(uid); }
             }
             return null;
         }
@@ -235,8 +235,8 @@ namespace Castle
         public bool existsFont(string uid)
         {
             if (fontDict.ContainsKey(uid)) { return true; }
-            for (int i = 0; i < manager.linkedManagers.Count; i++)
-            { if (manager.linkedManagers[i].hasFont(uid)) { return true; } }
+            for (int i = 0; i < linkedManagers.Count; i++)
+            { if (linkedManagers[i].hasFont(uid)) { return true; } }
             return false;
         }
 
@@ -272,9 +272,9 @@ namespace Castle
             List<dtTextInterface> texts = new List<dtTextInterface>();
             texts.AddRange(textDict.Values);
 
-            for (int i = 0; i < manager.linkedManagers.Count; i++)
+            for (int i = 0; i < linkedManagers.Count; i++)
             {
-                texts.AddRange(manager.linkedManagers[i].textDict.Values);
+                texts.AddRange(linkedManagers[i].textDict.Values);
             }
             return texts;
         }
@@ -285,8 +285,8 @@ namespace Castle
             List<dtFontInterface> fonts = new List<dtFontInterface>();
             fonts.AddRange(fontDict.Values);
 
-            for (int i = 0; i < manager.linkedManagers.Count; i++)
-            {fonts.AddRange(manager.linkedManagers[i].fontDict.Values);}
+            for (int i = 0; i < linkedManagers.Count; i++)
+            {fonts.AddRange(linkedManagers[i].fontDict.Values);}
             return fonts;
         }
 
@@ -520,9 +520,9 @@ namespace Castle
         {
             List<dtTextData> resultList = getTextData();
             List<dtTextInterface> textList = null;
-            for (int i = 0; i < manager.linkedManagers.Count; i++)
+            for (int i = 0; i < linkedManagers.Count; i++)
             {
-                textList = new List<dtTextInterface>(manager.linkedManagers[i].textDict.Values);
+                textList = new List<dtTextInterface>(linkedManagers[i].textDict.Values);
                 for (int j = 0; j < textList.Count; j++) {resultList.Add(((dtText)textList[j]).getTextData());}
             }
             return resultList;
