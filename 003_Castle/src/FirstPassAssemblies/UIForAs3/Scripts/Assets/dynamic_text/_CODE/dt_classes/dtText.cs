@@ -198,6 +198,7 @@ namespace Castle
             if (input[0] == '$') { result &= midCharacter(input.Substring(1), out remainder, ref refID); }
             else { result = false; }
 
+            if (!result) { remainder = input; }
             return result;
         }
         // PRIVATE - lexer helper method
