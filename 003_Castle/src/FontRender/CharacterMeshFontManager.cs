@@ -37,7 +37,7 @@ namespace Castle {
 		/// Invoke all registered callbacks.
 		/// </summary>
         public static void InvokeAll() {
-            inst.invokeAll();
+            get().invokeAll();
         }
 
         public void invokeAll() {
