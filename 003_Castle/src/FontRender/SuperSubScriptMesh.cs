@@ -22,7 +22,7 @@ namespace Castle {
         }
 
         public override float lineHeight {
-            get { return standardStyle.lineHeight; }
+            get { return (standardStyle ?? preferredStyle).lineHeight; }
         }
         public float sublineHeight {
             get { return preferredStyle.lineHeight; }
