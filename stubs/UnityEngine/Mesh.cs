@@ -1,5 +1,6 @@
 // A plain stand-in for Unity's Mesh: keeps its arrays (copied in and out, as Unity does); nothing is drawn.
 using System;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -10,6 +11,7 @@ namespace UnityEngine
 		private Color[] m_Colors = new Color[0];
 		private Vector2[] m_UV = new Vector2[0];
 		private int[] m_Triangles = new int[0];
+		private int[][] m_SubMeshes = { new int[0] };
 
 		public Mesh()
 		{
@@ -26,8 +28,28 @@ namespace UnityEngine
 		public Vector3[] normals { get { return Copy(m_Normals); } set { m_Normals = Copy(value); } }
 		public Color[] colors { get { return Copy(m_Colors); } set { m_Colors = Copy(value); } }
 		public Vector2[] uv { get { return Copy(m_UV); } set { m_UV = Copy(value); } }
-		public int[] triangles { get { return Copy(m_Triangles); } set { m_Triangles = Copy(value); } }
+		public int[] triangles { get { return Copy(m_Triangles); } set { m_Triangles = Copy(value); m_SubMeshes = new int[][] { m_Triangles }; } }
 		public int vertexCount { get { return m_Vertices.Length; } }
+
+		// triangles holds every submesh's triangles, one after the other.
+		public int subMeshCount
+		{
+			get { return m_SubMeshes.Length; }
+			set
+			{
+				int[][] s = new int[value][];
+				for (int i = 0; i < value; i++)
+					s[i] = i < m_SubMeshes.Length ? m_SubMeshes[i] : new int[0];
+				m_SubMeshes = s;
+				m_Triangles = m_SubMeshes.SelectMany(t => t).ToArray();
+			}
+		}
+
+		public void SetTriangles(int[] triangles, int submesh)
+		{
+			m_SubMeshes[submesh] = Copy(triangles);
+			m_Triangles = m_SubMeshes.SelectMany(t => t).ToArray();
+		}
 
 		// the vertices alone, without a copy (Renderer.bounds).
 		internal Vector3[] VerticesNoCopy { get { return m_Vertices; } }
@@ -39,6 +61,7 @@ namespace UnityEngine
 			m_Colors = new Color[0];
 			m_UV = new Vector2[0];
 			m_Triangles = new int[0];
+			m_SubMeshes = new int[][] { m_Triangles };
 		}
 
 		public void MarkDynamic()

@@ -320,21 +320,21 @@ namespace Castle {
             List<Vector3> verts = new List<Vector3>();
             List<Vector2> uvs = new List<Vector2>();
             List<Color> colors = new List<Color>();
-            List<int> triangles = new List<int>();
+            List<List<int>> subTriangles = new List<List<int>>();
             mesh.SubMeshFonts.Clear();
 
             for (int i = 0; i < letters.Count; i++) {
                 LetterMesh letter = letters[i];
                 if (!letter.validCharacter)
                     continue;
+                List<int> triangles = trianglesFor(subTriangles, letter.dtFont);
                 addQuad(verts, uvs, colors, triangles, letter.Vert, letter.uv, letter.color);
                 if (letter.underline)
                     addQuad(verts, uvs, colors, triangles, letter.UnderlineVert, letter.underlineuv, letter.color);
-                addFont(letter.dtFont);
             }
             if (cursorMesh != null && showCursor) {
-                addQuad(verts, uvs, colors, triangles, cursorMesh.Vert, cursorMesh.uv, cursorMesh.color);
-                addFont(cursorMesh.dtFont);
+                List<int> cursorTriangles = trianglesFor(subTriangles, cursorMesh.dtFont);
+                addQuad(verts, uvs, colors, cursorTriangles, cursorMesh.Vert, cursorMesh.uv, cursorMesh.color);
             }
             if (mesh.SubMeshFonts.Count == 0)
                 addFont(font);
@@ -343,7 +343,20 @@ namespace Castle {
             mesh.Mesh.vertices = verts.ToArray();
             mesh.Mesh.uv = uvs.ToArray();
             mesh.Mesh.colors = colors.ToArray();
-            mesh.Mesh.triangles = triangles.ToArray();
+            mesh.Mesh.subMeshCount = mesh.SubMeshFonts.Count;
+            for (int i = 0; i < subTriangles.Count; i++)
+                mesh.Mesh.SetTriangles(subTriangles[i].ToArray(), i);
+        }
+
+        private List<int> trianglesFor(List<List<int>> subTriangles, dtFontInterface f) {
+            if (f == null)
+                f = font;
+            addFont(f);
+            string path = f.getFontPath();
+            int index = mesh.SubMeshFonts.FindIndex(p => p.Key == path);
+            while (subTriangles.Count <= index)
+                subTriangles.Add(new List<int>());
+            return subTriangles[index];
         }
 
         private void addQuad(List<Vector3> verts, List<Vector2> uvs, List<Color> colors, List<int> triangles, Func<int, Vector3> vert, Vector2[] uv, string color) {
