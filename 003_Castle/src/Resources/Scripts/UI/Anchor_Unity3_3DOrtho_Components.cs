@@ -125,6 +125,7 @@ namespace Castle
 		{
 			int line = (int) ((pt.y - Target.getScreenPos().y)/getLineHeight());
 			int index = 0;
+			if(line < 0 || line >= collisionMap.Count) return index;
 			CharacterCollision c = findCharacter(pt, target.getScreenPos(), collisionMap[line]);
 			if( c!= null){
 				index = c.index;
@@ -564,7 +565,7 @@ namespace Castle
 			}
 			collisionMap.Clear();
 
-			if(style == null || style.font == null){
+			if(style == null || style.font == null || font == null){
 				return;
 			}
 
