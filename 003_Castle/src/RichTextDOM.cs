@@ -50,7 +50,7 @@ namespace Castle {
 
                 try {
                     //this xml formatting shenanagans is to make sure we don't have more than one root element.
-                    xml.LoadXml(string.Format("<root> {0} </root>", Unescape(val)));
+                    xml.LoadXml(string.Format("<root>{0}</root>", val));
                     topNode = parseTextNode(xml.DocumentElement, font);
                 } catch (System.Exception) {
                     //there's more than one root element in this case, so make sure to wrap it completely and try again.
@@ -145,7 +145,7 @@ namespace Castle {
                 }
             } else if (node.Name.StartsWith("size")) {
                 if (node.Attributes.Count > 0) {
-                    tNode.size = float.Parse(node.Attributes.Item(0).Value);
+                    tNode.size = float.Parse(node.Attributes.Item(0).Value, System.Globalization.CultureInfo.InvariantCulture);
                 }
             } else if (node.Name.StartsWith("color")) {
                 if (node.Attributes.Count > 0) {
@@ -283,7 +283,7 @@ namespace Castle {
 
 
             string cached = "";
-            public string ToString() {
+            public override string ToString() {
                 if (cached == "") {
                     cached = text;
                     for (int i = 0; i < children.Count; i++) {
