@@ -131,7 +131,7 @@ namespace Castle
             if (distY > L && distY > R && distY > T)
             {
                 float posX = (position.x - Size.x / 2f) / screenSize.x;
-                float posY = (position.y - target.Size.x / 2f - Size.x - Size.x / 5f) / screenSize.y;
+                float posY = (position.y - target.Size.y / 2f - Size.y - Size.y / 5f) / screenSize.y;
                 return new Vector2f(posX, posY);
             }
             return new Vector2f(0, 0);
@@ -354,15 +354,17 @@ namespace Castle
 
             EventInfo[] thisEvent = new EventInfo[objsWithEvents.Length];
 
+            OnButton = delegate(cuiRadioButtonGroupInterface group, cuiRadioButton button, int buttonIndex)
+            {
+                AnimateHide();
+                RemoveHideEvents(objsWithEvents, nameOfEvent, OnButton);
+            };
+
             for (int i = 0; i < thisEvent.Length; i++)
             {
                 thisEvent[i] = objsWithEvents[i].GetType().GetEvent(nameOfEvent);
                 UnityEngine.Debug.Log(thisEvent[i]);
-                OnButton = delegate(cuiRadioButtonGroupInterface group, cuiRadioButton button, int buttonIndex)
-                {
-                    AnimateHide();
-                    RemoveHideEvents(objsWithEvents, nameOfEvent, OnButton);
-                }; thisEvent[i].AddEventHandler(objsWithEvents[i], OnButton);
+                thisEvent[i].AddEventHandler(objsWithEvents[i], OnButton);
             }
         }
 
