@@ -52,7 +52,8 @@ namespace Castle
             cuiRadioButtonTable newWindow = null;
 
             newWindow = new cuiRadioButtonTable(parent, string.Empty, name);
-            newWindow.setWindowDataAttributes(attributes);
+            if (attributes != null)
+                newWindow.setWindowDataAttributes(attributes);
 
 
             return newWindow;
