@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using Castle.Units;
 
 namespace Castle
@@ -46,7 +47,8 @@ namespace Castle
 			)
 		{	
 			Table newtable = new Table(parent, name);
-			newtable.setWindowDataAttributes(attributes);
+			if(attributes != null)
+				newtable.setWindowDataAttributes(attributes);
 			return newtable;
 		}//end makeTable
 
@@ -127,8 +129,8 @@ namespace Castle
 				if(rowSizes.Length > 0)
 				{
 					for(int i = 0; i < rowSizes.Length - 1; i++) 
-						ret = ret + rowSizes[i].ToString() + ",";
-					ret += rowSizes[rowSizes.Length-1];
+						ret = ret + rowSizes[i].ToString(CultureInfo.InvariantCulture) + ",";
+					ret += rowSizes[rowSizes.Length-1].ToString(CultureInfo.InvariantCulture);
 				}//end if
 				return ret;
 			}//end get
@@ -148,7 +150,7 @@ namespace Castle
 				{
 					try
 					{
-						rowSizes[i] = float.Parse(strs[i]);
+						rowSizes[i] = float.Parse(strs[i], CultureInfo.InvariantCulture);
 					}//end try
 					catch(Exception ex)
 					{
@@ -172,8 +174,8 @@ namespace Castle
 				if(columnSizes.Length > 0)
 				{
 					for(int i = 0; i < columnSizes.Length - 1; i++) 
-						ret = ret + columnSizes[i].ToString() + ",";
-					ret += columnSizes[columnSizes.Length-1];
+						ret = ret + columnSizes[i].ToString(CultureInfo.InvariantCulture) + ",";
+					ret += columnSizes[columnSizes.Length-1].ToString(CultureInfo.InvariantCulture);
 				}//end if
  				return ret;
 			}//end get
@@ -191,7 +193,7 @@ namespace Castle
 				columnSizes = new float[strs.Length];
 				for(int i = 0; i < strs.Length; i++)
 				{
-					columnSizes[i] = float.Parse(strs[i]);
+					columnSizes[i] = float.Parse(strs[i], CultureInfo.InvariantCulture);
 				}//end for
 				if(rowSizes != null)
 				{
@@ -330,7 +332,7 @@ namespace Castle
 		public void addColumn()
 		{
 			int length = columnSizes.Length;
-			sColumnSizes = sColumnSizes + "," + columnSizes[length-1].ToString();
+			sColumnSizes = sColumnSizes + "," + columnSizes[length-1].ToString(CultureInfo.InvariantCulture);
 			for(int i = 0; i < rowSizes.Length; i++)
 			{
 				addCell(length,i);
@@ -340,7 +342,7 @@ namespace Castle
 		public void addRow()
 		{
 			int length = rowSizes.Length;
-			sRowSizes = sRowSizes + "," + rowSizes[length-1].ToString();
+			sRowSizes = sRowSizes + "," + rowSizes[length-1].ToString(CultureInfo.InvariantCulture);
 			for(int i = 0; i < columnSizes.Length; i++)
 			{
 				addCell(i,length);
