@@ -124,7 +124,7 @@ namespace Castle
 		{
 			base.setWindowDataAttributes (attributes);
 			cuiAttributePair ap = null;
-			for(int i = 0; i < attributes.Count; i++)
+			for(int i = 0; attributes != null && i < attributes.Count; i++)
 			{
 				ap = attributes[i];
 				if(ap.Key == "TitleHeight")
