@@ -59,7 +59,8 @@ namespace Castle
 		{
 
 			cuiSlider result = new cuiSlider(parent, name);
-			result.setWindowDataAttributes(attributes);
+			if (attributes != null)
+				result.setWindowDataAttributes(attributes);
 			return result;
 		}//end makeCuiSlider
 
@@ -342,7 +343,8 @@ namespace Castle
 			)
 		{
 			cuiSliderVertical result = new cuiSliderVertical(parent, name);			
-			result.setWindowDataAttributes(attributes);
+			if (attributes != null)
+				result.setWindowDataAttributes(attributes);
 			return result;
 		}//end makeCuiSliderVertical
 
