@@ -191,7 +191,7 @@ namespace Castle
 								           string.Format( "LayoutReader: could not find [{0}] in Filesystem.", t_path.Value ) );
 								Debug.Log ( System.IO.Directory.GetCurrentDirectory ().ToString () );
 							}
-							lr.loadFromPath ( t_path.Value, parent );
+							lr.loadFromPath ( t_path.Value, null );
 						}
 						if ( lr.getTopWindowDataType() == null )
 							Debug.Log ( t_path.RawValue + " layout did not result in windowdata \n" + 
