@@ -143,9 +143,13 @@ public class MetricManager : cmWriter {
 						webConnection.sendMetric (failures, VerifyReceivedPacket);
 					} else {
 						if (!pastFailure) {
-							WebConnectionForOld.assignAssignmentID (allMetrics [i].assignmentAttemptID);
-							WebConnectionForOld.RubricVersionID = allMetrics [i].rubricVersionID;
-							WebConnectionForOld.sendMetric (failures, VerifyReceivedPacket);
+							cmWebConnection_SableAPI_v2 oldConnection = new cmWebConnection_SableAPI_v2 (WebConnectionForOld);
+							oldConnection.assignAssignmentID (allMetrics [i].assignmentAttemptID);
+							oldConnection.RubricVersionID = allMetrics [i].rubricVersionID;
+							oldConnection.sendMetric (failures, delegate (cmWebConnection_SableAPI_v2 c, List<cmEvent> evs, cmPacket p, cmSableAPI_v2.MetricPacketReply reply) {
+								c.close ();
+								VerifyReceivedPacket (c, evs, p, reply);
+							});
 						}
 					}
 				}
