@@ -32,11 +32,11 @@ namespace Castle.Utilities
         {
             try
             {
+                this.xmlPath = xmlPath;
                 //if the schema path is blank we don't consider it an error, the xml is then loaded without validation.
                 if (schemaPath != string.Empty)
                 {
                     this.schemaPath = schemaPath;
-                    this.xmlPath = xmlPath;
                     FileStream xsdStream = new FileStream(schemaPath, FileMode.Open);
                     schema = XmlSchema.Read(xsdStream, ShowCompileError);
                     schema.TargetNamespace = null;
@@ -67,6 +67,7 @@ namespace Castle.Utilities
 
                     xmlDoc = new XmlDocument();
                     xmlDoc.Load(reader);
+                    xmlDoc.Schemas = schemaSet;
                     validate();
                     reader.Close();
                 }
@@ -195,8 +196,8 @@ namespace Castle.Utilities
 
             //  determine the serializable schema object as far up the tree as we can
             XmlNode parentNode = node.ParentNode;
-            Queue<XmlNode> journey = new Queue<XmlNode>();
-            journey.Enqueue(node);
+            Stack<XmlNode> journey = new Stack<XmlNode>();
+            journey.Push(node);
             XmlAttribute typeAttribute = null;
             SerializableSchemaObject parentObject = null;
             while (parentNode != null)
@@ -220,7 +221,7 @@ namespace Castle.Utilities
                 {
                     break; // found the deepest ancestor related to the document's schema
                 }
-                journey.Enqueue(parentNode);
+                journey.Push(parentNode);
                 parentNode = parentNode.ParentNode;
             }
 
@@ -246,7 +247,7 @@ namespace Castle.Utilities
                         {
                             return null;
                         }
-                        journey.Dequeue();
+                        journey.Pop();
                     }
                 }
             }
@@ -305,7 +306,7 @@ namespace Castle.Utilities
         {
             List<string> list = new List<string>();
             list.Add(element.Name);
-            if (element.BaseXmlSchemaType.Name != "anyType") // last child!
+            if (element.BaseXmlSchemaType.Name != "anyType" && element.BaseXmlSchemaType is XmlSchemaComplexType) // last child!
             {
                 list.AddRange(getSchemaElementBaseTypes((XmlSchemaComplexType)element.BaseXmlSchemaType));
             }
@@ -475,7 +476,7 @@ namespace Castle.Utilities
             {
                 Debug.LogError("ValidatedXMLDocument.replace : (XmlNode)find does not belong to this document");
             }
-            if (Doc.OwnerDocument != replace.OwnerDocument)
+            if (Doc != replace.OwnerDocument)
             {
                 replace = this.Doc.ImportNode(replace, true);
             }
@@ -533,8 +534,8 @@ namespace Castle.Utilities
                 if (search.ChildNodes[i].Name == name)
                 {
                     ret.Add(search.ChildNodes[i]);
-                    ret.AddRange(getNodesBy(name, search.ChildNodes[i]));
                 }
+                ret.AddRange(getNodesBy(name, search.ChildNodes[i]));
             }
             return ret;
         }
