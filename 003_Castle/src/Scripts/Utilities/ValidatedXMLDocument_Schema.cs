@@ -72,7 +72,7 @@ namespace Castle.Utilities
                 }
 
                 XmlSchemaObjectCollection children = new XmlSchemaObjectCollection();
-                collectElements(complex.ContentTypeParticle, children);
+                collectRequiredElements(complex.ContentTypeParticle, children);
                 foreach (XmlSchemaObject child in children)
                 {
                     XmlSchemaElement childElement = (XmlSchemaElement)child;
@@ -123,6 +123,30 @@ namespace Castle.Utilities
                 foreach (XmlSchemaObject item in ((XmlSchemaGroupBase)particle).Items)
                 {
                     collectElements(item as XmlSchemaParticle, into);
+                }
+            }
+        }
+
+        // the elements a new node is built with: like collectElements, but a choice gives only its first alternative
+        private static void collectRequiredElements(XmlSchemaParticle particle, XmlSchemaObjectCollection into)
+        {
+            if (particle is XmlSchemaChoice)
+            {
+                XmlSchemaChoice choice = (XmlSchemaChoice)particle;
+                if (choice.Items.Count > 0)
+                {
+                    collectRequiredElements(choice.Items[0] as XmlSchemaParticle, into);
+                }
+            }
+            else if (particle is XmlSchemaElement)
+            {
+                into.Add(particle);
+            }
+            else if (particle is XmlSchemaGroupBase)
+            {
+                foreach (XmlSchemaObject item in ((XmlSchemaGroupBase)particle).Items)
+                {
+                    collectRequiredElements(item as XmlSchemaParticle, into);
                 }
             }
         }
