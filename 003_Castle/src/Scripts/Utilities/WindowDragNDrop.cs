@@ -74,6 +74,7 @@ namespace Castle
             button.onExitDelegate += onRelease;
             prevMouse = new Vector2i(0, 0);
             originalPos = moveWindow.Pos;
+            originalRelativePos = moveWindow.RelativePos;
             if (onStart != null)
             {
                 onStart(this);
