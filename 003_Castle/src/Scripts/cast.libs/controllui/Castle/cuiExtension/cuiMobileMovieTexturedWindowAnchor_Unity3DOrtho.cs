@@ -57,7 +57,6 @@ namespace Castle{
                 target = value;
 
                 if( target != null ){
-                    target.OnChangeTexture -= onChangeTexture;
                     target.OnAnimationStateChange += onAnimationStateChange;
                     target.OnLoopStateChange +=onLoopStateChange;
                     applyLoop();
@@ -208,7 +207,7 @@ namespace Castle{
 			
 			string p = path.Replace("Assets/StreamingAssets/",string.Empty);
 			#if UNITY_WP8
-			p = path.Replace("/StreamingAssets/",string.Empty);
+			p = p.Replace("/StreamingAssets/",string.Empty);
 			#endif
 			if(p != mobileMovieTexture.Path){
 
