@@ -105,13 +105,13 @@ namespace Game.Tests
 			Host.RunFrames(2);
 			ClickShown("SubmitButton");
 			Assert.Null(Shown("SubmitButton"));	// shown again once the text changes
-			TypeInto(Shown("TextField"), " and mental state");
+			TypeInto(Shown("TextField"), " and mental state – drowsy");
 			Host.PressKey(KeyCode.Return);
 			Host.RunFrames(2);
 			ClickShown("SubmitButton");
 			Assert.Null(Shown("SubmitButton"));
 			Assert.True(((cuiTextControlDynamic)Shown("TextField")).ReadOnly);	// the one revision is used
-			Assert.True(MetricsArrive("osmosis.answers.watch", "   Sodium", "   Sodium and mental state"), "no written metrics: " + string.Join("|", Metrics("osmosis.answers.watch")) + "\n" + Log());
+			Assert.True(MetricsArrive("osmosis.answers.watch", "   Sodium", "   Sodium and mental state – drowsy"), "no written metrics: " + string.Join("|", Metrics("osmosis.answers.watch")) + "\n" + Log());
 		}
 
 		static string SnappedTo(string card)

@@ -176,7 +176,7 @@ namespace Castle
 
     protected static byte[] GetBytes(string str)
     {
-        ASCIIEncoding encoding = new ASCIIEncoding();
+        UTF8Encoding encoding = new UTF8Encoding(false);
         byte[] bytes = encoding.GetBytes(str);
        
         return bytes;
