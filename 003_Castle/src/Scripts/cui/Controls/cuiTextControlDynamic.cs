@@ -343,8 +343,8 @@ namespace Castle {
 								pos--;
 							}
 						} else {
-							if (value.Length > 0 && ((pos - 2) >= 0)) {
-								value = value.Remove(pos - 2, 1);
+							if (value.Length > 0 && ((pos - 1) >= 0)) {
+								value = value.Remove(Math.Min(pos, value.Length) - 1, 1);
 								pos--;
 							}
 						}
