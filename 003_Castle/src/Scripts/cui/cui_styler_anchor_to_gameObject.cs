@@ -177,7 +177,7 @@ public class cuiStylerAnchorToGameObject : cuiStyler_Base, cuiWindowRegionStyler
 	public bool calculatePosition(cuiWindow window, WindowRegion region, out WindowRegion newRegion){
         newRegion = new WindowRegion(region);
         
-		if (cam == null) {
+		if (cam == null || gameObjectTransform == null) {
 		    return false;
 		}
 		
