@@ -152,7 +152,7 @@ public class cuiStylerAnchorVector3: cuiStyler_Base, cuiWindowRegionStyler, cuiW
 	protected override void addTargetEvents(cuiWindow win){
 		win.OnWindowUpdateEvent += new Defines.BasicWindowDelegate (OnUpdate);
 		addParentEvents(win.Parent);
-		base.removeTargetEvents(win);
+		base.addTargetEvents(win);
 	}
 	protected void addParentEvents(cuiWindow parent){
 		removeParentEvents();
@@ -201,7 +201,7 @@ public class cuiStylerAnchorVector3: cuiStyler_Base, cuiWindowRegionStyler, cuiW
 			SerialAttributes.Add (new cuiAttributePair ("Camera", this.fromCamera.name.ToString()));
 		else
 			SerialAttributes.Add (new cuiAttributePair ("Camera", this.fromCameraName));
-		SerialAttributes.Add (new cuiAttributePair ("Vector3", this.anchorVector3.x.ToString() +  "," + this.anchorVector3.y.ToString() + "," + this.anchorVector3.z.ToString()));
+		SerialAttributes.Add (new cuiAttributePair ("Vector3", this.anchorVector3.x.ToString(System.Globalization.CultureInfo.InvariantCulture) +  "," + this.anchorVector3.y.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + this.anchorVector3.z.ToString(System.Globalization.CultureInfo.InvariantCulture)));
 		return SerialAttributes;
 	}
 	public override void setSerialAttributes (List<cuiAttributePair> attrList, cuiWindow relativeTo = null){
