@@ -299,13 +299,26 @@ namespace Castle
 					}
 					camera.nearClipPlane = innerCam.nearClipPlane;
 					camera.farClipPlane = innerCam.farClipPlane;
-					GameObject.DestroyImmediate(innerCam.gameObject);
+					if(innerCam.gameObject == UnityGameObject)
+					{
+						GameObject.DestroyImmediate(innerCam);
+					}
+					else
+					{
+						GameObject.DestroyImmediate(innerCam.gameObject);
+					}
 				}
 				else
 				{
 					//Check bounds
 					bool hasBounds = false;
 					Bounds meshBounds = new Bounds(Vector3.zero, Vector3.zero);
+					Renderer rootRenderer = UnityGameObject.GetComponent<Renderer>();
+					if(rootRenderer != null)
+					{
+						meshBounds = rootRenderer.bounds;
+						hasBounds = true;
+					}
 					RecursiveCheckBounds(UnityGameObject, ref meshBounds, ref hasBounds);
 					
 					//Set the position according to the fit of the meshes
