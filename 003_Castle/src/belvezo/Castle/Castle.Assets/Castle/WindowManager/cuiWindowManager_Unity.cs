@@ -103,7 +103,7 @@
 		public virtual Camera GUICamera {
 			get {
                 try {
-                    return camera;
+                    return GetComponent<Camera>();
                 }
                 catch (Exception) {
                     return null;
