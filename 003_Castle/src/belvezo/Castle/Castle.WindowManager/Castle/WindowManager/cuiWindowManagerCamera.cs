@@ -101,7 +101,7 @@ namespace Castle {
 
             if (myWindows != null) {
                 for (LinkedListNode<cuiWindow> node = myWindows.First; node != null; node = node.Next) {
-                    if (node.Value is cuiAnchoredWindow) {
+                    if (node.Value is cuiAnchoredWindow && ((cuiAnchoredWindow)node.Value).Anchor != null) {
                         ((cuiAnchoredWindow)node.Value).Anchor.Layer = CastleLayer.Layer;
                     }
                 }
