@@ -137,6 +137,7 @@ namespace Castle {
 				Material retMat = new UnityEngine.Material( mat );
 				retMat.mainTexture = texture;
 				retMat.mainTexture.name = texture.name;
+				retMat.renderQueue = renderQueue;
 				
 				sharedMaterialsDict.Add(mat.shader.name, new List<materialPoolObj>());
 				sharedMaterialsDict[mat.shader.name].Add( new materialPoolObj( retMat, retMat.mainTexture.name ) );
@@ -321,7 +322,7 @@ namespace Castle {
 					Debug.LogError("caResources.withdraw could cast Resource Type: " + reference.Resource.GetType( ) + " to Type " + typeof(T).ToString( ) ); }
 				
 				
-				return (T)reference.Resource; }
+				return reference.Resource as T; }
 			else { 
 				// send an error
 				if (sendEvent == true) { 
