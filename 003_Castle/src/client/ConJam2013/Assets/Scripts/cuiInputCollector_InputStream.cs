@@ -27,7 +27,7 @@ public class cuiInputCollector_InputStream : AnimationController, cuiInputCollec
                 currentMouseInput = stream.DequeueMouseEvent();
             }
         }
-        if(stream.PeekKeyEvent() == null && stream.PeekMouseEvent() == null) {
+        if(stream != null && stream.PeekKeyEvent() == null && stream.PeekMouseEvent() == null) {
             stop();
         }
     }
@@ -94,6 +94,11 @@ public class cuiInputCollector_InputStream : AnimationController, cuiInputCollec
 
 	System.Diagnostics.Stopwatch s = new System.Diagnostics.Stopwatch();
     public void play(string animation = "") {
+        if(State == cuiAnimatedTexturedWindow.AnimationState.PAUSED) {
+            s.Start();
+            State = cuiAnimatedTexturedWindow.AnimationState.PLAYING;
+            return;
+        }
         startKeyInput = stream.PeekKeyEvent();
         startMouseInput = stream.PeekMouseEvent();
         if(startKeyInput == null) {
