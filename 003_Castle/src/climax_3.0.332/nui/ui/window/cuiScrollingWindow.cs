@@ -304,7 +304,7 @@ namespace Castle
 		private bool scrolled = false;
         private DampenCurve scrollVelocityX;
         private DampenCurve scrollVelocityY;
-		public bool Moving { get { return scrollVelocityX.isDone() && scrollVelocityY.isDone(); } }
+		public bool Moving { get { return scrollVelocityX != null && scrollVelocityY != null && !(scrollVelocityX.isDone() && scrollVelocityY.isDone()); } }
         private Vector2i prevMousePos;
 
         private void updateState_ActiveScrolling(Vector2i curMousePos)
