@@ -108,6 +108,7 @@ namespace Castle
             public void startAuthenication( string username, string password )
             {
                 authenticationSuccess   = false;
+                failedToConnect         = false;
                 userName                = username;
                 authenticationThread    = new Thread( new ParameterizedThreadStart( authenticate ) );
 
@@ -243,6 +244,10 @@ namespace Castle
                 catch (Exception ex3)
                 {
                     Debug.LogError("cmWebConnection - Caught exception when on sendURL. [" + ex3.ToString() + "]");
+                    WebException webEx = ex3 as WebException;
+                    HttpWebResponse errResponse = webEx != null ? webEx.Response as HttpWebResponse : null;
+                    if (webEx != null && (errResponse == null || errResponse.StatusCode == HttpStatusCode.NotFound))
+                        status = "404";
                     return false;
                 }
       
@@ -251,7 +256,7 @@ namespace Castle
             {
                 WebProxy device_proxy = defaultProxy;
 
-                if( ProxyServer != string.Empty )
+                if( !string.IsNullOrEmpty( ProxyServer ) )
                 {
                     device_proxy = new WebProxy(ProxyServer, false);
                     device_proxy.UseDefaultCredentials = false;
