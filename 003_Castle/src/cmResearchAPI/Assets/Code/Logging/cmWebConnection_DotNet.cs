@@ -147,6 +147,8 @@ namespace Castle
 
                 authenticationStatus = authenticationSuccess ? cmWebConnectionState.AUTH_SUCCESS : failedToConnect ? cmWebConnectionState.CANNOT_FIND_SERVER : cmWebConnectionState.AUTH_FAILED;
                 Debug.LogWarning( "cmWebConnect.authenticate DONE" );
+                if ( onAuthentication != null )
+                    onAuthentication( this, authenticationStatus );
 
             }
         #endregion
@@ -169,13 +171,17 @@ namespace Castle
                 string responseStr;
                 string status;
 
+                bool success = false;
                 if (authenticationSuccess && !failedToConnect)
                 {
                     if (sendURL("/getSession.php", cmResearchAPI.getSessionParamStr(applicationID, userName, database), out responseStr, out status))
                     {
                         SessionLogManager.SessionID = responseStr;
+                        success = true;
                     }
                 }
+                if (onAssignmentRequestReply != null)
+                    onAssignmentRequestReply(this, success, SessionLogManager.SessionID);
             }
             #endregion
 

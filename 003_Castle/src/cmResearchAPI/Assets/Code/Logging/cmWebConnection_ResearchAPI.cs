@@ -6,8 +6,16 @@ namespace Castle
     public class cmWebConnection_ResearchAPI : cmWebConnectionInterface, cmWriter
     {
         #region Event
-            public event AuthenticationDelegate onAuthentication;
-            public event AssignmentDelegate onAssignmentRequestReply;
+            public event AuthenticationDelegate onAuthentication
+            {
+                add { inst.onAuthentication += value; }
+                remove { inst.onAuthentication -= value; }
+            }
+            public event AssignmentDelegate onAssignmentRequestReply
+            {
+                add { inst.onAssignmentRequestReply += value; }
+                remove { inst.onAssignmentRequestReply -= value; }
+            }
         #endregion
 
         #region Private Data
