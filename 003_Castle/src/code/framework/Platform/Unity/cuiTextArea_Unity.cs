@@ -245,7 +245,13 @@ namespace Castle
 		protected override int returnStringIndex(Vector2i pt)
 		{
             GUIStyle gs = getRenderStyle();
-			return gs.GetCursorStringIndex(getDrawRect(), new GUIContent(getDrawValue()), new UnityEngine.Vector2(pt.x, pt.y));
+			Rect loc = getDrawRect();
+			string drawn = getDrawValue();
+			int idx = gs.GetCursorStringIndex(new Rect(loc.x - scrollPosition.x, loc.y - scrollPosition.y, Size.x, Size.y * 10),
+				new GUIContent(drawn), new UnityEngine.Vector2(pt.x, pt.y));
+			if(drawn.Length != DrawValue.Length && idx > Math.Min(CursorPosition, DrawValue.Length))
+				idx--;
+			return idx;
 		}
 
 		protected override void receiveKeyInput(cuiKeyEvent keyEvent)
@@ -275,7 +281,7 @@ namespace Castle
 		{
 			string subText		= DrawValue;
 			string lineTillCPos	= string.Empty;
-			if(subText.Length != 0 && CursorPosition < subText.Length)
+			if(subText.Length != 0 && CursorPosition <= subText.Length)
 			{
 				lineTillCPos	= DrawValue.Substring(0, CursorPosition);
 			}
