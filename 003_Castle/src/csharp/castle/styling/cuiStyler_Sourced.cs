@@ -22,7 +22,10 @@ namespace Castle
 
         protected cuiStyler_Sourced(cuiStyler_Sourced copy) : base(copy)
         {
-
+            SearchSourcePath_UntilFound = copy.SearchSourcePath_UntilFound;
+            Source = copy.Source;
+            sourcePath = copy.sourcePath;
+            sourceName = copy.sourceName;
         }
 
         public override void destroy()
