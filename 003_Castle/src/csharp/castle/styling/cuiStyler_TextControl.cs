@@ -60,7 +60,7 @@ namespace Castle
             }
             set
             {
-                if (value is cuiTextControl)
+                if (value == null || value is cuiTextControl)
                 {
                     SourceText = ((cuiTextControl)value);
                 }
