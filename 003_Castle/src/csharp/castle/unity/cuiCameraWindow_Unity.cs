@@ -89,6 +89,10 @@ namespace Castle
 					//handling incoming camera
 					if ((value as Camera) != null) 
 					{
+						if (camera != null)
+						{
+							camMan.RemoveCameraWindow (this);
+						}
 						camera = (Camera)value;
 						//makes sure the internal name stay consistent with game object name... a necessity due to establishing window parent vis transform parenting
 						if(camera != null)
