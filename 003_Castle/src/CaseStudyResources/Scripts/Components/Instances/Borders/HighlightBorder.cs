@@ -21,7 +21,7 @@ using Castle.Units;
         {
             HighlightBorder hb = new HighlightBorder(parent, name);
             	
-            hb.setWindowDataAttributes(attributes);
+            hb.setWindowDataAttributes(attributes ?? new List<cuiAttributePair>());
             
             return hb;
         }

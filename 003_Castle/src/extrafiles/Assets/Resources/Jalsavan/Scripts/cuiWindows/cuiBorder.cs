@@ -83,7 +83,7 @@ public class Border : cuiWindow_Unity3D
 	public static Border makeBorder (string name = "", List<cuiAttributePair> attributes = null, List<cuiWindowDataType> children = null, cuiWindow parent = null)
 	{
 		Border temp = new Border(parent, name);
-		temp.setWindowDataAttributes(attributes);
+		temp.setWindowDataAttributes(attributes ?? new List<cuiAttributePair>());
 		return temp;
 	}
 
