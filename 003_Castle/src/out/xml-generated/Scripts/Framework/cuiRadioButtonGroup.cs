@@ -374,6 +374,7 @@ namespace Castle
 						button.onClickDelegate += this.handleButtonClick;
 						button.onReleaseDelegate += this.handleButtonClick;
 						button.ValidateNextStateSource = this.validateClick;
+						button.ReadOnly = this.ReadOnly;
 					}
 				}
 				return true;
