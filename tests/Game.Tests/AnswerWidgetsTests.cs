@@ -105,13 +105,13 @@ namespace Game.Tests
 			Host.RunFrames(2);
 			ClickShown("SubmitButton");
 			Assert.Null(Shown("SubmitButton"));	// shown again once the text changes
-			TypeInto(Shown("TextField"), " and mental state");
+			TypeInto(Shown("TextField"), " and mental state – drowsy");
 			Host.PressKey(KeyCode.Return);
 			Host.RunFrames(2);
 			ClickShown("SubmitButton");
 			Assert.Null(Shown("SubmitButton"));
 			Assert.True(((cuiTextControlDynamic)Shown("TextField")).ReadOnly);	// the one revision is used
-			Assert.True(MetricsArrive("osmosis.answers.watch", "   Sodium", "   Sodium and mental state"), "no written metrics: " + string.Join("|", Metrics("osmosis.answers.watch")) + "\n" + Log());
+			Assert.True(MetricsArrive("osmosis.answers.watch", "   Sodium", "   Sodium and mental state – drowsy"), "no written metrics: " + string.Join("|", Metrics("osmosis.answers.watch")) + "\n" + Log());
 		}
 
 		static string SnappedTo(string card)
@@ -173,6 +173,13 @@ namespace Game.Tests
 			DragTo("HalfSalineCard", "LowSlot");	// locked: stays
 			Assert.Equal("HighSlot", SnappedTo("HalfSalineCard"));
 			Assert.True(MetricsArrive("osmosis.answers.pretest", "0"), "no pretest metric\n" + sable.Received() + Log());
+
+			OpenPage("AnswersSection", "EssayEntryButton", "AnswersEssay");	// back again: each card on the slot it was dropped on
+			OpenPage("AnswersSection", "SortOnceEntryButton", "AnswersSort");
+			Host.RunFrames(2);
+			Assert.Equal("HighSlot", SnappedTo("HalfSalineCard"));
+			Assert.Equal(TestScene.Centre(Shown("HighSlot")), TestScene.Centre(Shown("HalfSalineCard")));
+			Assert.Equal(TestScene.Centre(Shown("LowSlot")), TestScene.Centre(Shown("ThreePercentCard")));
 		}
 	}
 }

@@ -108,6 +108,7 @@ namespace Castle
             public void startAuthenication( string username, string password )
             {
                 authenticationSuccess   = false;
+                failedToConnect         = false;
                 userName                = username;
                 authenticationThread    = new Thread( new ParameterizedThreadStart( authenticate ) );
 
@@ -146,6 +147,8 @@ namespace Castle
 
                 authenticationStatus = authenticationSuccess ? cmWebConnectionState.AUTH_SUCCESS : failedToConnect ? cmWebConnectionState.CANNOT_FIND_SERVER : cmWebConnectionState.AUTH_FAILED;
                 Debug.LogWarning( "cmWebConnect.authenticate DONE" );
+                if ( onAuthentication != null )
+                    onAuthentication( this, authenticationStatus );
 
             }
         #endregion
@@ -168,13 +171,17 @@ namespace Castle
                 string responseStr;
                 string status;
 
+                bool success = false;
                 if (authenticationSuccess && !failedToConnect)
                 {
                     if (sendURL("/getSession.php", cmResearchAPI.getSessionParamStr(applicationID, userName, database), out responseStr, out status))
                     {
                         SessionLogManager.SessionID = responseStr;
+                        success = true;
                     }
                 }
+                if (onAssignmentRequestReply != null)
+                    onAssignmentRequestReply(this, success, SessionLogManager.SessionID);
             }
             #endregion
 
@@ -243,6 +250,10 @@ namespace Castle
                 catch (Exception ex3)
                 {
                     Debug.LogError("cmWebConnection - Caught exception when on sendURL. [" + ex3.ToString() + "]");
+                    WebException webEx = ex3 as WebException;
+                    HttpWebResponse errResponse = webEx != null ? webEx.Response as HttpWebResponse : null;
+                    if (webEx != null && (errResponse == null || errResponse.StatusCode == HttpStatusCode.NotFound))
+                        status = "404";
                     return false;
                 }
       
@@ -251,7 +262,7 @@ namespace Castle
             {
                 WebProxy device_proxy = defaultProxy;
 
-                if( ProxyServer != string.Empty )
+                if( !string.IsNullOrEmpty( ProxyServer ) )
                 {
                     device_proxy = new WebProxy(ProxyServer, false);
                     device_proxy.UseDefaultCredentials = false;
