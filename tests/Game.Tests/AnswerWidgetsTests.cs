@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// The older answer widgets and the shared Submit on the pages of the case's Answers section (issue 9): the question-and-answer
+	// The older answer widgets and the shared Submit on the pages of the case's Answers section: the question-and-answer
 	// widget v1, one Submit for two questions, written response v1 and drag-and-drop v1,
 	// answered through the `case` scene against the Sable stand-in.
 	[Collection("Host")]

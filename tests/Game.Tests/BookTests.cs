@@ -10,7 +10,7 @@ using static Game.Tests.TestScene;
 
 namespace Game.Tests
 {
-	// The e-book (issue 5) as the boot starts it: the book scene (window manager, CastleSetup, BookController) with its
+	// The e-book as the boot starts it: the book scene (window manager, CastleSetup, BookController) with its
 	// data from the Resources folders, signing in at the Sable stand-in, driven by the boot's script commands.
 	[Collection("Host")]
 	public class BookTests : IDisposable

@@ -13,7 +13,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// The case-summary pages (issue 8): the patient-history page of the case's Summaries section, and the v2/v3 summaries
+	// The case-summary pages: the patient-history page of the case's Summaries section, and the v2/v3 summaries
 	// on the v2/v3 case models (BookEditor/Resources/Configs/SummariesCase_v2.xml, _v3.xml) opened in the signed-in case
 	// scene in place of the case, through Module and CaseStudyController as CyviNia joins them.
 	[Collection("Host")]

@@ -17,7 +17,7 @@ using static Game.Tests.TestScene;
 
 namespace Game.Tests
 {
-	// The case-study player (issue 7): CyviNia in the scene as Unity held it, against the Sable stand-in.
+	// The case-study player: CyviNia in the scene as Unity held it, against the Sable stand-in.
 	[Collection("Host")]
 	public class CaseTests : CaseSceneTests
 	{

@@ -10,7 +10,7 @@ using static Game.Tests.TestScene;
 
 namespace Game.Tests
 {
-	// Other Castle UI controls (issue 6): each control built from a layout by its factory key (or its maker), used in the window manager's frame loop.
+	// Other Castle UI controls: each control built from a layout by its factory key (or its maker), used in the window manager's frame loop.
 	[Collection("Host")]
 	public class CastleControlsTests
 	{

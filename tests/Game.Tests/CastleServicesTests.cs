@@ -13,7 +13,7 @@ using static Game.Tests.TestScene;
 
 namespace Game.Tests
 {
-	// Castle services (issue 4) through the program's own classes as the scene joins them: the window manager and
+	// Castle services through the program's own classes as the scene joins them: the window manager and
 	// CastleSetup on GameObjects, the connection that cmFactory makes from server.conf, and the Sable stand-in server.
 	[Collection("Host")]
 	public class CastleServicesTests : IDisposable

@@ -9,7 +9,7 @@ using static Game.Tests.TestScene;
 
 namespace Game.Tests
 {
-	// Castle windows (issue 3): the window manager in the stand-in's frame loop, layouts from Resources, input, text, writer, stylers.
+	// Castle windows: the window manager in the stand-in's frame loop, layouts from Resources, input, text, writer, stylers.
 	[Collection("Host")]
 	public class CastleWindowsTests
 	{

@@ -11,7 +11,7 @@ using static Game.Tests.TestScene;
 
 namespace Game.Tests
 {
-	// Graphics and maths (issue 11): matrix and polynomial maths, the line and shape meshes, the colourers,
+	// Graphics and maths: matrix and polynomial maths, the line and shape meshes, the colourers,
 	// the line graph windows from a layout, and the MonoBehaviour utilities on GameObjects built as a scene would.
 	[Collection("Host")]
 	public class GraphicsTests

@@ -12,7 +12,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// The other guides and glossaries (issue 8, issue 9's legend): the guide with a legend (GuideWithLegendView, LegendWidget),
+	// The other guides and glossaries: the guide with a legend (GuideWithLegendView, LegendWidget),
 	// the tracked guides Guide_v2 / Guide_v3 loaded by module type (opened in the case as the boot's --guide opens them), the
 	// guide layouts chosen by the aspect setting, the deprecated glossary models and the global Glossary panel.
 	[Collection("Host")]

@@ -9,7 +9,7 @@ using static Game.Tests.TestScene;
 
 namespace Game.Tests
 {
-	// The login scene (issue 17) as the boot builds it (CastleSetup, SableAuthStartup with AuthenticateUser_GUI), signing
+	// The login scene as the boot builds it (CastleSetup, SableAuthStartup with AuthenticateUser_GUI), signing
 	// in at the Sable stand-in with the connection that server.conf names, typed into as a user does with the boot's commands.
 	[Collection("Host")]
 	public class LoginTests : IDisposable

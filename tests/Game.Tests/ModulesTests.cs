@@ -14,7 +14,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// The modules the case-study player opens (issue 8): glossary, guide, periodic table, the case pages' links and blocks,
+	// The modules the case-study player opens: glossary, guide, periodic table, the case pages' links and blocks,
 	// driven through the `case` scene as CaseTests builds it, against the Sable stand-in.
 	[Collection("Host")]
 	public class ModulesTests : CaseSceneTests

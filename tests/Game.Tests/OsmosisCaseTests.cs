@@ -13,7 +13,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// The Osmosis case pages (issue 10): diagnosis, lab quiz, ranking of the salines, predictions graded per treatment,
+	// The Osmosis case pages: diagnosis, lab quiz, ranking of the salines, predictions graded per treatment,
 	// post-treatment results, the analysis quiz, the event sequence, the neurons page and the Osmosis guide's code pages (experiment,
 	// red blood cells, water count), driven through the `case` scene against the Sable stand-in.
 	// Administer unlocks and opens the treatment pages of the Treatments section, which record the tested treatment.

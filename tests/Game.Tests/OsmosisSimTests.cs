@@ -11,7 +11,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// The treatment pages of the Osmosis case (issue 10): the sim widget loads the brain scene through the host's level
+	// The treatment pages of the Osmosis case: the sim widget loads the brain scene through the host's level
 	// loader, the HUD follows the 001 treatment script that Administer runs, the stopwatch, the saline drip, the flow slider.
 	[Collection("Host")]
 	public class OsmosisSimTests : CaseSceneTests

@@ -11,7 +11,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// The pop-up and table widgets on the pages of the case's Displays section (issue 9), driven through the `case` scene.
+	// The pop-up and table widgets on the pages of the case's Displays section, driven through the `case` scene.
 	[Collection("Host")]
 	public class PageWidgetsTests : CaseSceneTests
 	{

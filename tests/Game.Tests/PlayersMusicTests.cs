@@ -14,7 +14,7 @@ using static Game.Tests.TestScene;
 
 namespace Game.Tests
 {
-	// The animation players and the background music on the pages of the case's Players section (issue 9), through the
+	// The animation players and the background music on the pages of the case's Players section, through the
 	// `case` scene against the Sable stand-in.
 	[Collection("Host")]
 	public class PlayersMusicTests : CaseSceneTests

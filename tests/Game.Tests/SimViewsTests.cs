@@ -12,7 +12,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// The rest of the sim views (issue 10): the sim player (`boot simmodule`: CyviNia with RunType SimModule opens the
+	// The rest of the sim views: the sim player (`boot simmodule`: CyviNia with RunType SimModule opens the
 	// project's sim module through SimController and SimpleSimView), the v1 SimWidget on a case page, and the Osmosis guide's
 	// debug page M0_TestClickMores on the v2 case model.
 	[Collection("Host")]

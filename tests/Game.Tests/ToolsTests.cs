@@ -9,7 +9,7 @@ using static Game.Tests.TestScene;
 
 namespace Game.Tests
 {
-	// The tool scenes of the boot (issue 11, issue 4's unit_Simple/unit_Discrete): the input recorder and its player on
+	// The tool scenes of the boot (and unit_Simple/unit_Discrete): the input recorder and its player on
 	// the book, the MonoBehaviour utilities and the unit-test behaviours, each scene built as the boot builds it.
 	[Collection("Host")]
 	public class ToolsTests : IDisposable

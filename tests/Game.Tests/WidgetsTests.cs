@@ -12,7 +12,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// The widgets on the pages of the case's Quiz section (issue 9), answered through the `case` scene against the Sable stand-in.
+	// The widgets on the pages of the case's Quiz section, answered through the `case` scene against the Sable stand-in.
 	[Collection("Host")]
 	public class WidgetsTests : CaseSceneTests
 	{
