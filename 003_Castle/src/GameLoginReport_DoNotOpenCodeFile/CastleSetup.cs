@@ -36,8 +36,8 @@ public class CastleSetup : MonoBehaviour {
 	public string sable_metricURL = "/api/v1/metrics";
 	public string sable_DataSaveURL = "/api/v1/metrics";
 	
-	public quariRo site = quariRo.PRODUCTION;
-	public enum quariRo
+	public ServerSite site = ServerSite.PRODUCTION;
+	public enum ServerSite
 	{
 		STAGING,
 		PRODUCTION
@@ -69,7 +69,7 @@ public class CastleSetup : MonoBehaviour {
 			{
 				string url = string.Empty;
 				
-				if(site == quariRo.PRODUCTION)
+				if(site == ServerSite.PRODUCTION)
                     url = productionBaseURL;
 				else
                     url = stagingBaseURL;

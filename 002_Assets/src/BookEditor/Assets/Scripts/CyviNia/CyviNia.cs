@@ -574,11 +574,11 @@ namespace CyleTia
             UnityEngine.Debug.Log("TrackSelectionRequestClose");
             if (this.trackSelectionController != null && this.trackSelectionController.model != null && this.trackSelectionController.model.CurrentTrackGroup != null)
             {
-                if (sable.site == CastleSetup.quariRo.STAGING)
+                if (sable.site == CastleSetup.ServerSite.STAGING)
                 {
                     this.session.rubric_version_id = this.trackSelectionController.model.CurrentTrackGroup.Staging_RubricVersionID;
                 }
-                else if (sable.site == CastleSetup.quariRo.PRODUCTION)
+                else if (sable.site == CastleSetup.ServerSite.PRODUCTION)
                 {
                     this.session.rubric_version_id = this.trackSelectionController.model.CurrentTrackGroup.Production_RubricVersionID;
                 }
