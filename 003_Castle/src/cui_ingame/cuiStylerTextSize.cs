@@ -84,22 +84,22 @@ namespace Castle
 
             if (!this.useRelativeRange)
             {
-                int dwig = SourceText.getRequiredHeight();
+                int requiredHeight = SourceText.getRequiredHeight();
 
-                if (range.min <= dwig && dwig <= range.max)
+                if (range.min <= requiredHeight && requiredHeight <= range.max)
                 {
                     // do nothing
                 }
-                else if (range.min > dwig)
+                else if (range.min > requiredHeight)
                 {
-                    dwig = range.min;
+                    requiredHeight = range.min;
                 }
-                else if (range.max < dwig)
+                else if (range.max < requiredHeight)
                 {
-                    dwig = range.max;
+                    requiredHeight = range.max;
                 }
 
-                newRegion.Size = new Vector2i(Target.Size.x, dwig) + AppliableOffset;
+                newRegion.Size = new Vector2i(Target.Size.x, requiredHeight) + AppliableOffset;
 
                 if (newRegion.Size != region.Size)
 				{
@@ -341,22 +341,22 @@ namespace Castle
 
 			if (!this.useRelativeRange)
             {
-                int dwig = SourceText.getRequiredWidth();
+                int requiredWidth = SourceText.getRequiredWidth();
 
-                if (range.min <= dwig && dwig <= range.max)
+                if (range.min <= requiredWidth && requiredWidth <= range.max)
                 {
                     // do nothing
                 }
-                else if (range.min > dwig)
+                else if (range.min > requiredWidth)
                 {
-                    dwig = range.min;
+                    requiredWidth = range.min;
                 }
-                else if (range.max < dwig)
+                else if (range.max < requiredWidth)
                 {
-                    dwig = range.max;
+                    requiredWidth = range.max;
                 }
 
-                newRegion.Size = new Vector2i(dwig, region.Size.y) + AppliableOffset;
+                newRegion.Size = new Vector2i(requiredWidth, region.Size.y) + AppliableOffset;
 
                 if (newRegion.Size != region.Size)
 				{
