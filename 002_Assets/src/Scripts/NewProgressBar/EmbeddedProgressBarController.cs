@@ -96,7 +96,7 @@ namespace ProgressBar{
 			this.sectionRadioGroup.Show = true;
 			this.sectionRadioGroup.onButtonEvent += this.onSectionClick;
 
-			float olfanalN = 0;
+			float nextSectionY = 0;
 			for (var i = 0; i < sections.Count; i++)
 			{
 				layoutReader.loadFromResource(source.getTextValue(sections[i].Resource), null);
@@ -119,10 +119,10 @@ namespace ProgressBar{
 				section.onReleaseDelegate += this.onSectionRelease;
 
 
-				section.RelativePos = new Vector2f(0, olfanalN);
-				olfanalN += section.RelativeSize.y * .99f;
+				section.RelativePos = new Vector2f(0, nextSectionY);
+				nextSectionY += section.RelativeSize.y * .99f;
 			}
-			this.sectionRadioGroup.RelativeSize = new Vector2f(1, olfanalN);
+			this.sectionRadioGroup.RelativeSize = new Vector2f(1, nextSectionY);
 			//SECTION ORIENTATION BAR END
 
 
