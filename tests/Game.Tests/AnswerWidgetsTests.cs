@@ -15,7 +15,7 @@ namespace Game.Tests
 	[Collection("Host")]
 	public class AnswerWidgetsTests : CaseSceneTests
 	{
-		public AnswerWidgetsTests(SableServerFixture sable) : base(sable, "w9a_")
+		public AnswerWidgetsTests(SableServerFixture sable) : base(sable, "AnswerWidgetsTests_")
 		{
 		}
 

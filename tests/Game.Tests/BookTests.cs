@@ -24,7 +24,7 @@ namespace Game.Tests
 			this.sable = sable;
 			Host.Reset();
 			Host.SetScreenSize(1024, 768);
-			dir = Path.Combine(Path.GetTempPath(), "t5_" + Guid.NewGuid().ToString("N"));
+			dir = Path.Combine(Path.GetTempPath(), "BookTests_" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(dir);
 			Host.DataPath = dir;
 			Host.PersistentDataPath = Path.Combine(dir, "persistent");

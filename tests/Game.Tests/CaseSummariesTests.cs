@@ -19,7 +19,7 @@ namespace Game.Tests
 	[Collection("Host")]
 	public class CaseSummariesTests : CaseSceneTests
 	{
-		public CaseSummariesTests(SableServerFixture sable) : base(sable, "s8_")
+		public CaseSummariesTests(SableServerFixture sable) : base(sable, "CaseSummariesTests_")
 		{
 		}
 

@@ -21,7 +21,7 @@ namespace Game.Tests
 	[Collection("Host")]
 	public class CaseTests : CaseSceneTests
 	{
-		public CaseTests(SableServerFixture sable) : base(sable, "c17_")
+		public CaseTests(SableServerFixture sable) : base(sable, "CaseTests_")
 		{
 		}
 

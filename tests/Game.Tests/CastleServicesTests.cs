@@ -39,7 +39,7 @@ namespace Game.Tests
 			FreshEventManager.Forget();
 			SessionLogManager.SessionID = "None";
 			frameStep = Host.FrameStep;
-			dir = Path.Combine(Path.GetTempPath(), "t11_" + Guid.NewGuid().ToString("N"));
+			dir = Path.Combine(Path.GetTempPath(), "CastleServicesTests_" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(dir);
 			Host.DataPath = dir;
 			Host.PersistentDataPath = Path.Combine(dir, "persistent");
@@ -126,7 +126,7 @@ namespace Game.Tests
 
 		static string NewUID(string name)
 		{
-			return "T11." + name + "." + Guid.NewGuid().ToString("N").Substring(0, 8);
+			return "Services." + name + "." + Guid.NewGuid().ToString("N").Substring(0, 8);
 		}
 
 		#endregion
@@ -282,7 +282,7 @@ namespace Game.Tests
 			setup.startLocalWriter("second");
 
 			foreach (cmEvent.EventPriority p in new cmEvent.EventPriority[] { cmEvent.EventPriority.HIGH, cmEvent.EventPriority.MID, cmEvent.EventPriority.LOW, cmEvent.EventPriority.NOTICE, cmEvent.EventPriority.VERBOSE })
-				cmManager.AddEvent("T11.Priority." + p, cmEvent.EventClass.APP_LOG, p, cmEvent.EventInstance.INSTANCE, string.Empty, "v");
+				cmManager.AddEvent("Services.Priority." + p, cmEvent.EventClass.APP_LOG, p, cmEvent.EventInstance.INSTANCE, string.Empty, "v");
 
 			Assert.Equal(4, cmManager.get().getEventList().Count);
 			string[] files = Directory.GetFiles(Host.DataPath, "*.session");
@@ -291,26 +291,26 @@ namespace Game.Tests
 			{
 				string text = File.ReadAllText(file);
 				foreach (string p in new string[] { "HIGH", "MID", "LOW", "NOTICE" })
-					Assert.Contains("T11.Priority." + p, text);
-				Assert.DoesNotContain("T11.Priority.VERBOSE", text);
+					Assert.Contains("Services.Priority." + p, text);
+				Assert.DoesNotContain("Services.Priority.VERBOSE", text);
 			}
 		}
 
 		[Fact]
 		public void DynamicTextResolvesReferencesFromALoadedSource()
 		{
-			string source = Path.Combine(dir, "t11_text.xml");
+			string source = Path.Combine(dir, "services_text.xml");
 			File.WriteAllText(source, "<castle_dynamictext>"
-				+ "<text><uid>T11.Name</uid><value>Ada</value></text>"
-				+ "<text><uid>T11.Greeting</uid><value>Hello $T11.Name, you owe $$5.</value></text>"
+				+ "<text><uid>Services.Name</uid><value>Ada</value></text>"
+				+ "<text><uid>Services.Greeting</uid><value>Hello $Services.Name, you owe $$5.</value></text>"
 				+ "</castle_dynamictext>");
 
 			Assert.True(dtManager.loadSourceFromPath(source));
 			dtManager dt = dtManager.getDTManager();
-			Assert.Equal("Hello Ada, you owe $5.", dt.getTextValue("T11.Greeting"));
+			Assert.Equal("Hello Ada, you owe $5.", dt.getTextValue("Services.Greeting"));
 
-			dt.getText("T11.Name").RawValue = "Grace";			// a referenced text that changes changes its users
-			Assert.Equal("Hello Grace, you owe $5.", dt.getTextValue("T11.Greeting"));
+			dt.getText("Services.Name").RawValue = "Grace";			// a referenced text that changes changes its users
+			Assert.Equal("Hello Grace, you owe $5.", dt.getTextValue("Services.Greeting"));
 		}
 
 		// A source refers to texts it does not hold: the user's name that LoginController sets on the singleton after
@@ -319,17 +319,17 @@ namespace Game.Tests
 		public void ReferencesToTextsOutsideTheSourceResolveWithoutOverwritingThem()
 		{
 			dtManager dt = dtManager.getDTManager();
-			dt.getText("T11.User.Name").RawValue = "demo";
-			string common = Path.Combine(dir, "t11_common.xml");
-			File.WriteAllText(common, "<castle_dynamictext><text><uid>T11.Course</uid><value>Osmosis</value></text></castle_dynamictext>");
-			string page = Path.Combine(dir, "t11_page.xml");
-			File.WriteAllText(page, "<castle_dynamictext><text><uid>T11.Welcome</uid><value>Welcome $T11.User.Name to $T11.Course</value></text></castle_dynamictext>");
+			dt.getText("Services.User.Name").RawValue = "demo";
+			string common = Path.Combine(dir, "services_common.xml");
+			File.WriteAllText(common, "<castle_dynamictext><text><uid>Services.Course</uid><value>Osmosis</value></text></castle_dynamictext>");
+			string page = Path.Combine(dir, "services_page.xml");
+			File.WriteAllText(page, "<castle_dynamictext><text><uid>Services.Welcome</uid><value>Welcome $Services.User.Name to $Services.Course</value></text></castle_dynamictext>");
 
 			Assert.True(dtManager.loadSourceFromPath(common));
 			Assert.True(dtManager.loadSourceFromPath(page));
 
-			Assert.Equal("Welcome demo to Osmosis", dt.getTextValue("T11.Welcome"));
-			Assert.Equal("demo", dt.getTextValue("T11.User.Name"));
+			Assert.Equal("Welcome demo to Osmosis", dt.getTextValue("Services.Welcome"));
+			Assert.Equal("demo", dt.getTextValue("Services.User.Name"));
 		}
 
 		[Fact]

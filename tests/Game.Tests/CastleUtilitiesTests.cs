@@ -28,7 +28,7 @@ namespace Game.Tests
 		{
 			Host.Reset();
 			FreshSessionLogManager.Forget();
-			dir = Path.Combine(Path.GetTempPath(), "t13_" + Guid.NewGuid().ToString("N"));
+			dir = Path.Combine(Path.GetTempPath(), "CastleUtilitiesTests_" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(dir);
 			Host.DataPath = dir;
 			Host.PersistentDataPath = Path.Combine(dir, "persistent");

@@ -419,7 +419,7 @@ namespace Game.Tests
 			Host.Reset();
 			Host.SetScreenSize(1000, 800);
 			string data = Host.DataPath;
-			string dir = Path.Combine(Path.GetTempPath(), "g15_shots_" + Guid.NewGuid().ToString("N"));
+			string dir = Path.Combine(Path.GetTempPath(), "GraphicsTests_shots_" + Guid.NewGuid().ToString("N"));
 			Host.DataPath = Path.Combine(dir, "Assets");
 			try
 			{

@@ -18,7 +18,7 @@ namespace Game.Tests
 	[Collection("Host")]
 	public class GuidesTests : CaseSceneTests
 	{
-		public GuidesTests(SableServerFixture sable) : base(sable, "g8b_")
+		public GuidesTests(SableServerFixture sable) : base(sable, "GuidesTests_")
 		{
 		}
 

@@ -20,7 +20,7 @@ namespace Game.Tests
 		public LoginTests(SableServerFixture sable)
 		{
 			this.sable = sable;
-			dir = Path.Combine(Path.GetTempPath(), "t17_" + Guid.NewGuid().ToString("N"));
+			dir = Path.Combine(Path.GetTempPath(), "LoginTests_" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(dir);
 		}
 

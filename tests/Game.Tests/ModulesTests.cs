@@ -19,7 +19,7 @@ namespace Game.Tests
 	[Collection("Host")]
 	public class ModulesTests : CaseSceneTests
 	{
-		public ModulesTests(SableServerFixture sable) : base(sable, "m8_")
+		public ModulesTests(SableServerFixture sable) : base(sable, "ModulesTests_")
 		{
 		}
 

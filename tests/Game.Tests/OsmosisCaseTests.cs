@@ -20,7 +20,7 @@ namespace Game.Tests
 	[Collection("Host")]
 	public class OsmosisCaseTests : CaseSceneTests
 	{
-		public OsmosisCaseTests(SableServerFixture sable) : base(sable, "o10b_")
+		public OsmosisCaseTests(SableServerFixture sable) : base(sable, "OsmosisCaseTests_")
 		{
 		}
 

@@ -16,7 +16,7 @@ namespace Game.Tests
 	[Collection("Host")]
 	public class OsmosisSimTests : CaseSceneTests
 	{
-		public OsmosisSimTests(SableServerFixture sable) : base(sable, "o10a_")
+		public OsmosisSimTests(SableServerFixture sable) : base(sable, "OsmosisSimTests_")
 		{
 		}
 

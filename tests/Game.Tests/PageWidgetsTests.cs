@@ -15,7 +15,7 @@ namespace Game.Tests
 	[Collection("Host")]
 	public class PageWidgetsTests : CaseSceneTests
 	{
-		public PageWidgetsTests(SableServerFixture sable) : base(sable, "w9b_")
+		public PageWidgetsTests(SableServerFixture sable) : base(sable, "PageWidgetsTests_")
 		{
 		}
 

@@ -19,7 +19,7 @@ namespace Game.Tests
 	[Collection("Host")]
 	public class PlayersMusicTests : CaseSceneTests
 	{
-		public PlayersMusicTests(SableServerFixture sable) : base(sable, "w9c_")
+		public PlayersMusicTests(SableServerFixture sable) : base(sable, "PlayersMusicTests_")
 		{
 		}
 

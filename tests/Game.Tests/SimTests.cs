@@ -18,7 +18,7 @@ namespace Game.Tests
 		{
 			Host.Reset();
 			Host.SetScreenSize(1024, 768);
-			dir = Path.Combine(Path.GetTempPath(), "t20_" + Guid.NewGuid().ToString("N"));
+			dir = Path.Combine(Path.GetTempPath(), "SimTests_" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(dir);
 			Host.DataPath = dir;
 			Host.PersistentDataPath = Path.Combine(dir, "persistent");

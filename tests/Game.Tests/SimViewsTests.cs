@@ -18,7 +18,7 @@ namespace Game.Tests
 	[Collection("Host")]
 	public class SimViewsTests : CaseSceneTests
 	{
-		public SimViewsTests(SableServerFixture sable) : base(sable, "sv10_")
+		public SimViewsTests(SableServerFixture sable) : base(sable, "SimViewsTests_")
 		{
 		}
 

@@ -22,7 +22,7 @@ namespace Game.Tests
 			Host.Reset();
 			Host.SetScreenSize(1024, 768);
 			data = Host.DataPath;
-			dir = Path.Combine(Path.GetTempPath(), "h18_" + Guid.NewGuid().ToString("N"));
+			dir = Path.Combine(Path.GetTempPath(), "ToolsTests_" + Guid.NewGuid().ToString("N"));
 			Host.DataPath = Path.Combine(dir, "Assets");
 			Directory.CreateDirectory(Host.DataPath);
 			// the login view's "Forgot your password?" opens this address; no server is asked before a sign-in

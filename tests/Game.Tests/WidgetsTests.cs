@@ -16,7 +16,7 @@ namespace Game.Tests
 	[Collection("Host")]
 	public class WidgetsTests : CaseSceneTests
 	{
-		public WidgetsTests(SableServerFixture sable) : base(sable, "w9_")
+		public WidgetsTests(SableServerFixture sable) : base(sable, "WidgetsTests_")
 		{
 		}
 
