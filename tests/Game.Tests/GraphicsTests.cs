@@ -80,16 +80,16 @@ namespace Game.Tests
 			Near(-0.7f, aInv[0, 1]);
 			Near(-0.2f, aInv[1, 0]);
 			Near(0.4f, aInv[1, 1]);
-			IsIdentity((Matrix)aInv * a, 2);
-			IsIdentity((Matrix)bInv * b, 2);
+			IsIdentity(aInv * a, 2);
+			IsIdentity(bInv * b, 2);
 			SquareMatrix m3 = Square(new float[] { 2, -1, 0 }, new float[] { -1, 2, -1 }, new float[] { 0, -1, 2 });
-			IsIdentity((Matrix)m3.Inverse * m3, 3);
-			IsIdentity((Matrix)m4.Inverse * m4, 4);
+			IsIdentity(m3.Inverse * m3, 3);
+			IsIdentity(m4.Inverse * m4, 4);
 			IsIdentity(m4.Identity, 4);
 
 			// the square product, kept while another product is made
-			Matrix p = (Matrix)b * Square(new float[] { 5, 6 }, new float[] { 7, 8 });
-			Matrix q = (Matrix)a * a;
+			Matrix p = b * Square(new float[] { 5, 6 }, new float[] { 7, 8 });
+			Matrix q = a * a;
 			Assert.Equal(new float[] { 19, 22, 43, 50 }, new float[] { p[0, 0], p[0, 1], p[1, 0], p[1, 1] });
 			Assert.Equal(new float[] { 30, 70, 20, 50 }, new float[] { q[0, 0], q[0, 1], q[1, 0], q[1, 1] });
 			Matrix twice = p * 2f;

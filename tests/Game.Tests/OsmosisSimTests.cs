@@ -24,7 +24,7 @@ namespace Game.Tests
 		{
 			iUnitModel unit;
 			Assert.True(((ModuleModel)cyvinia.casestudy).tryGetUnit(page, out unit));
-			return (T)((UnitModel)unit).getWidgetByUID(widget);
+			return (T)unit.getWidgetByUID(widget);
 		}
 
 		static float Slider(string name)

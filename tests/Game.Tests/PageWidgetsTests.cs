@@ -34,7 +34,7 @@ namespace Game.Tests
 		{
 			iUnitModel unit;
 			Assert.True(((ModuleModel)cyvinia.casestudy).tryGetUnit(page, out unit), "no page " + page);
-			return (T)((UnitModel)unit).getWidgetByUID(uid);
+			return (T)unit.getWidgetByUID(uid);
 		}
 
 		static cuiWindow Window(string path)

@@ -69,7 +69,7 @@ namespace Game.Tests
 			OpenPage("TreatmentsSection", "SimViewEntryButton", "CaseSimView");
 			iUnitModel unit;
 			Assert.True(((CyleTia.ModuleModel)cyvinia.casestudy).tryGetUnit("treatmentSimView", out unit));
-			SimWidget widget = (SimWidget)((UnitModel)unit).getWidgetByUID("treatmentSimView_sim");
+			SimWidget widget = (SimWidget)unit.getWidgetByUID("treatmentSimView_sim");
 			cuiCameraWindow view = (cuiCameraWindow)widget.TopWindow;
 			Assert.True(StepUntil(() => view.Camera != null), "the brain scene did not load\n" + Log());
 			Assert.Same(Rig("Main Camera").GetComponent<Camera>(), view.Camera);
@@ -81,7 +81,7 @@ namespace Game.Tests
 			Assert.True(scene.Show);
 
 			// the sim view widget: the sim controller's view inside it, behind the page, its interface shows the scene's camera
-			SimViewWidget player = (SimViewWidget)((UnitModel)unit).getWidgetByUID("treatmentSimView_player");
+			SimViewWidget player = (SimViewWidget)unit.getWidgetByUID("treatmentSimView_player");
 			Assert.Same(player.TopWindow, SimController.simView.TopWindow.Parent);
 			Assert.True(player.TopWindow.Parent.SubWindows.IndexOf(player.TopWindow) < page, "the sim player is not behind its page");
 			cuiWindow simView = SimController.simView.TopWindow;	// it fills the page
@@ -133,7 +133,7 @@ namespace Game.Tests
 			controller.open();
 			string saves = Path.Combine(dir, "DebugGameSaves");
 			Assert.True(StepUntil(() => Shown("PatientHistory") != null && File.Exists(Path.Combine(saves, "ClickMoreStage.xml"))), "no debug saves\n" + Tree(Top()) + Log());
-			ClickMoreWidget widget = (ClickMoreWidget)((PageRef)model.iPages[0]).getWidgetByUID("v2_clickmores_more");
+			ClickMoreWidget widget = (ClickMoreWidget)model.iPages[0].getWidgetByUID("v2_clickmores_more");
 			Assert.Equal(new string[] { "window://PatientHistory:MoreBirthButton#event://onReleaseDelegate", "some stupid path" },
 				widget.Stages[0].ShowButtonEventPaths.Select(p => p.ObservedEventPath).ToArray());
 			string more = File.ReadAllText(Path.Combine(saves, "ClickMore.xml"));
