@@ -105,10 +105,10 @@ namespace Game.Tests
 			cuiTextControlDynamic user = (cuiTextControlDynamic)root.getWindowByName("User");
 			string changed = null;
 			user.onValueChange += (string v) => changed = v;
-			Vector2i q = Centre(user);
-			Host.Click(q.x, q.y);
+			Vector2i centre = Centre(user);
+			Host.Click(centre.x, centre.y);
 			Host.Step();
-			Host.Click(q.x, q.y);
+			Host.Click(centre.x, centre.y);
 			Host.Step();
 			Host.TypeText("alice");
 			Host.Step();
@@ -177,14 +177,14 @@ namespace Game.Tests
 			over.Size = new Vector2i(100, 40);
 			over.Parent = root;
 			Host.RunFrames(2);
-			int cu = 0, co = 0;
-			under.onClickDelegate += (cuiButton b) => cu++;
-			over.onClickDelegate += (cuiButton b) => co++;
+			int underClicks = 0, overClicks = 0;
+			under.onClickDelegate += (cuiButton b) => underClicks++;
+			over.onClickDelegate += (cuiButton b) => overClicks++;
 			Host.Click(Centre(over).x, Centre(over).y);
 			Host.Step();
 
-			Assert.Equal(0, cu);
-			Assert.Equal(1, co);
+			Assert.Equal(0, underClicks);
+			Assert.Equal(1, overClicks);
 		}
 	}
 }

@@ -52,11 +52,11 @@ namespace Game.Tests
 		// server.conf for a connection of that server type to a server on this machine at that port.
 		public static string ServerConf(string server, int port)
 		{
-			string b = "http://127.0.0.1:" + port;
-			return "<cmConfiguration><Server>" + server + "</Server><ServerURL>" + b + "</ServerURL>"
-				+ "<AuthenticationURL>" + b + "/api/v1/tokens</AuthenticationURL><AssignmentURL>" + b + "/api/v1/assignments</AssignmentURL>"
-				+ "<MetricURL>" + b + "/api/v1/metrics</MetricURL><ForgotPasswordURL>" + b + "/users/sign_in</ForgotPasswordURL>"
-				+ "<ProxyURL>none</ProxyURL><DataSaveURL>" + b + "/api/v1/metrics</DataSaveURL></cmConfiguration>";
+			string baseURL = "http://127.0.0.1:" + port;
+			return "<cmConfiguration><Server>" + server + "</Server><ServerURL>" + baseURL + "</ServerURL>"
+				+ "<AuthenticationURL>" + baseURL + "/api/v1/tokens</AuthenticationURL><AssignmentURL>" + baseURL + "/api/v1/assignments</AssignmentURL>"
+				+ "<MetricURL>" + baseURL + "/api/v1/metrics</MetricURL><ForgotPasswordURL>" + baseURL + "/users/sign_in</ForgotPasswordURL>"
+				+ "<ProxyURL>none</ProxyURL><DataSaveURL>" + baseURL + "/api/v1/metrics</DataSaveURL></cmConfiguration>";
 		}
 
 		// A scene as the boot builds it: a GameObject with the window manager, started by the frame loop; the test layouts
