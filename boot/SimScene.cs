@@ -22,7 +22,7 @@ namespace Boot
 		{
 			GameObject rig = BuildScene();
 			// The host's part for `boot sim` alone (the HUD's Administer and pause buttons are in the 002 case pages).
-			GameObject.Find("BrainSim/Treatments").AddComponent<Keys>();
+			GameObject.Find(SceneName + "/Treatments").AddComponent<Keys>();
 			Rig = rig;
 			return rig;
 		}
@@ -241,7 +241,7 @@ namespace Boot
 		public static string Dump()
 		{
 			StringBuilder sb = new StringBuilder();
-			GameObject t = GameObject.Find("BrainSim/Treatments");
+			GameObject t = GameObject.Find(SceneName + "/Treatments");
 			treatmentShared shared = t.GetComponent<treatmentShared>();
 			sb.Append("treatmentShared " + shared.getPlayState() + " " + shared.getTreatmentState() + " treatElapsed " + shared.treatElapsed.ToString("0") + " timeScale " + Time.timeScale + "\n");
 			foreach (Type type in new Type[] { typeof(IsotonicTreatment), typeof(HypertonicTreatment), typeof(HypotonicTreatment), typeof(EpilepsyTreatment) })

@@ -83,7 +83,7 @@ namespace Game.Tests
 			return StartScene(ServerConf("SABLEv2", sable.Port));
 		}
 
-		// Steps frames (replies reach the program in the window manager's Update) until done, for at most 10 s.
+		// Steps frames (replies reach the program in the window manager's Update) until done, for at most 30 s.
 		static bool StepUntil(Func<bool> done)
 		{
 			DateTime until = DateTime.Now.AddSeconds(30);
@@ -131,7 +131,7 @@ namespace Game.Tests
 
 		#endregion
 
-		#region jobs
+		#region tests
 
 		[Fact]
 		public void StartUpReadsServerConfFromDataPathAndMakesTheSableV2Connection()

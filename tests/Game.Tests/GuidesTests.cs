@@ -60,7 +60,7 @@ namespace Game.Tests
 			// the mini legend sits in the corner the Native layout leaves beside its progress bar
 			cuiWindow mini = Shown("legend mini window");
 			cuiWindow bar = Shown("ProgressBarParent");
-			Assert.True(mini.Size.x > 50 && mini.getScreenPos().x >= bar.getScreenPos().x + bar.Size.x && mini.getScreenPos().y + mini.Size.y <= 768, "mini legend at " + mini.ScreenPos + " " + mini.Size);
+			Assert.True(mini.Size.x > 50 && mini.getScreenPos().x >= bar.getScreenPos().x + bar.Size.x && mini.getScreenPos().y + mini.Size.y <= Screen.height, "mini legend at " + mini.ScreenPos + " " + mini.Size);
 			Assert.Equal(new string[] { "0" }, Segments("legend mini window"));
 			Assert.Null(Shown("legend parent"));
 

@@ -74,7 +74,7 @@ namespace Game.Tests
 		{
 			OpenCase("student3");
 			ClickShown("Dismiss.cuiButton");	// the sync-tutorial pop-up
-			Assert.True(Shown("ManualTab").getScreenPos().x + Shown("ManualTab").Size.x <= 1024, "the Manual tab is off the screen");
+			Assert.True(Shown("ManualTab").getScreenPos().x + Shown("ManualTab").Size.x <= Screen.width, "the Manual tab is off the screen");
 			ClickShown("ManualTab");
 			Assert.True(StepUntil(() => GuidePage() == "GuideWelcome"), "no guide\n" + Tree(Top()) + Log());
 			Assert.Null(Shown("PreviousPage.cuiButton"));
