@@ -113,7 +113,8 @@ namespace CyleTia.Guide
 		{
 			TopWindow.destroy();
 
-			progressBar?.Dispose();
+			if(progressBar != null)
+				progressBar.Dispose();
 		}
 		#endregion
 
