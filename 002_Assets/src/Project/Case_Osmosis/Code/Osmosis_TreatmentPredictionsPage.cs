@@ -442,15 +442,15 @@ public class Osmosis_TreatmentPredictionsPage : CyleTia.Case.Page
 				Debug.Log( string.Format("Not Unlocking Predictions because lastCompleted is Hypertonic Saline " ));
 			}
 		
-			if (PrioritizedTreatmentData.TestedTreatments.Count == 0) {
-				Predict_1stTreatment.fire(this);
-			}
 			if (PrioritizedTreatmentData.TestedTreatments.Count == 1) {
 				Predict_2ndTreatment.fire(this);
 			}
 			if (PrioritizedTreatmentData.TestedTreatments.Count == 2) {
 				Predict_3rdTreatment.fire(this);
 			}
+		}
+		if (PrioritizedTreatmentData.TestedTreatments.Count == 0) {
+			Predict_1stTreatment.fire(this);
 		}
 
 		//Until all three treatments are completed, keep the review overview blocks locked
