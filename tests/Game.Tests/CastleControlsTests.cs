@@ -364,6 +364,13 @@ namespace Game.Tests
 			Drag(Centre(wys.SEButton), Centre(wys.SEButton) + new Vector2i(30, 20), 3, 1);
 			Assert.Equal(new Vector2i(230, 120), target.Size);
 			Assert.Equal(new Vector2i(540, 380), target.Pos);
+
+			// a window placed by relative position at the top left corner moves by a drag as well
+			target.RelativePos = new Vector2f(0, 0);
+			Host.Step();
+			Drag(new Vector2i(50, 50), new Vector2i(90, 70), 4, 1);
+			Assert.Equal(new Vector2i(40, 20), target.Pos);
+			Assert.True(target.UseRelativePos);
 		}
 
 		[Fact]

@@ -375,7 +375,8 @@ namespace Castle
             }
             else
             {
-                targetWindow.RelativePos = new Vector2f(new_pos_x / (targetWindow.Pos.x / targetWindow.RelativePos.x), new_pos_y / (targetWindow.Pos.y / targetWindow.RelativePos.y));
+                targetWindow.Pos = new Vector2i(new_pos_x, new_pos_y);
+                targetWindow.UseRelativePos = true;
             }
 
             if (!targetWindow.UseRelativeSize)
