@@ -58,6 +58,13 @@ namespace Castle
 			drawCheckResourceState();
 		}
 
+		protected override void destroyThis()
+		{
+			base.destroyThis();
+
+			anchor.destroyAnchor();
+		}
+
 		string cuiAnchoredAnimatedTexturedWindow.ResourcePath
 		{
 			get
