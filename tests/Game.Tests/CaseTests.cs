@@ -211,7 +211,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void StartOverAfterASaveStartsAFreshCaseInsteadOfContinuing()
+		public void StartOverAfterASaveStartsAFreshCaseAndASaveOfAnotherVersionWarnsBeforeContinuing()
 		{
 			// first run: one course section (no course selection), a saved case with History unlocked
 			BuildCaseScene();
@@ -240,6 +240,23 @@ namespace Game.Tests
 			Host.RunFrames(2);
 			Assert.False(Host.QuitRequested);
 			Assert.NotNull(Shown("ExitWindow"));
+
+			// a save of another version: Continue warns; back, Continue again and the warning's Continue open the case once
+			string project = Path.Combine(Host.PersistentDataPath, "osmosis_case", "student3", "project.xml");
+			File.WriteAllText(project, File.ReadAllText(project).Replace("<version>1.0</version>", "<version>0.9</version>"));
+			Restart();
+			BuildCaseScene();
+			Host.RunFrames(30);
+			SignIn("student3", "student3");
+			Assert.True(StepUntil(() => Shown("ContinueCaseView") != null), "no continue view\n" + Tree(Top()) + Log());
+			ClickShown("ContinueButton");
+			Assert.True(StepUntil(() => Text("Title") == "Save Data Warning"), "no version warning\n" + Tree(Top()) + Log());
+			ClickShown("BackButton");
+			Assert.True(StepUntil(() => Shown("ContinueCaseView") != null), "no continue view\n" + Tree(Top()));
+			ClickShown("ContinueButton");
+			Choose("SelectionView", "I understand.Button");
+			Assert.True(StepUntil(() => Shown("CaseIntro") != null), "the case did not continue\n" + Tree(Top()) + Log());
+			Assert.Single(Visible(Top()).Where(w => w.Name == "SimpleCaseStudyView"));
 		}
 	}
 }

@@ -533,6 +533,8 @@ namespace CyleTia
                 this.versionControlController = new ListSelectionController(this.versionControlModel, null);
             }
 
+            this.versionControlController.RequestSubmit -= new ListSelectionController.ListSelectionControllerEvent(VersionControlWarning_CloseRequest);
+            this.versionControlController.RequestBack -= new ListSelectionController.ListSelectionControllerEvent(VersionControlWarning_BackRequest);
             this.versionControlController.RequestSubmit += new ListSelectionController.ListSelectionControllerEvent(VersionControlWarning_CloseRequest);
             this.versionControlController.RequestBack += new ListSelectionController.ListSelectionControllerEvent(VersionControlWarning_BackRequest);
 
