@@ -427,7 +427,8 @@ public class CaseSummaryModel_v2 : Page
             {
                 if (t.Text.RawValue.Length < 5)
                 {
-                    submit.Show = false;
+                    if (submit != null)
+                        submit.Show = false;
                     return;
                 }
             }
