@@ -307,6 +307,7 @@ public class cmWebConnection_WebPlayer : MonoBehaviour, cmWebConnectionInterface
             Debug.LogWarning ("cmWebConnect.authentication FAILED " + authenticationWWW.text + " ERROR: " + authenticationWWW.error);
         }
         
+        this.authenticationStatus = this.authenticationSuccess ? cmWebConnectionState.AUTH_SUCCESS : cmWebConnectionState.AUTH_FAILED;
         this.authenticationDone = true;
     }
 
