@@ -295,8 +295,11 @@ namespace Castle
 		protected virtual void 
 		HandleOnObjectChange(cuiWindow sender, GameObject gameObject)
 		{ 
-			startPose = new Pose(gameObject.transform);
-			getAllAnimations(gameObject);
+			if(gameObject != null)
+			{
+				startPose = new Pose(gameObject.transform);
+				getAllAnimations(gameObject);
+			}
 			gObject=gameObject;
 		}
 		

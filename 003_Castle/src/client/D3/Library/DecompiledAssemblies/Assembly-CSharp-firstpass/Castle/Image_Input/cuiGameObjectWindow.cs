@@ -2,6 +2,7 @@ using UnityEngine;
 
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 using Castle.Calcifer;
 using Castle.Attributes;
@@ -203,10 +204,10 @@ namespace Castle {
                     unityGameObject.transform.localPosition = prefabPos;
                     unityGameObject.transform.eulerAngles = prefabRotation;
                     unityGameObject.transform.localScale = prefabScale;
-                    // fire event
-                    if (OnObjectChange != null) {
-                        OnObjectChange(this, newGameObject);
-                    }
+                }
+                // fire event
+                if (OnObjectChange != null) {
+                    OnObjectChange(this, newGameObject);
                 }
                 if (selfInstantiatedObject && oldGameObject != null) {
                     cauGameObjectPool.DestroyThis(oldGameObject);
@@ -299,9 +300,9 @@ namespace Castle {
 			atts.Add(new cuiAttributePair("CompressZ", CompressZAxis.ToString()));
 			
 			atts.Add(new cuiAttributePair("EnablePrefabTransform", EnablePrefabTransform.ToString()));
-			atts.Add(new cuiAttributePair("PrefabPos", PrefabPos.x.ToString() + "," + PrefabPos.y.ToString() + "," + PrefabPos.z.ToString()));
-			atts.Add(new cuiAttributePair("PrefabRotation", PrefabRotation.x.ToString() + "," + PrefabRotation.y.ToString() + "," + PrefabRotation.z.ToString()));
-			atts.Add(new cuiAttributePair("PrefabScale", PrefabScale.x.ToString() + "," + PrefabScale.y.ToString() + "," + PrefabScale.z.ToString()));
+			atts.Add(new cuiAttributePair("PrefabPos", PrefabPos.x.ToString(CultureInfo.InvariantCulture) + "," + PrefabPos.y.ToString(CultureInfo.InvariantCulture) + "," + PrefabPos.z.ToString(CultureInfo.InvariantCulture)));
+			atts.Add(new cuiAttributePair("PrefabRotation", PrefabRotation.x.ToString(CultureInfo.InvariantCulture) + "," + PrefabRotation.y.ToString(CultureInfo.InvariantCulture) + "," + PrefabRotation.z.ToString(CultureInfo.InvariantCulture)));
+			atts.Add(new cuiAttributePair("PrefabScale", PrefabScale.x.ToString(CultureInfo.InvariantCulture) + "," + PrefabScale.y.ToString(CultureInfo.InvariantCulture) + "," + PrefabScale.z.ToString(CultureInfo.InvariantCulture)));
 			return atts;
 		}
 		public override void setWindowDataAttributes(List<cuiAttributePair> attributes) {
