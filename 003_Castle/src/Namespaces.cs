@@ -95,7 +95,7 @@ namespace CyleTia.Views {}                       // GeneratedLayoutController
 namespace CyleTia.Widgets.SerialData {}          // M0_TestClickMores, M12_RedBloodCellsPAGE_CODE, M4_ExperimentPAGE_CODE, M9_Question_1_PAGE_CODE, SliderControlUnityAnim_FPS_WIDGET_CODE, StopWatchWIDGET
 namespace CyleTia.WindowMessaging {}             // M0_TestClickMores, M12_RedBloodCellsPAGE_CODE, M4_ExperimentPAGE_CODE, M9_Question_1_PAGE_CODE, SliderControlUnityAnim_FPS_WIDGET_CODE, StopWatchWIDGET
 namespace CyleTia.uQuery {}                      // SimView
-namespace DG.Tweening {}                         // AutoScreenshot, M0_TestClickMores, M12_RedBloodCellsPAGE_CODE, M4_ExperimentPAGE_CODE, M9_Question_1_PAGE_CODE, Page, PopUpController, PopUpController_v2, SimWidget, SliderControlUnityAnim_FPS_WIDGET_CODE, StopWatchWIDGET; DOTween: using only; nothing of the library is called, the library is not needed
+namespace DG.Tweening {}                         // ScreenshotButton, M0_TestClickMores, M12_RedBloodCellsPAGE_CODE, M4_ExperimentPAGE_CODE, M9_Question_1_PAGE_CODE, Page, PopUpController, PopUpController_v2, SimWidget, SliderControlUnityAnim_FPS_WIDGET_CODE, StopWatchWIDGET; DOTween: using only; nothing of the library is called, the library is not needed
 namespace Lanlarix {}                            // QuestionAnswerData_v2
 namespace LitJson {}                             // QuestionAnswerWidget; LitJson: using only; nothing of the library is called, the library is not needed
 namespace SimpleJSON {}                          // cmWebConnectionSableAPIV2; SimpleJSON: using only; nothing of the library is called, the library is not needed
