@@ -141,7 +141,7 @@ namespace CyleTia
 		
 		LayoutModelBase layout = new LayoutModelBase();
 		
-		public virtual void Dispose()
+		public override void Dispose()
 		{
 			layout.Dispose();
 		}

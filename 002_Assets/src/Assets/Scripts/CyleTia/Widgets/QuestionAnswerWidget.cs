@@ -76,7 +76,7 @@ namespace CyleTia
 		// implement LayoutModel and related interfaces from LayoutModelBase
 		private LayoutModelBase layout = new LayoutModelBase();
 
-		public virtual void Dispose() {
+		public override void Dispose() {
 			layout.Dispose() ;
 		}
 

@@ -408,7 +408,7 @@ namespace CyleTia
 		public void destroyTopWindows() {
 			destroyTopWindow();
 		}
-		public virtual void Dispose() {
+		public override void Dispose() {
 			layout.Dispose();
 		}
 		#endregion
