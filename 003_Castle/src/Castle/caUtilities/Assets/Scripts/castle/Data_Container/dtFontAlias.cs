@@ -138,7 +138,7 @@ namespace Castle
         {
             get
             {
-                return AliasedFont.FontPath;
+                return getFontPath();
             }
             set
             {
@@ -149,7 +149,7 @@ namespace Castle
         {
             get
             {
-                return AliasedFont.FontSize;
+                return getSize();
             }
             set
             {
@@ -160,7 +160,7 @@ namespace Castle
         {
             get
             {
-                return AliasedFont.FontColor;
+                return getFontColor();
             }
             set
             {
@@ -171,7 +171,7 @@ namespace Castle
         {
             get
             {
-                return AliasedFont.FontStyle;
+                return getStyle();
             }
             set
             {
@@ -182,7 +182,7 @@ namespace Castle
         {
             get
             {
-                return AliasedFont.FontVertAlign;
+                return getVertAlign();
             }
             set
             {
@@ -193,7 +193,7 @@ namespace Castle
         {
             get
             {
-                return AliasedFont.FontHorAlign;
+                return getHorAlign();
             }
             set
             {
