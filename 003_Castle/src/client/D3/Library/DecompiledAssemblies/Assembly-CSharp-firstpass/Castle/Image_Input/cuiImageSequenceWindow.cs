@@ -58,6 +58,7 @@ namespace Castle {
 		}
 		public void removeEndFrame() {
 			if(sequence.Count > 0) {
+				sequence[sequence.Count - 1].destroy();
 				sequence.RemoveAt(sequence.Count - 1);
 			}
 		}
