@@ -965,6 +965,7 @@ namespace Castle
 							}
 						}
 					}
+					base.Size = value;
 				}
 			}
 		}
