@@ -757,7 +757,7 @@ public class cuiFactory {
     /// <param name="key">the key string for the setter</param>
     /// <param name="v">Vector2f to convert to string</param>
     static public cuiAttributePair makeAttr(string key, Vector2f v) {
-        return new cuiAttributePair(key, v.x.ToString(CultureInfo.InvariantCulture) + "," + v.y.ToString(CultureInfo.InvariantCulture));
+        return new cuiAttributePair(key, makeVector2f(v));
     }
 
     /// <summary>
